@@ -60,10 +60,10 @@ public class LevelMappingScript {
         {"Green_05", 		        "Green 07",             "Poison Vial",      "24"},
         {"Green_06", 		        "Green 08",             "A Head Start",     "28"},
         {"Green_Scroll_03", 	    "Green 09",             "Back and Forth",   "32"},
-        {"Green_alt_01", 	        "Challenge 05",         "Towers of Brass",  "36"},
-        {"Green_alt_02", 	        "Challenge 06",         "There and Back",   "40"},
-        {"Green_alt_03", 	        "Challenge 07",         "Tight Fit",        "44"},
-        {"Green_alt_04", 	        "Challenge 08",         "Gust of Spring",   "48"},
+        {"Green_alt_01", 	        "Challenge 09",         "Towers of Brass",  "36"},
+        {"Green_alt_02", 	        "Challenge 10",         "There and Back",   "40"},
+        {"Green_alt_03", 	        "Challenge 11",         "Tight Fit",        "44"},
+        {"Green_alt_04", 	        "Challenge 12",         "Gust of Spring",   "48"},
         {"Green_boss", 		        "Web Weaver",           "Nature's Guardian","40"},
 
         {"Red_01", 		            "Red 01",               "Dem Bones",        "0"},
@@ -75,10 +75,10 @@ public class LevelMappingScript {
         {"Red_05", 		            "Red 07",               "Aerials",          "24"},
         {"Red_06", 		            "Red 08",               "Critters",         "28"},
         {"Red_Scroll_03", 	        "Red 09",               "Heat Rises",       "32"},
-        {"Red_alt_01", 		        "Challenge 05",         "Inferno Hop",      "36"},
-        {"Red_alt_02", 		        "Challenge 06",         "Sleeping Volcano", "40"},
-        {"Red_alt_03", 		        "Challenge 07",         "Out of the Frying Pan","44"},
-        {"Red_alt_04", 		        "Challenge 08",         "In to the Fire",   "48"},
+        {"Red_alt_01", 		        "Challenge 13",         "Inferno Hop",      "36"},
+        {"Red_alt_02", 		        "Challenge 14",         "Sleeping Volcano", "40"},
+        {"Red_alt_03", 		        "Challenge 15",         "Out of the Frying Pan","44"},
+        {"Red_alt_04", 		        "Challenge 16",         "In to the Fire",   "48"},
         {"Red_boss", 		        "Red Boss",             "Molten Guardian",  "40"}
 	};
 

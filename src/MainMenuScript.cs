@@ -65,7 +65,7 @@ public class MainMenuScript : GUIParentScript
     {
         m_instance = this;
 
-        Scene scene = SceneManager.GetActiveScene();
+        var scene = SceneManager.GetActiveScene();
 
         if (scene.name.Equals("World_hub"))
         {
@@ -79,7 +79,7 @@ public class MainMenuScript : GUIParentScript
     // Use this for initialization
     void Start()
     {
-        Scene scene = SceneManager.GetActiveScene();
+        var scene = SceneManager.GetActiveScene();
 
         if (scene.name.Equals("World_hub"))
         {
@@ -247,7 +247,7 @@ public class MainMenuScript : GUIParentScript
         {
             stage3_settings.gameObject.SetActive(false);
 
-            Scene scene = SceneManager.GetActiveScene();
+            var scene = SceneManager.GetActiveScene();
 
             if (scene.name.Equals("World_hub"))
             {
@@ -262,7 +262,7 @@ public class MainMenuScript : GUIParentScript
         {
             stage4_controls.gameObject.SetActive(false);
 
-            Scene scene = SceneManager.GetActiveScene();
+            var scene = SceneManager.GetActiveScene();
 
             if (scene.name.Equals("World_hub"))
             {
@@ -564,7 +564,7 @@ public class MainMenuScript : GUIParentScript
     /// </summary>
     void LoadHub()
     {
-        Scene scene = SceneManager.GetActiveScene();
+        var scene = SceneManager.GetActiveScene();
 
         int n = scene.name.IndexOf("_");
         string l = scene.name.Substring(0, n);
@@ -617,7 +617,7 @@ public class MainMenuScript : GUIParentScript
             }
         }
 
-        Scene scene = SceneManager.GetActiveScene();
+        var scene = SceneManager.GetActiveScene();
 
         if (scene.name.Contains("World_hub") == false)
         {
@@ -1104,7 +1104,7 @@ public class MainMenuScript : GUIParentScript
             MainScript.m_instance.player.LockPlayer();
             PlayerConfig.m_instance.LockInput();
 
-            Scene scene = SceneManager.GetActiveScene();
+            var scene = SceneManager.GetActiveScene();
 
             if (scene.name.Contains("World_hub"))
             {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public enum CONTROL_TYPE { KEYBOARD, XBOX_360, XBOX_ONE, PS4, PS3 }
-public enum BUTTON { SUBMIT, SWITCH, CANCEL, LEFT, RIGHT, UP, DOWN, JUMP, SWING}
+public enum BUTTON { JUMP, FLOAT, ACTION, SUICIDE, PAUSE, UP, DOWN, LEFT, RIGHT }
 
 public class PlayerConfig : MonoBehaviour {
 

@@ -87,8 +87,20 @@ namespace UnityEngine
             if (!isAsset && was != activeInHierarchy) World.ActiveChanged(this, !was);
         }
 
+        /// <summary>UI objects have a RectTransform in place of the Transform, as in Unity.</summary>
+        internal void UseRectTransformFor(Type t)
+        {
+            if (transform is RectTransform || !(typeof(UI.Graphic).IsAssignableFrom(t) || t == typeof(Canvas) || t == typeof(CanvasGroup) || t == typeof(RectTransform))) return;
+            var rt = new RectTransform { gameObject = this };
+            transform.ReplaceWith(rt);
+            components[components.IndexOf(transform)] = rt;
+            transform = rt;
+        }
+
         public Component AddComponent(Type t)
         {
+            UseRectTransformFor(t);
+            if (t == typeof(RectTransform)) return transform;
             Component c = (Component)Activator.CreateInstance(t);
             c.gameObject = this;
             Prefabs.FillSerialized(c);
@@ -218,6 +230,16 @@ namespace UnityEngine
                 if (t == null) return null;
             }
             return t;
+        }
+        internal void ReplaceWith(Transform n)
+        {
+            n.localPosition = localPosition; n.localRotation = localRotation; n.localScale = localScale;
+            n.parentValue = parentValue;
+            if (parentValue != null) parentValue.children[parentValue.children.IndexOf(this)] = n;
+            parentValue = null;
+            foreach (Transform c in children) c.parentValue = n;
+            n.children.AddRange(children);
+            children.Clear();
         }
         public bool IsChildOf(Transform p) => this == p || (parentValue != null && parentValue.IsChildOf(p));
         public void DetachChildren() { foreach (Transform c in children.ToList()) c.parent = null; }

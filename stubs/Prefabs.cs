@@ -49,12 +49,13 @@ namespace UnityEngine
             GameObject src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>();
             GameObject copy = CopyTree(src, map);
+            foreach (var pair in map.ToList())
+                if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
             copy.name = src.name + "(Clone)";
+            if (src.transform.parent != null) { copy.transform.localPosition = src.transform.position; copy.transform.localRotation = src.transform.rotation; }
             if (parent != null) copy.transform.SetParent(parent, false);
             if (position.HasValue) copy.transform.position = position.Value;
             if (rotation.HasValue) copy.transform.rotation = rotation.Value;
-            foreach (var pair in map.ToList())
-                if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
             World.WakeTree(copy);
             return original is GameObject ? copy : (Object)map[original];
         }
@@ -65,6 +66,7 @@ namespace UnityEngine
             World.BuildingAsset = false;
             GameObject g = new GameObject(src.name) { tag = src.tag, layer = src.layer };
             World.BuildingAsset = was;
+            if (src.transform is RectTransform) g.UseRectTransformFor(typeof(RectTransform));
             g.activeSelfValue = src.activeSelfValue;
             map[src] = g;
             foreach (Component c in src.components.Where(c => !c.destroyed))
@@ -204,8 +206,9 @@ namespace UnityEngine
                 {
                     string typeName = c.GetProperty("type").GetString();
                     Type type = FindType(typeName) ?? throw new TypeLoadException("no component type " + typeName);
+                    g.UseRectTransformFor(type);
                     Component comp = g.GetComponent(type);
-                    if (comp == null || comp.GetType() != type) comp = type == typeof(Transform) ? g.transform : AddRaw(g, type);
+                    if (comp == null || comp.GetType() != type) comp = type == typeof(Transform) || type == typeof(RectTransform) ? g.transform : AddRaw(g, type);
                     JsonElement fieldsOf = c.Clone();
                     GameObject owner = g;
                     fields.Add(() => SetFields(comp, fieldsOf, owner));

@@ -15,6 +15,7 @@ namespace UnityEngine
         internal string method;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
+        internal int startFrame;
     }
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
@@ -89,7 +90,7 @@ namespace UnityEngine
         {
             foreach (Transform t in go.transform.SelfAndDescendants().ToList())
             {
-                if (t.gameObject != go && !t.gameObject.activeSelf) continue;
+                if (!ActiveBelow(t, go.transform)) continue;
                 foreach (Component c in t.gameObject.components.ToList())
                 {
                     if (nowActive) Wake(c);
@@ -97,6 +98,8 @@ namespace UnityEngine
                 }
             }
         }
+
+        static bool ActiveBelow(Transform t, Transform top) => t == top || t.gameObject.activeSelf && ActiveBelow(t.parent, top);
 
         /// <summary>Wakes every component of a tree that has just come into the world (a copy or a scene's objects).</summary>
         public static void WakeTree(GameObject root)
@@ -114,7 +117,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string method)
         {
-            Coroutine c = new Coroutine { owner = mb, method = method };
+            Coroutine c = new Coroutine { owner = mb, method = method, startFrame = Time.frameCount };
             if (routine == null) { c.done = true; return c; }
             c.stack.Push(routine);
             coroutines.Add(c);
@@ -187,9 +190,8 @@ namespace UnityEngine
         {
             Time.Advance(dt);
             Input.BeginFrame();
-            Physics.Step(Time.deltaTime);
 
-            // Start before the first Update; Start may create more objects, whose Start also runs now.
+            // Start before the first physics step and Update; Start may create more objects, whose Start also runs now.
             for (int guard = 0; guard < 10 && toStart.Count > 0; guard++)
                 foreach (MonoBehaviour mb in toStart.ToList())
                 {
@@ -199,6 +201,7 @@ namespace UnityEngine
                     mb.started = true;
                     Call(mb, "Start");
                 }
+            Physics.Step(Time.deltaTime);
             foreach (MonoBehaviour mb in Running().ToList())
                 if (mb && mb.started && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "Update");
 
@@ -211,7 +214,7 @@ namespace UnityEngine
             }
             foreach (Coroutine c in coroutines.ToList())
             {
-                if (c.done || !coroutines.Contains(c)) continue;
+                if (c.done || !coroutines.Contains(c) || c.startFrame == Time.frameCount) continue;
                 if (!Alive(c.owner)) { coroutines.Remove(c); c.done = true; continue; }
                 if (waits.TryGetValue(c, out float until))
                 {

@@ -82,10 +82,10 @@ public class TimedSwitchScriptSkulls : MonoBehaviour {
                     deactivate();
                 }
                 lastCheckedWalls = currTime;
-            }
-        } else {
-            if (mainScript.player.IsRespawning()) {
-                deactivate();
+            } else {
+                if (mainScript.player.IsRespawning()) {
+                    deactivate();
+                }
             }
         }
 

@@ -251,7 +251,7 @@ namespace UnityEngine
         }
 
         /// <summary>Turns a JSON value into a field's value: numbers, strings, enums, vectors, colours,
-        /// "#path[:Type]" references inside the file and "@Resources/path[:Type]" references to other prefabs.</summary>
+        /// "#path[:Type]" references inside the file and "@Resources/path[:Type]" references to other prefabs (a blank one for a Sprite).</summary>
         static object Convert(JsonElement v, Type t, GameObject owner, Component comp)
         {
             if (v.ValueKind == JsonValueKind.Null) return null;
@@ -304,6 +304,7 @@ namespace UnityEngine
             int colon = s.LastIndexOf(':');
             if (colon > 0) { typeName = s.Substring(colon + 1); s = s.Substring(0, colon); }
             GameObject g;
+            if (s.StartsWith("@") && (t == typeof(Sprite) || t == typeof(Texture2D))) return Resources.Load(s.Substring(1), t);
             if (s.StartsWith("@")) g = LoadAsset(s.Substring(1)) ?? throw new FileNotFoundException("no prefab " + s);
             else if (s.StartsWith("#"))
             {

@@ -199,7 +199,8 @@ namespace UnityEngine
                     mb.started = true;
                     Call(mb, "Start");
                 }
-            foreach (MonoBehaviour mb in Running().ToList())
+            // As in Unity, a script enabled during this Update pass gets its first Update next frame.
+            foreach (MonoBehaviour mb in Running().Where(mb => mb.enabled).ToList())
                 if (mb && mb.started && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "Update");
 
             foreach (Invocation i in invokes.Where(i => i.at <= Time.time).OrderBy(i => i.at).ToList())

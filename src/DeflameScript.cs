@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class DeflameScript : MonoBehaviour {
     /// <summary>
-    /// Fades the sprite to 40% alpha over one second while the player is on fire, and back to full
-    /// over one second when the fire ends.
+    /// Fades the sprite from 40% alpha up to full over one second while the player is on fire, and
+    /// back to 40% over one second when the fire ends.
     /// </summary>
     Color fade_out = Color.white;
     MarioScript player;

@@ -73,7 +73,7 @@ public class StatueScript : MonoBehaviour {
                 spriteAnimation.Play("Sleep");
                 spriteAnimation.AnimationCompleted = ToIdle;
             }
-            if (!spriteAnimation.IsPlaying("Idle")) {
+            if (!spriteAnimation.IsPlaying("Idle") && !spriteAnimation.IsPlaying("Sleep")) {
                 spriteAnimation.Play("Idle");
             }
         }
@@ -122,7 +122,7 @@ public class StatueScript : MonoBehaviour {
                     spriteAnimation.Play("Sleep");
                     spriteAnimation.AnimationCompleted = ToIdle;
                 }
-                if (!spriteAnimation.IsPlaying("Idle")) {
+                if (!spriteAnimation.IsPlaying("Idle") && !spriteAnimation.IsPlaying("Sleep")) {
                     spriteAnimation.Play("Idle");
                 }
             }

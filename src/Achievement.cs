@@ -29,14 +29,15 @@ public class Achievement {
 	}
 
 	/// <summary>
-	/// A level's pigments are the best of its normal and hard runs.
+	/// A level's pigments are the best of its normal and hard runs, five at most. Feats go to the
+	/// current save only when these are its levels.
 	/// </summary>
 	public void calculateAllAchievements(List<Level> levels, bool log) {
 		int total = LevelMappingScript.mapping.GetLength(0) * 5;
 		int got = 0;
 		for (int i = 0; i < LevelMappingScript.mapping.GetLength(0); i++) {
 			Level level = levels.Find(l => l.id == LevelMappingScript.mapping[i, 0]);
-			if (level != null) { got += Mathf.Max(0, Mathf.Max(level.normal_pigments, level.hard_pigments)); }
+			if (level != null) { got += Mathf.Clamp(Mathf.Max(level.normal_pigments, level.hard_pigments), 0, 5); }
 		}
 		Achievement all = achievements["AllAllPix"];
 		all.percent = got * 100f / total;
@@ -44,7 +45,7 @@ public class Achievement {
 		foreach (Achievement a in achievements.Values) {
 			if (log) { Debug.Log(a); }
 			SaveScript save = MainScript.m_instance ? MainScript.m_instance.saveHandler : null;
-			if (a.percent >= 100 && save != null && !save.Feats.Exists(f => f.id == a.name)) {
+			if (a.percent >= 100 && save != null && save.Levels == levels && !save.Feats.Exists(f => f.id == a.name)) {
 				save.Feats.Add(new Feat(a.name));
 			}
 		}

@@ -2043,13 +2043,13 @@ public class MarioScript : MonoBehaviour {
 		if(exit_level_state == 0){
         	MainScript.m_instance.CollectPendingPixies();
 			if(!MainScript.m_instance.hardmode){
+				MainScript.SetNormalTime(Time.timeSinceLevelLoad);
 				MainScript.m_instance.saveHandler.SetNormalPigments(MainScript.m_instance.pixiesCollected);
 				MainScript.m_instance.saveHandler.SetNormalDust(MainScript.m_instance.dust_collected);
-				MainScript.SetNormalTime(Time.timeSinceLevelLoad);
 			}else{
+				MainScript.SetHardTime(Time.timeSinceLevelLoad);
 				MainScript.m_instance.saveHandler.SetHardPigments(MainScript.m_instance.pixiesCollected);
 				MainScript.m_instance.saveHandler.SetHardDust(MainScript.m_instance.dust_collected);
-				MainScript.SetHardTime(Time.timeSinceLevelLoad);
 			}
 			
 			MainScript.m_instance.achievementHandler.calculateAllAchievements(MainScript.m_instance.saveHandler.Levels, false);

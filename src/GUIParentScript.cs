@@ -35,6 +35,13 @@ public class GUIParentScript : MonoBehaviour {
 	public bool PressedLeft() { return Pressed(BUTTON.LEFT, KeyCode.LeftArrow); }
 	public bool PressedRight() { return Pressed(BUTTON.RIGHT, KeyCode.RightArrow); }
 
+	// The key pressed down this frame, or none; Escape stays the cancel key of the binding pages.
+	protected KeyCode PressedKey() {
+		foreach (KeyCode k in System.Enum.GetValues(typeof(KeyCode)))
+			if (k != KeyCode.Escape && Input.GetKeyDown(k)) return k;
+		return 0;
+	}
+
 	bool Pressed(BUTTON button, KeyCode arrow) {
 		PlayerConfig config = PlayerConfig.m_instance;
 		return Input.GetKeyDown(arrow) || (config && Input.GetKeyDown(config.getJoystickKey(config.getPluggedInController(), button)));

@@ -30,6 +30,25 @@ public class KeybindingsControllerScript : GUIParentScript
 		this.saved = false;
 	}
 
+	// While a row is being set, the next valid button (or trigger) pressed becomes its binding.
+	private void Update()
+	{
+		this.text_setkey.enabled = this.text_setting != null;
+		int row = System.Array.IndexOf(new Text[] { this.text_jump, this.text_float, this.text_action, this.text_death }, this.text_setting);
+		KeyCode key = PlayerConfig.m_instance.CheckTriggers() != 0 ? PlayerConfig.m_instance.CheckTriggers() : this.PressedKey();
+		CONTROL_TYPE cont = PlayerConfig.m_instance.getPluggedInController();
+		if (row < 0 || key == 0 || PlayerConfig.m_instance.getIcon(cont, key) == null)
+		{
+			return;
+		}
+		this.SetKey(this.images[row], key);
+		this.images[row].sprite = PlayerConfig.m_instance.getIcon(cont, key);
+		this.images[row].color = Color.white;
+		this.CheckDuplicates(this.images[row]);
+		this.missing_set = System.Array.Exists(this.images, i => i.sprite == null);
+		this.text_setting = null;
+	}
+
 	public void ControllerApply()
 	{
 		// When reset is selected, apply performs the reset instead of starting to rebind a row.

@@ -132,6 +132,21 @@ public class KeybindingsUIScript : GUIParentScript
         saved = false;
     }
 
+    // While a row is being set, the next valid key pressed becomes its binding.
+    void Update()
+    {
+        text_setkey.enabled = text_setting != null;
+        int row = System.Array.IndexOf(new Text[] { text_left, text_right, text_up, text_down, text_jump, text_float, text_action, text_death }, text_setting);
+        KeyCode key = PressedKey();
+        if (row < 0 || key == 0 || PlayerConfig.m_instance.getIcon(CONTROL_TYPE.KEYBOARD, key) == null)
+            return;
+        SetKey(images[row], key);
+        images[row].sprite = PlayerConfig.m_instance.getIcon(CONTROL_TYPE.KEYBOARD, key);
+        CheckDuplicates(images[row]);
+        missing_set = System.Array.Exists(images, i => i.sprite == null);
+        text_setting = null;
+    }
+
     //Keyboard input setting will be different from the controller setting
     //keep track of all currently binded keys
     public void updateOriginals()

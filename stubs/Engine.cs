@@ -104,11 +104,13 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>A prefab under Assets/Resources as an asset (never run); a blank Sprite for a Sprite.</summary>
+        static readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
+        /// <summary>A prefab under Assets/Resources as an asset (never run); a blank Sprite for a Sprite, one asset a path
+        /// (none for a folder's path).</summary>
         public static Object Load(string path) => Prefabs.LoadAsset(path);
         public static Object Load(string path, Type type)
         {
-            if (type == typeof(Sprite)) return new Sprite { name = path };
+            if (type == typeof(Sprite)) return path.EndsWith("/") ? null : sprites.TryGetValue(path, out Sprite s) ? s : sprites[path] = new Sprite { name = path };
             if (type == typeof(Texture2D)) return new Texture2D { name = path };
             Object o = Prefabs.LoadAsset(path);
             return type == typeof(GameObject) || o == null ? o : ((GameObject)o).GetComponent(type);

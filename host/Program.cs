@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Plays Unity's part for a player: loads the named scene, steps frames at a fixed 1/60 s and
 /// reads typed commands (hold/release/press KEY, wait N, show, quit). Prints scene loads, the
-/// game's log lines and, on show, the active scene, the player's position and the UI texts shown.
+/// game's log lines and, on show, the active scene, the player's position and the UI texts shown (with their colour where it is not white).
 /// </summary>
 static class Host
 {
@@ -26,7 +26,7 @@ static class Host
         Directory.CreateDirectory(Application.dataPath);
         SceneManager.ScenesFolder = Path.GetFullPath(args[1]);
         Debug.Sink = s => Console.WriteLine("log: " + s);
-        SceneManager.Loaded = s => Console.WriteLine("scene: " + s);
+        SceneManager.Loaded = s => Console.WriteLine("scene: " + s + (File.Exists(Path.Combine(SceneManager.ScenesFolder, s + ".json")) ? "" : " (no scene file)"));
         SceneManager.LoadNow(args[2]);
 
         string line;
@@ -69,12 +69,13 @@ static class Host
         GameObject player = MainScript.m_instance && MainScript.m_instance.player ? MainScript.m_instance.player.gameObject : GameObject.FindGameObjectWithTag("Player");
         if (player) Console.WriteLine("player " + player.transform.position);
         foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>().Where(Drawn))
-            Console.WriteLine("  " + t.name + ": " + t.text.Replace("\n", " / "));
+            Console.WriteLine("  " + t.name + ": " + t.text.Replace("\n", " / ") + (t.color.r == 1 && t.color.g == 1 && t.color.b == 1 ? "" : "  " + t.color));
     }
 
-    /// <summary>A text is on screen unless a Canvas above it is switched off.</summary>
+    /// <summary>A text is on screen unless it is clear or a Canvas above it is switched off.</summary>
     static bool Drawn(Text t)
     {
+        if (t.color.a == 0) return false;
         for (Transform p = t.transform; p != null; p = p.parent)
             if (p.GetComponent<Canvas>() is Canvas c && !c.enabled) return false;
         return true;

@@ -1,33 +1,35 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class SceneManagersTests
 {
-    /// <summary>A level scene as it holds its managers' host: the "MainScript" object and the player (not woken here).</summary>
-    internal static MainScript Level(string scene)
+    /// <summary>What a level scene holds: the "MainScript" object, a long ground with its top at y 0 and the player on it.
+    /// With fresh false the objects come into the scene that has just been loaded.</summary>
+    internal static MarioScript Level(string scene, bool fresh = true)
     {
-        Play.NewWorld(scene);
-        var hue = new GameObject("Hue");
-        hue.SetActive(false);
-        var main = new GameObject("MainScript").AddComponent<MainScript>();
-        main.player = hue.AddComponent<MarioScript>();
-        return main;
+        if (fresh) Play.NewWorld(scene);
+        new GameObject("MainScript").AddComponent<MainScript>();
+        Play.Box("Ground", new Vector3(0, -16, 0), new Vector3(4000, 32, 1), MainScript.LAYER_GROUND);
+        var hue = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(0, 16, 0), Quaternion.identity);
+        return hue.GetComponent<MarioScript>();
     }
 
     [Fact]
     public void LevelScene_MainScriptBringsItsManagers()
     {
-        MainScript main = Level("Purple_01");
+        MarioScript hue = Level("Purple_01");
         Play.Frames(30);
 
+        MainScript main = MainScript.m_instance;
+        Assert.Same(hue, main.player);
         Assert.NotNull(PlayerConfig.m_instance);
         Assert.NotNull(GUIHandler.m_instance);
         Assert.NotNull(MainMenuScript.m_instance);
         Assert.NotNull(ColorProfileManagerScript.m_instance);
         Assert.Equal("Parallax_Purple(Clone)", GameObject.FindGameObjectWithTag("ParallaxCamera").name);
         Assert.Same(Camera.main, main.mainCamera.GetComponent<Camera>());
-        Assert.NotNull(main.topCamera);
+        Assert.Same(hue.gameObject, main.mainCamera.target);
+        Assert.Equal("TopCamera", main.topCamera.name);
         Assert.NotNull(SoundHandlerScript.m_instance);
         Assert.NotNull(MusicHandlerScript.m_instance);
         Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));

@@ -46,8 +46,8 @@ public class CheckpointScript : MonoBehaviour, IComparable<CheckpointScript>
 		lights = lightsPrefab.GetComponent<ParticleSystem>();
 		lightsPrefab.transform.parent = transform;
 		lightsPrefab.transform.localPosition = new Vector3(0,0,0.1f);
-		// Emission is switched off but the system still plays, so Activate and Clear can start the
-		// lights just by enabling emission again.
+		// Emission is switched off but the system still plays, so Activate can start the lights
+		// just by enabling emission again, and Clear stop them by switching it off.
 		var e = lights.emission;
 		e.enabled = false;
 		lights.Play();
@@ -144,7 +144,7 @@ public class CheckpointScript : MonoBehaviour, IComparable<CheckpointScript>
 
 	internal void Clear() {
 		var e = lights.emission;
-		e.enabled = true;
+		e.enabled = false;
 
 		spriteAnimation.Play("Enabled");
 	}

@@ -15,6 +15,19 @@ public class PlayerTests
         return hue.GetComponent<MarioScript>();
     }
 
+    /// <summary>A checkpoint as a level holds it: a trigger on layer Checkpoint with its sprite, animator and script.</summary>
+    static CheckpointScript Checkpoint(int id, float x)
+    {
+        GameObject g = Play.Box("Checkpoint", new Vector3(x, 16, 0), new Vector3(32, 64, 1), MainScript.LAYER_CHECKPOINT, true);
+        g.AddComponent<MeshRenderer>();
+        g.AddComponent<tk2dSpriteAnimator>();
+        CheckpointScript c = g.AddComponent<CheckpointScript>();
+        c.checkpointId = id;
+        return c;
+    }
+
+    static bool Lit(CheckpointScript c) => c.transform.Find("CheckpointLightsPrefab(Clone)").GetComponent<ParticleSystem>().emission.enabled;
+
     static float Top(MarioScript hue, float seconds)
     {
         float top = hue.transform.position.y;
@@ -94,5 +107,84 @@ public class PlayerTests
         Play.Seconds(0.6f);
         Assert.Equal(16f, hue.transform.position.y, 3);
         Assert.Equal("Ground", hue.transform.parent.name);
+    }
+
+    [Fact]
+    public void DeathAndRespawn()
+    {
+        MarioScript hue = Level();
+        var anim = hue.GetComponent<tk2dSpriteAnimator>();
+        Play.Box("Spikes", new Vector3(100, 16, 0), new Vector3(32, 32, 1), MainScript.LAYER_DEATH);
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.IsDead(), 1f));
+        Input.Release(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => anim.IsPlaying("Death"), 0.5f));
+        Assert.False(hue.GetComponent<Collider>().enabled);
+        Assert.True(Play.Until(() => hue.IsRespawning(), 0.5f));
+        Assert.Equal(new Vector3(0, 16, 0), hue.transform.position);
+        Assert.True(Play.Until(() => !hue.IsRespawning(), 0.5f));
+        Assert.True(hue.GetComponent<Collider>().enabled);
+
+        Input.Hold(KeyCode.Q);
+        Play.Seconds(0.9f);
+        Assert.False(hue.IsDead());
+        Play.Seconds(0.2f);
+        Assert.True(hue.IsDead());
+        Input.Release(KeyCode.Q);
+        Assert.True(Play.Until(() => !hue.IsDead() && !hue.IsRespawning(), 1f));
+
+        hue.godMode = true;
+        Input.Hold(KeyCode.RightArrow);
+        Play.Seconds(0.5f);
+        Assert.False(hue.IsDead());
+        Assert.True(hue.transform.position.x > 100);
+        hue.godMode = false;
+        Input.Release(KeyCode.RightArrow);
+        Play.Seconds(0.5f);
+
+        hue.LockPlayer();
+        float x = hue.transform.position.x;
+        Input.Hold(KeyCode.LeftArrow);
+        Input.Hold(KeyCode.Space);
+        Input.Hold(KeyCode.Q);
+        Play.Seconds(1.2f);
+        Assert.Equal(x, hue.transform.position.x);
+        Assert.False(hue.inAir);
+        Assert.False(hue.IsDead());
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void Checkpoints()
+    {
+        MarioScript hue = Level();
+        CheckpointScript first = Checkpoint(0, 100), second = Checkpoint(1, 300);
+        GameObject pixie = Play.Box("Pixie", new Vector3(200, 16, 0), new Vector3(16, 16, 1), MainScript.LAYER_PIXIES, true);
+        pixie.AddComponent<MeshRenderer>();
+        pixie.AddComponent<tk2dSprite>();
+        pixie.AddComponent<tk2dSpriteAnimator>();
+        pixie.AddComponent<PixieScript>().needsCheckpointId = 1;
+        Play.Frames(1);
+        Assert.False(Lit(first));
+
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x > 100, 1f));
+        Assert.Same(first, MainScript.m_instance.currentCheckpoint);
+        Assert.True(Lit(first));
+        Assert.True(Play.Until(() => hue.transform.position.x > 230, 1f));
+        Assert.Equal(1, MainScript.m_instance.pixiesPending);
+        Assert.True(Play.Until(() => hue.transform.position.x > 300, 1f));
+        Input.Release(KeyCode.RightArrow);
+        Assert.Same(second, MainScript.m_instance.currentCheckpoint);
+        Assert.True(Lit(second));
+        Assert.False(Lit(first));
+        Assert.False(first.hasActivated);
+        Assert.Equal(1, MainScript.m_instance.pixiesCollected);
+        Assert.Equal(0, MainScript.m_instance.pixiesPending);
+
+        hue.kill();
+        Assert.True(Play.Until(() => hue.IsRespawning(), 1f));
+        Assert.Equal(300f, hue.transform.position.x);
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
     }
 }

@@ -7,7 +7,7 @@ public class EngineTests
     [Fact]
     public void PlatformRoute_SetByScene_MovesAlongLegsAndEnds()
     {
-        Play.NewWorld("Purple_01");
+        MarioScript hue = PlatformTests.Level(100, 90);
         var p1 = Platform("MovingPlatform1 1", new Vector3(100, 50, 0));
         var p3 = Platform("MovingPlatform3 1", new Vector3(400, 50, 0));
         new GameObject("Scene").AddComponent<Scene>().sceneNumber = 1;
@@ -18,10 +18,42 @@ public class EngineTests
         Assert.True(Play.Until(() => p1.transform.position == new Vector3(200, 250, 0), 20));
         Play.Seconds(3);
         Assert.Equal(new Vector3(200, 250, 0), p1.transform.position);
+        Assert.Equal(p1.transform, hue.transform.parent);
+        Assert.True(Vector3.Distance(new Vector3(200, 274, 0), hue.transform.position) < 0.2f);
 
         Assert.True(Play.Until(() => p3.transform.position == new Vector3(400, 150, 0), 20));
         Assert.True(Play.Until(() => p3.transform.position == new Vector3(400, 50, 0), 20));
         Assert.True(Play.Until(() => p3.transform.position == new Vector3(500, 50, 0), 20));
+    }
+
+    [Fact]
+    public void CrusherCycle_DropsShakesWaitsForHitAndRises()
+    {
+        MarioScript hue = PlatformTests.Level();
+        var crusher = Play.Box("Crusher", new Vector3(200, 200, 0), new Vector3(48, 48, 1), MainScript.LAYER_DEATH, true);
+        crusher.AddComponent<tk2dSpriteAnimator>();
+        crusher.AddComponent<CrusherScript>();
+        var anim = crusher.GetComponent<tk2dSpriteAnimator>();
+        Play.Seconds(0.5f);
+        Assert.Equal(200, crusher.transform.position.y);
+
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => anim.IsPlaying("Hit"), 2));
+        Input.Release(KeyCode.RightArrow);
+        Assert.Equal(0, crusher.transform.position.y, 3);
+        Assert.True(MainScript.m_instance.mainCamera.shake_intensity > 5);
+        Play.Seconds(0.3f);
+        Assert.Equal(0, crusher.transform.position.y, 3);
+        Assert.True(Play.Until(() => anim.IsPlaying("Rising"), 0.2f));
+        Assert.True(Play.Until(() => crusher.transform.position.y == 200, 2));
+        Assert.False(hue.IsDead());
+
+        Input.Hold(KeyCode.LeftArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x < 215, 2));
+        Input.Release(KeyCode.LeftArrow);
+        Assert.True(Play.Until(() => hue.IsDead(), 1));
+        Assert.True(Play.Until(() => hue.IsRespawning(), 1));
+        Assert.Equal(200, crusher.transform.position.y);
     }
 
     static MovingPlatformScript Platform(string name, Vector3 at)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The stand-in's frame loop, checked through the game's own scripts.</summary>
@@ -54,6 +55,21 @@ public class EngineTests
         Assert.True(Play.Until(() => hue.IsDead(), 1));
         Assert.True(Play.Until(() => hue.IsRespawning(), 1));
         Assert.Equal(200, crusher.transform.position.y);
+    }
+
+    [Fact]
+    public void TimedInvoke_PauseMenuExitLoadsTheHubASecondLater()
+    {
+        PlatformTests.Level();
+        Play.Press(KeyCode.Escape);
+        Assert.Equal(0, Time.timeScale);
+        Play.Press(KeyCode.UpArrow);
+        Play.Press(KeyCode.Return);
+        Assert.Equal(1, Time.timeScale);
+        Play.Seconds(0.95f);
+        Assert.Equal("Purple_01", SceneManager.GetActiveScene().name);
+        Play.Seconds(0.1f);
+        Assert.Equal("Demo_purple", SceneManager.GetActiveScene().name);
     }
 
     static MovingPlatformScript Platform(string name, Vector3 at)

@@ -10,6 +10,7 @@ public class EngineTests
     {
         MarioScript hue = PlatformTests.Level(100, 90);
         var p1 = Platform("MovingPlatform1 1", new Vector3(100, 50, 0));
+        var p2 = Platform("MovingPlatform2 1", new Vector3(700, 300, 0));
         var p3 = Platform("MovingPlatform3 1", new Vector3(400, 50, 0));
         new GameObject("Scene").AddComponent<Scene>().sceneNumber = 1;
 
@@ -21,6 +22,11 @@ public class EngineTests
         Assert.Equal(new Vector3(200, 250, 0), p1.transform.position);
         Assert.Equal(p1.transform, hue.transform.parent);
         Assert.True(Vector3.Distance(new Vector3(200, 274, 0), hue.transform.position) < 0.2f);
+
+        Assert.True(Play.Until(() => p2.transform.position == new Vector3(700, 120, 0), 20));
+        Play.Seconds(1.9f);
+        Assert.Equal(new Vector3(700, 120, 0), p2.transform.position);
+        Assert.True(Play.Until(() => p2.transform.position == new Vector3(700, 300, 0), 20));
 
         Assert.True(Play.Until(() => p3.transform.position == new Vector3(400, 150, 0), 20));
         Assert.True(Play.Until(() => p3.transform.position == new Vector3(400, 50, 0), 20));

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
@@ -23,17 +24,13 @@ public class SaveTests
         return s;
     }
 
-    /// <summary>The save part of MainScript.Awake on a scene object (its other managers are not needed here).</summary>
+    /// <summary>The scene's MainScript object wakes (its managers, the five slots) beside a player not woken here.</summary>
     static MainScript Main()
     {
-        var go = new GameObject("Main");
-        go.SetActive(false);
-        var main = go.AddComponent<MainScript>();
-        MainScript.m_instance = main;
-        main.initSaveHandlers();
-        main.setSaveHandler(0);
-        main.achievementHandler = new Achievement();
-        main.achievementHandler.init();
+        var hue = new GameObject("Hue");
+        hue.SetActive(false);
+        var main = new GameObject("MainScript").AddComponent<MainScript>();
+        main.player = hue.AddComponent<MarioScript>();
         return main;
     }
 
@@ -42,11 +39,9 @@ public class SaveTests
     {
         SceneManager.LoadScene(SceneManager.GetActiveScene().name);
         var main = Main();
-        var go = new GameObject("Hue");
-        go.SetActive(false);
         Play.Seconds(seconds);
         main.pixiesCollected = pigments;
-        go.AddComponent<MarioScript>().ExitLevel();
+        main.player.ExitLevel();
         return main;
     }
 
@@ -104,7 +99,7 @@ public class SaveTests
         save.SetLevel("Purple_01");
         save.SetHardPigments(2);
         save.SetLevel("Blue_01");
-        save.SetHardPigments(7);
+        save.SetHardPigments(7); // the editor's dev key counts pixies past five
         save.Save(Slot(0));
         var main = Exit(10, 4);
         Assert.Equal(9 * 100f / (56 * 5), main.achievementHandler.getAchievementByName("AllAllPix", false, null).percent, 3);
@@ -132,7 +127,7 @@ public class SaveTests
     [Fact]
     public void TruncatedSlot_GivesAFreshSlot()
     {
-        Play.NewWorld("Title");
+        Play.NewWorld("Purple_hub");
         Played(("Purple_01", 3)).Save(Slot(1));
         byte[] all = File.ReadAllBytes(Slot(1) + ".dat");
         File.WriteAllBytes(Slot(1) + ".dat", all[..(all.Length / 2)]);
@@ -141,12 +136,18 @@ public class SaveTests
     }
 
     [Fact]
-    public void ThreeLevelsAtFivePigments_ShowTheirShareAsPercent()
+    public void ThreeLevelsAtFivePigments_ShowTheirShareInTheTitleMenu()
     {
-        Play.NewWorld("Title");
+        Play.NewWorld("World_hub");
         Played(("Purple_01", 5), ("Blue_boss", 5), ("Red_alt_04", 5), ("Purple_hub", 5)).Save(Slot(2));
-        var main = Main();
-        Assert.Equal(15 * 100f / (56 * 5), main.GetProfileCompletionPercent(2), 3);
+        SceneManager.ScenesFolder = Path.Combine(AppContext.BaseDirectory, "../../../../host/scenes");
+        SceneManager.LoadScene("World_hub");
+        Play.Frames(30);
+        Play.Press(KeyCode.Return);
+        Play.Frames(10);
+        Play.Press(KeyCode.Return);
+        Play.Frames(10);
+        Assert.Equal(new[] { "EMPTY", "5%" }, new[] { MainMenuScript.m_instance.text_slot1.text, MainMenuScript.m_instance.text_slot3.text });
     }
 
     [Fact]
@@ -162,7 +163,7 @@ public class SaveTests
     [Fact]
     public void FullSlot_RecordsItsFeatInThatSlotOnly()
     {
-        Play.NewWorld("Title");
+        Play.NewWorld("Purple_hub");
         var full = new SaveScript();
         for (int i = 0; i < 56; i++) { full.SetLevel(LevelMappingScript.mapping[i, 0]); full.SetHardPigments(5); }
         full.Save(Slot(3));

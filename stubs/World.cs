@@ -190,15 +190,19 @@ namespace UnityEngine
             Physics.Step(Time.deltaTime);
 
             // Start before the first Update; Start may create more objects, whose Start also runs now.
-            for (int guard = 0; guard < 10 && toStart.Count > 0; guard++)
+            for (int guard = 0, n = 1; guard < 10 && n > 0; guard++)
+            {
+                n = 0;
                 foreach (MonoBehaviour mb in toStart.ToList())
                 {
                     if (!mb) { toStart.Remove(mb); continue; }
                     if (!mb.enabled || !mb.gameObject.activeInHierarchy) continue;
                     toStart.Remove(mb);
                     mb.started = true;
+                    n++;
                     Call(mb, "Start");
                 }
+            }
             foreach (MonoBehaviour mb in Running().ToList())
                 if (mb && mb.started && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "Update");
 

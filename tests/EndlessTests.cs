@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EndlessTests
+{
+    /// <summary>The endless scene: the MainScript object, the EndlessMainScript object with its two tile maps, and "Temp".
+    /// The game reads its rooms from Assets/EndlessPrefabs/ under the current folder: the host runs from the project root, and so do these tests.</summary>
+    static void Scene()
+    {
+        Play.NewWorld("Endless_Purple");
+        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            if (Directory.Exists(Path.Combine(d.FullName, "Assets", "EndlessPrefabs"))) { Directory.SetCurrentDirectory(d.FullName); break; }
+        new GameObject("MainScript").AddComponent<MainScript>();
+        new GameObject("Temp");
+        var e = new GameObject("EndlessMainScript");
+        e.SetActive(false);
+        var endless = e.AddComponent<EndlessMainScript>();
+        endless.tileMap = new GameObject("TileMap", typeof(tk2dTileMap), typeof(TileMapExtension_Endless));
+        endless.tileMapObjects = new GameObject("TileMapObjects", typeof(tk2dTileMap), typeof(TileMapExtension_Endless));
+        e.SetActive(true);
+    }
+
+    static GameObject[] Tiles => World.Objects.Where(g => g.name == "EndlessGroundPrefab(Clone)").ToArray();
+
+    [Fact]
+    public void Endless_StartsWithTwoRoomsAndThePlayerOnRoomZerosStart()
+    {
+        Scene();
+        Play.Frames(1);
+        Assert.Equal(2000, Tiles.Length);
+        Assert.Equal(88, Tiles.Count(t => t.activeSelf && t.transform.position.x < 704 * 2));
+        Assert.Equal(new Vector3(96, 64, 0), MainScript.m_instance.player.transform.position);
+        Assert.False(GameObject.Find("Temp"));
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void Endless_RunningOn_RecyclesTilesBehindAndAddsRoomsAhead()
+    {
+        Scene();
+        Input.Hold(KeyCode.RightArrow);
+        Transform camera = MainScript.m_instance.mainCamera.transform;
+        Assert.True(Play.Until(() => camera.position.x > 720));
+        Play.Frames(1);
+        float cam = camera.position.x;
+        var xs = Tiles.Where(t => t.activeSelf).Select(t => t.transform.position.x).ToList();
+        Assert.True(xs.Min() > cam - 704, xs.Min() + " behind the camera at " + cam);
+        Assert.True(xs.Max() >= 704 * 3, "no room beyond the third: " + xs.Max());
+    }
+
+    [Fact]
+    public void Endless_Splatter_ColoursTheGroundThePlayerRunsOn()
+    {
+        Scene();
+        Input.Hold(KeyCode.RightArrow);
+        Play.Seconds(1);
+        float x = MainScript.m_instance.player.transform.position.x;
+        var top = Tiles.Where(t => t.activeSelf && t.transform.position.y == 32).ToList();
+        var run = top.Where(t => t.transform.position.x >= 96 && t.transform.position.x <= x - 16).Select(t => t.GetComponent<tk2dSpriteAnimator>()).ToList();
+        Assert.True(run.Count > 3 && run.All(a => a.CurrentClip.name == "ColorUp"));
+        Assert.Equal(run.Count, run.Select(a => a.Sprite.color).Distinct().Count());
+        Assert.All(top.Where(t => t.transform.position.x > x + 64), t => Assert.True(t.GetComponent<tk2dSpriteAnimator>().IsPlaying("Idle")));
+    }
+}

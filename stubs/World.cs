@@ -244,7 +244,7 @@ namespace UnityEngine
         /// <summary>Forgets everything: a new start of the player (tests use it between cases).</summary>
         public static void Reset()
         {
-            foreach (GameObject g in Objects.ToList()) g.destroyed = true;
+            foreach (GameObject g in Objects.ToList()) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
             Objects.Clear(); toStart.Clear(); invokes.Clear(); coroutines.Clear(); waits.Clear(); destroys.Clear(); pendingOn.Clear();
             Time.Reset(); Input.Reset(); Physics.Reset(); Application.Reset(); Renderer.Reset();
             SceneManagement.SceneManager.Reset(); PlayerPrefs.Reload();

@@ -1,0 +1,120 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The three bosses, each in its level scene: the scene file the test writes (the boss by the name its
+/// parts look up, its parts, markers and arena), then the MainScript object and the player.</summary>
+public class BossTests
+{
+    /// <summary>A level scene file: the MainScript object, a long ground with its top at y 0, the player at (hueX, hueY) and the given objects.</summary>
+    static MarioScript Level(string scene, string objects, float hueX, float hueY)
+    {
+        string dir = Play.NewWorld(scene);
+        File.WriteAllText(Path.Combine(dir, scene + ".json"), $$"""
+            { "objects": [ { "name": "MainScript", "components": [ { "type": "MainScript" } ] },
+              { "name": "Ground", "layer": "Ground", "position": [0, -16, 0], "components": [ { "type": "BoxCollider", "size": [4000, 32, 1] } ] },
+              { "prefab": "Prefabs/Hue/HuePrefab", "position": [{{hueX}}, {{hueY}}, 0] }, {{objects}} ] }
+            """);
+        SceneManager.ScenesFolder = dir;
+        SceneManager.LoadNow(scene);
+        return MainScript.m_instance.player;
+    }
+
+    /// <summary>An object of a scene file: name, layer, position, components (JSON) and any more keys.</summary>
+    static string O(string name, string layer, float x, float y, string components, string more = "") =>
+        $"{{ \"name\": \"{name}\", \"layer\": \"{layer}\", \"position\": [{x}, {y}, 0], \"components\": [ {components} ] {more} }}";
+    static string Box(float w, float h, bool trigger = false) => $"{{ \"type\": \"BoxCollider\", \"size\": [{w}, {h}, 1], \"isTrigger\": {(trigger ? "true" : "false")} }}";
+    const string Sprite = """{ "type": "tk2dSprite" }, { "type": "MeshRenderer" }""";
+    static string Animator(params string[] loops) =>
+        "{ \"type\": \"tk2dSpriteAnimator\", \"clips\": [ " + string.Join(", ", loops.Select(c => $"{{ \"name\": \"{c}\", \"wrapMode\": \"Loop\" }}")) + " ] }";
+
+    static string Part(string name, float x, float y, string more = "") =>
+        O(name, "Death", x, y, Sprite + ", " + Box(24, 24) + """, { "type": "Rigidbody" }""", more);
+
+    /// <summary>The ice boss's arena: a floor a stage (tops at y 2944, 2240...) with a fading block linked to the boss beside the
+    /// first floor's right end, static spikes where he falls and a ceiling spike; the boss 20 below his first rest height, with
+    /// his floor spike (kept under an inactive object, as a prefab) and the fire in his left hand.</summary>
+    static readonly string IceBoss = string.Join(", ", new[] {
+        O("Floor1", "Ground", 1000, 2928, Box(1600, 32)), O("Floor2", "Ground", 1000, 2224, Box(2000, 32)),
+        O("Templates", "Default", 0, 0, "", """, "active": false, "children": [ """
+            + O("IceBossFloorSpike", "Death", 0, 0, Box(16, 32) + """, { "type": "MeshRenderer" }, { "type": "IceBossFloorSpike", "nextSpike": "#Templates/IceBossFloorSpike" }""") + " ]"),
+        O("IceBossPrefab 1", "Death", 1000, 3002, """{ "type": "IceBossScript", "floorSpike": "#Templates/IceBossFloorSpike" }""", """, "children": [ """
+            + string.Join(", ", O("Sprite_Head", "Death", 0, 24, Sprite), Part("Sprite_Body", 0, 0), Part("Sprite_Mid", 0, -24), Part("Sprite_Tail", 0, -48),
+                Part("Sprite_Left_Arm1", -24, 8), Part("Sprite_Left_Arm2", -40, 0), Part("Sprite_Right_Arm1", 24, 8), Part("Sprite_Right_Arm2", 40, 0),
+                Part("Sprite_Right_Hand", 56, -8), Part("Sprite_Left_Hand", -56, -8, """, "children": [ """
+                    + O("FireEffectPrefab 1", "Default", 0, 0, """{ "type": "ParticleSystem" }""") + ", "
+                    + O("IceBossFire", "Checkpoint", 0, 0, Box(32, 32, true)) + " ]")) + " ]") }
+        .Concat(new[] { 1, 2, 3, 4 }.SelectMany(l => new[] {
+            O("FadingBlock" + l, "Ground", l == 1 ? 1900 : 0, 2928 - 704 * (l - 1), Box(200, 32) + ", " + Sprite + ", " + Animator()
+                + $", {{ \"type\": \"MeltingScript\", \"isIceBossLinked\": true, \"iceBossLevel\": {l} }}"),
+            O("StaticSpikes" + l, "Death", new[] { 1784, 296, 1720, 1016 }[l - 1], 2960 - 704 * (l - 1), Box(32, 32) + ", " + Sprite + ", " + Animator()
+                + $", {{ \"type\": \"MovingSpikeBlockScript\", \"isIceBossStatic\": true, \"iceBossLevel\": {l} }}"),
+            O("CeilingSpike" + l, "Death", 900, 3300 - 704 * (l - 1), Box(16, 32) + """, { "type": "LineRenderer" }, """ + Animator("Idle")
+                + $", {{ \"type\": \"IceBossFallingSpikeScript\", \"level\": {l}, \"respawnTime\": 2 }}") })));
+
+    static GameObject[] Clones(string name) => Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name + "(Clone)").ToArray();
+
+    static IceBossScript IceBossScene(float hueX, out MarioScript hue)
+    {
+        hue = Level("Blue_boss", IceBoss, hueX, 2960);
+        return GameObject.Find("IceBossPrefab 1").GetComponent<IceBossScript>();
+    }
+
+    [Fact]
+    public void IceBoss_WakesRisesChasesAndStompsWithSpikesAndFire()
+    {
+        IceBossScript boss = IceBossScene(280, out MarioScript hue);
+        var fire = GameObject.Find("IceBossFire").GetComponent<Collider>();
+        Play.Frames(2);
+        Assert.Equal(1, boss.status);
+        Assert.True(Play.Until(() => boss.status == 3, 5));
+        Assert.Equal(3022f, boss.transform.position.y);
+        Assert.True(Play.Until(() => boss.status == 2, 5));
+        Assert.Equal(448f, boss.transform.position.x, 0);
+        Assert.True(fire.enabled);
+        Assert.True(Play.Until(() => Clones("IceBossFloorSpike").Length > 0, 2));
+        Assert.True(Play.Until(() => boss.status == 3, 5));
+        Assert.False(fire.enabled);
+        Assert.False(hue.IsDead());
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void IceBoss_OnceTheFloorMeltsHeFallsApartReformsAFloorLowerAndRainsCeilingSpikes()
+    {
+        IceBossScript boss = IceBossScene(1900, out MarioScript hue);
+        Transform mid = GameObject.Find("Sprite_Mid").transform, body = GameObject.Find("Sprite_Body").transform;
+        Assert.True(Play.Until(() => hue.transform.position.y < 2300, 3));
+        Assert.True(boss.levelHasMelted);
+        Assert.True(Play.Until(() => boss.status == 5, 15));
+        Assert.Equal(1784f, boss.chargeToLoc.x);
+        Play.Frames(60);
+        Assert.Null(mid.parent);
+        Assert.True(GameObject.Find("StaticSpikes1") == null);
+        Assert.True(Play.Until(() => boss.status == 0, 12));
+        Assert.Equal(new Vector3(1088, 2304, 0), boss.transform.position);
+        Assert.Same(body, mid.parent);
+        var spike = GameObject.Find("CeilingSpike2").GetComponent<IceBossFallingSpikeScript>();
+        Assert.True(Play.Until(() => boss.status == 4, 10));
+        Assert.Equal(2318f, boss.transform.position.y);
+        Assert.True(Play.Until(() => spike.isGrounded, 3));
+        Assert.Equal(2256f, spike.transform.position.y);
+        Assert.False(hue.IsDead());
+    }
+
+    [Fact]
+    public void IceBoss_StageAfterStageDownToTheFourthWhereHeSinksIntoTheLava()
+    {
+        IceBossScript boss = IceBossScene(280, out MarioScript hue);
+        boss.debugSpeedRun = true;
+        Transform body = GameObject.Find("Sprite_Body").transform;
+        Assert.True(Play.Until(() => boss.status == 6, 40));
+        Assert.Equal(1016f, boss.chargeToLoc.x);
+        Assert.True(Play.Until(() => body.position.y < 724, 10));
+        float y = body.position.y;
+        Play.Seconds(1);
+        Assert.Equal(y - 5, body.position.y, 1);
+    }
+}

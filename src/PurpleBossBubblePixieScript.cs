@@ -45,9 +45,7 @@ public class PurpleBossBubblePixieScript : MonoBehaviour {
                 setToLoc();
             }
 
-            // Compares a local target with a world position, so the facing is only right while the
-            // parent sits near the origin.
-            if (toLoc.x > transform.position.x)
+            if (toLoc.x > transform.localPosition.x)
             {
                 sprite.FlipX = true;
             }
@@ -95,7 +93,7 @@ public class PurpleBossBubblePixieScript : MonoBehaviour {
 
             Vector3 newpos = Vector3.MoveTowards(transform.localPosition, toLoc, orbitSpeed * Time.deltaTime);
 
-            if (toLoc.x > transform.position.x)
+            if (toLoc.x > transform.localPosition.x)
             {
                 sprite.FlipX = true;
             }

@@ -117,4 +117,93 @@ public class BossTests
         Play.Seconds(1);
         Assert.Equal(y - 5, body.position.y, 1);
     }
+
+    /// <summary>The purple boss's arena: a roof over the floor (top at y 112) where the player walks, the boss in his bubble above it,
+    /// eight pixies on the floor, each with its shade squid to its right; the bubble's fairy and the squids' bullet are kept under an
+    /// inactive object, as prefabs.</summary>
+    static readonly string PurpleBoss = string.Join(", ", new[] {
+        O("Roof", "Ground", -250, 96, Box(3500, 32)),
+        O("Templates", "Default", 0, 0, "", """, "active": false, "children": [ """
+            + O("BubblePixie", "Default", 0, 0, Sprite + """, { "type": "PurpleBossBubblePixieScript" }""") + ", "
+            + O("Bullet", "Death", 0, 0, Box(8, 8, true) + """, { "type": "Rigidbody", "isKinematic": true }, { "type": "PurpleBossBulletScript" }""") + " ]"),
+        O("PurpleBossBubble", "Default", 600, 820, Animator("PurpleBossBubbleIdle")
+            + """, { "type": "PurpleBossBubbleScript", "pix": "#Templates/BubblePixie", "bubbleExplosion": "@Prefabs/Particles/SmallExplosionPrefab" }"""),
+        O("PurpleBossPrefab 1", "Death", 600, 820, Box(64, 64) + ", " + Sprite + ", " + Animator()
+            + """, { "type": "PurpleBossScript", "animator_head": "#PurpleBossPrefab 1/PurpleBossHead", "particles_head": "#PurpleBossPrefab 1/HeadParticles", """
+            + """ "deathExplosion": "@Prefabs/Particles/SmallExplosionPrefab" }""", """, "children": [ """
+            + O("PurpleBossHead", "Death", 0, 0, Sprite + """, { "type": "Rigidbody" }, """ + Animator("PurpleBossHeadIdle", "PurpleBossHeadDead", "PurpleBossHeadFlash")) + ", "
+            + O("HeadParticles", "Default", 0, 0, """{ "type": "ParticleSystem" }""") + " ]") }
+        .Concat(Enumerable.Range(0, 8).SelectMany(i => new[] {
+            O("PurpleBossPixie" + i, "Pixies", 100 + 60 * i, 16, Box(16, 16, true) + ", " + Sprite + ", " + Animator("PixieFlash", "PixieBubble", "PixieFloat")
+                + $", {{ \"type\": \"PurpleBossPixieScript\", \"pixieID\": {i} }}"),
+            O("ShadeSquid" + i, "Default", 130 + 60 * i, 40, $"{{ \"type\": \"ShadeSquidScript\", \"squidID\": {i}, \"bullet\": \"#Templates/Bullet\" }}") })));
+
+    static PurpleBossScript PurpleBossScene(out MarioScript hue, string objects = null)
+    {
+        hue = Level("Purple_boss", objects ?? PurpleBoss, 0, 16);
+        Input.Hold(KeyCode.RightArrow);
+        var boss = GameObject.Find("PurpleBossPrefab 1").GetComponent<PurpleBossScript>();
+        Assert.True(Play.Until(() => boss.status == PurpleBossScript.RISING, 3));
+        Input.Release(KeyCode.RightArrow);
+        return boss;
+    }
+
+    [Fact]
+    public void PurpleBoss_WaitsRisesFiresItsTwoLasersAndChasesInALoop()
+    {
+        PurpleBossScript boss = PurpleBossScene(out MarioScript hue);
+        Assert.True(hue.transform.position.x > 600);
+        Assert.All(Object.FindObjectsOfType<PurpleBossPixieScript>(), p => Assert.True(p.bubbled));
+        Assert.All(Object.FindObjectsOfType<ShadeSquidScript>(), s => Assert.Equal(ShadeSquidScript.TO_ORBIT_BOSS, s.status));
+        var fairies = Object.FindObjectsOfType<PurpleBossBubblePixieScript>();
+        Assert.Equal(10, fairies.Length);
+        float[] x = fairies.Select(f => f.transform.localPosition.x).ToArray();
+        bool[] flip = fairies.Select(f => f.GetComponent<tk2dSprite>().FlipX).ToArray();
+        Play.Frames(1);
+        Assert.All(Enumerable.Range(0, 10), i => Assert.Equal(fairies[i].transform.localPosition.x > x[i], flip[i]));
+
+        Assert.True(Play.Until(() => boss.status == PurpleBossScript.FIRING_LASER, 6));
+        Assert.Equal(new Vector3(600, 860, -3.5f), boss.transform.position);
+        var beams = Clones("LaserPrefab").Select(b => b.GetComponent<LaserScript>()).ToArray();
+        Assert.True(Play.Until(() => beams.All(b => b.two.enabled), 3));
+        Assert.Equal(111f, beams[0].two.GetPosition(1).y);
+        Assert.True(Play.Until(() => boss.status == PurpleBossScript.MOVING_TOLOC, 6));
+        Assert.False(beams[0].two.enabled);
+        Assert.True(Play.Until(() => Object.FindObjectsOfType<PurpleBossBulletScript>().Length > 0, 1));
+        Assert.True(Play.Until(() => boss.status == PurpleBossScript.FIRING_LASER, 7));
+        Assert.True(Vector3.Distance(boss.transform.position, hue.transform.position + new Vector3(0, 196, -3.5f)) < 500);
+        Assert.False(hue.IsDead());
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void PurpleBoss_FreedPixiesKillTheirSquidsAndPopTheBubble_HeFliesBackAndExplodes()
+    {
+        PurpleBossScript boss = PurpleBossScene(out MarioScript hue);
+        Vector3 bubble = GameObject.Find("PurpleBossBubble").transform.position;
+        Assert.True(Play.Until(() => boss.status == PurpleBossScript.FIRING_LASER, 6));
+        Input.Hold(KeyCode.LeftArrow);
+        Assert.True(Play.Until(() => boss.bubbleHasPopped, 6));
+        Input.Release(KeyCode.LeftArrow);
+        Assert.Empty(Object.FindObjectsOfType<ShadeSquidScript>());
+        Assert.Empty(Object.FindObjectsOfType<PurpleBossPixieScript>());
+        Assert.True(Play.Until(() => boss.status == PurpleBossScript.EXPLODING, 10));
+        Assert.True(boss.allPixHere);
+        Assert.InRange(Vector3.Distance(boss.transform.position, bubble), 0f, 32f);
+        Assert.True(Play.Until(() => boss.status == PurpleBossScript.DEAD, 5));
+        Transform head = GameObject.Find("PurpleBossHead").transform;
+        Assert.Null(head.parent);
+        Assert.False(head.GetComponent<Rigidbody>().isKinematic);
+        Assert.False(hue.IsDead());
+    }
+
+    [Fact]
+    public void PurpleBoss_HisLaserKillsThePlayerItReaches_AndTheFightStartsOver()
+    {
+        PurpleBossScript boss = PurpleBossScene(out MarioScript hue, PurpleBoss.Replace("\"Roof\"", "\"NoRoof\", \"active\": false"));
+        Assert.True(Play.Until(() => hue.IsDead(), 10));
+        Assert.Equal(PurpleBossScript.FIRING_LASER, boss.status);
+        Assert.True(Play.Until(() => MainScript.m_instance.player != hue, 3));
+        Assert.Equal(PurpleBossScript.WAITING, GameObject.Find("PurpleBossPrefab 1").GetComponent<PurpleBossScript>().status);
+    }
 }

@@ -69,7 +69,10 @@ public class DeathParticleScript : MonoBehaviour {
 	void Awake() {
 		if (m_instance == null) {
 			m_instance = this;
+			pool = new DeathParticleScript[0];
 		}
+		System.Array.Resize(ref pool, pool.Length + 1);
+		pool[pool.Length - 1] = this;
 	}
 	
 	// Use this for initialization

@@ -230,6 +230,7 @@ public class VultureWizardScript : MonoBehaviour {
 						summonParticles.Play ();
 
 						vulture.WakeUp ();
+						next_vulture++;
 						break;
 					}
 				}

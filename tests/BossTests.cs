@@ -206,4 +206,54 @@ public class BossTests
         Assert.True(Play.Until(() => MainScript.m_instance.player != hue, 3));
         Assert.Equal(PurpleBossScript.WAITING, GameObject.Find("PurpleBossPrefab 1").GetComponent<PurpleBossScript>().status);
     }
+
+    /// <summary>The vulture wizard's arena: a roof over the left of the floor (top at y 112) where the player stands, the wizard's
+    /// markers A to G, his summoning particles, his four sleeping vultures (a hit box two levels below each), a flop on a ledge and
+    /// a few death particles.</summary>
+    static readonly string VultureWizard = string.Join(", ", new[] {
+        O("Roof", "Ground", -900, 96, Box(2200, 32)),
+        O("VultureWizard", "Default", 600, 300, Sprite + """, { "type": "tk2dSpriteAnimator", "clips": [ { "name": "BlueIdle", "wrapMode": "Loop" },"""
+            + """ { "name": "BlueCastOnce", "frames": [ {}, {}, { "triggerEvent": true }, {} ] }, { "name": "BlueCastThree", "frames": [ {}, {}, { "triggerEvent": true }, {} ] } ] },"""
+            + """ { "type": "VultureWizardScript", "position_a": "#PosA", "position_b": "#PosB", "position_c": "#PosC", "position_d": "#PosD", "position_e": "#PosE","""
+            + """ "position_f": "#PosF", "position_g": "#PosG", "summonParticles": "#SummonParticles" }"""),
+        O("SummonParticles", "Default", 0, 0, """{ "type": "ParticleSystem" }"""),
+        O("Flop", "Monster", 300, 200, Box(48, 48) + ", " + Sprite + ", " + Animator() + """, { "type": "FlopScript", "initial_delay": 100 }""") }
+        .Concat(new[] { ("A", 600, 300), ("B", 200, 400), ("C", 400, 400), ("D", 800, 400), ("E", 1000, 400), ("F", 300, 300), ("G", 900, 300) }
+            .Select(p => O("Pos" + p.Item1, "Default", p.Item2, p.Item3, "")))
+        .Concat(new[] { 200, 1000, 400, 1200 }.Select((x, id) => O("BossVulturePrefab " + id, "Monster", x, 480, Animator() + $", {{ \"type\": \"BossVultureScript\", \"id\": {id} }}",
+            """, "children": [ { "name": "Body", "children": [ """ + O("HitBox", "Monster", 0, 0, Box(48, 48)) + " ] } ]")))
+        .Concat(Enumerable.Range(0, 5).Select(i => O("DeathParticle", "Default", 0, 0,
+            Sprite + """, { "type": "TrailRenderer" }, { "type": "Rigidbody", "isKinematic": true }, { "type": "DeathParticleScript" }"""))));
+
+    static VultureProjectileScript[] Shots(string kind) => Object.FindObjectsOfType<VultureProjectileScript>().Where(p => p.name.Contains(kind)).ToArray();
+
+    [Fact]
+    public void VultureWizard_AppearsShootsRainsFireAndWakesHisVulturesOneByOne()
+    {
+        MarioScript hue = Level("Purple_boss2", VultureWizard, 0, 16);
+        var wizard = GameObject.Find("VultureWizard").GetComponent<VultureWizardScript>();
+        var vultures = Enumerable.Range(0, 4).Select(id => GameObject.Find("BossVulturePrefab " + id).GetComponent<BossVultureScript>()).ToArray();
+        Assert.True(Play.Until(() => Shots("BulletPrefab").Length == 1, 5));
+        VultureProjectileScript shot = Shots("BulletPrefab")[0];
+        Assert.Equal(600f, wizard.transform.position.x);
+        Assert.True(wizard.GetComponent<Renderer>().enabled);
+        Assert.Equal(shot.direction.y / shot.direction.x, (hue.transform.position - shot.transform.position).y / (hue.transform.position - shot.transform.position).x, 2);
+        Assert.Equal(256f, shot.rate);
+        Assert.True(Play.Until(() => GameObject.Find("Flop") == null, 2));
+        Assert.Equal(5, Object.FindObjectsOfType<DeathParticleScript>().Count(d => d.activated));
+        Assert.False(shot.enabled);
+        Assert.True(Play.Until(() => Shots("BulletPrefab").Any(b => b.direction.y > 0), 3));
+        Assert.InRange(Shots("BulletPrefab").First(b => b.direction.y > 0).transform.position.y, 112f, 130f);
+
+        Assert.True(Play.Until(() => Shots("WizardFirePrefab").Length > 0, 15));
+        Assert.Equal(268f, Shots("WizardFirePrefab").Min(f => f.transform.position.x), 0);
+        Assert.True(Play.Until(() => wizard.next_vulture == 1, 20));
+        Assert.Equal(new[] { false, false, true, false }, vultures.Select(v => v.awake));
+        Assert.Equal(3, vultures[2].health);
+        Assert.True(Play.Until(() => Shots("BulletPrefab").Length > 0, 5));
+        Assert.Equal(288f, Shots("BulletPrefab")[0].rate);
+        Assert.True(Play.Until(() => vultures[2].health < 3, 15));
+        Assert.False(hue.IsDead());
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
 }

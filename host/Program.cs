@@ -72,12 +72,12 @@ static class Host
             Console.WriteLine("  " + t.name + ": " + t.text.Replace("\n", " / ") + (t.color.r == 1 && t.color.g == 1 && t.color.b == 1 ? "" : "  " + t.color));
     }
 
-    /// <summary>A text is on screen unless it is clear or a Canvas above it is switched off.</summary>
+    /// <summary>A text is on screen unless it is clear or a Canvas above it is switched off or a CanvasGroup above it faded out.</summary>
     static bool Drawn(Text t)
     {
         if (t.color.a == 0) return false;
         for (Transform p = t.transform; p != null; p = p.parent)
-            if (p.GetComponent<Canvas>() is Canvas c && !c.enabled) return false;
+            if (p.GetComponent<Canvas>() is Canvas c && !c.enabled || p.GetComponent<CanvasGroup>() is CanvasGroup g && g.alpha == 0) return false;
         return true;
     }
 }

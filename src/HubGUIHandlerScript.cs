@@ -288,10 +288,10 @@ public class HubGUIHandlerScript : MonoBehaviour
             // the stored count is raised so they are not reported again.
             if (world_pigment > previous_pigment)
             {
-                // Takes the scene name up to its first underscore as the unlock key; a name with
-                // no underscore gives -1 and Substring throws.
+                // Takes the scene name after its first underscore (the demo hub's world, "purple" in
+                // Demo_purple) as the unlock key.
                 int sep = SceneManager.GetActiveScene().name.IndexOf("_");
-                string key_suffix_ = SceneManager.GetActiveScene().name.Substring(0, sep);
+                string key_suffix_ = SceneManager.GetActiveScene().name.Substring(sep + 1);
                 unlocks = LevelMappingScript.GetUnlocks(key_suffix_, previous_pigment, world_pigment);
                 MainScript.SetPreviousPigments(world_pigment);
             }

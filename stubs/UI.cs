@@ -21,7 +21,8 @@ namespace UnityEngine
     }
     public class CanvasGroup : Component
     {
-        public float alpha = 1f;
+        float alphaValue = 1f;
+        public float alpha { get => alphaValue; set => alphaValue = Mathf.Clamp01(value); }
         public bool interactable = true;
         public bool blocksRaycasts = true;
     }

@@ -18,6 +18,7 @@ public class tk2dSpriteDefinition
     public string name;
 }
 
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dBaseSprite : MonoBehaviour
 {
     public Color color = Color.white;

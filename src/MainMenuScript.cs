@@ -616,6 +616,10 @@ public class MainMenuScript : GUIParentScript
                 return;
             }
         }
+        else if (stage == (int)pages.Settings)
+        {
+            settings.ClickedBack();
+        }
 
         var scene = SceneManager.GetActiveScene();
 

@@ -76,7 +76,8 @@ public class SettingsUIScript : GUIParentScript {
 	{
 		Debug.Log("ClickedBack");
 		// Back restores the audio levels captured when the menu opened or when Apply was last
-		// pressed.
+		// pressed, in the panel too, whose Update previews them.
+		volume = original_volume; music = original_music; sfx = original_sfx;
 		MainScript.m_instance.masterVolume = original_volume/100f;
 		MainScript.m_instance.SetMusicVolume(original_music/100f);
 		MainScript.m_instance.soundVolume = original_sfx/100f;

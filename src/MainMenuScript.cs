@@ -598,8 +598,8 @@ public class MainMenuScript : GUIParentScript
 
     /// <summary>
     /// Cancel first goes to an active binding panel, so the page stays until that panel raises its
-    /// back flag. Outside the hub, cancel reopens the pause page unless a binding is being
-    /// captured. In the hub it steps one page back toward Start.
+    /// back flag; on Settings it is the panel's Back. Outside the hub, cancel reopens the pause page
+    /// unless a binding is being captured. In the hub it steps one page back toward Start.
     /// </summary>
     public void ClickedCancel()
     {

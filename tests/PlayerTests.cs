@@ -5,9 +5,10 @@ using Xunit;
 public class PlayerTests
 {
     /// <summary>A level scene: the MainScript object, a long ground with its top at y 0, and the player standing on it.</summary>
-    static MarioScript Level(string scene = "Purple_01", float x = 0)
+    static MarioScript Level(string scene = "Purple_01", float x = 0, System.Action first = null)
     {
         Play.NewWorld(scene);
+        first?.Invoke();
         new GameObject("MainScript").AddComponent<MainScript>();
         Play.Box("Ground", new Vector3(0, -16, 0), new Vector3(4000, 32, 1), MainScript.LAYER_GROUND);
         var hue = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, 16, 0), Quaternion.identity);
@@ -185,6 +186,77 @@ public class PlayerTests
         hue.kill();
         Assert.True(Play.Until(() => hue.IsRespawning(), 1f));
         Assert.Equal(300f, hue.transform.position.x);
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void HardMode()
+    {
+        CheckpointScript zero = null;
+        MarioScript hue = Level(first: () => { Checkpoint(1, 300); zero = Checkpoint(0, 100); new GameObject("flag_hardmode"); });
+        Assert.True(MainScript.m_instance.hardmode);
+        Assert.Same(zero, MainScript.m_instance.currentCheckpoint);
+        Assert.Null(GameObject.Find("flag_hardmode"));
+        Assert.Empty(Object.FindObjectsOfType<CheckpointScript>());
+    }
+
+    [Fact]
+    public void Camera_FollowsInsideTheLimitsAndShakes()
+    {
+        MarioScript hue = Level(first: () =>
+        {
+            foreach (var corner in new[] { new Vector3(-100, -100), new Vector3(300, -100), new Vector3(-100, 200), new Vector3(300, 200) })
+                new GameObject("Limit").AddComponent<LimitScript>().transform.position = corner;
+        });
+        Transform cam = CameraScript.m_instance.transform;
+        Assert.Equal(new Vector3(0, 16, -10), cam.position);
+        Assert.Null(GameObject.Find("Limit"));
+
+        Input.Hold(KeyCode.RightArrow);
+        Play.Seconds(2f);
+        Input.Release(KeyCode.RightArrow);
+        Play.Seconds(1f);
+        Assert.True(hue.transform.position.x > 500);
+        Assert.Equal(300f, cam.position.x);
+
+        Input.Hold(KeyCode.LeftArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x < 100, 2f));
+        Input.Release(KeyCode.LeftArrow);
+        Play.Seconds(1f);
+        Assert.InRange(cam.position.x - hue.transform.position.x, -8f, 8f);
+
+        Vector3 rest = cam.position;
+        CameraScript.CameraShake();
+        Play.Frames(1);
+        Assert.NotEqual(rest, cam.position);
+        Play.Seconds(1f);
+        Assert.Equal(rest, cam.position);
+    }
+
+    [Fact]
+    public void Camera_ScrollsByItselfAndKillsAPlayerLeftBehind()
+    {
+        MarioScript hue = Level("Purple_Scroll_01", first: () =>
+        {
+            ScrollPointScript start = Checkpoint(0, 0).gameObject.AddComponent<ScrollPointScript>();
+            ScrollPointScript end = new GameObject("ScrollPoint").AddComponent<ScrollPointScript>();
+            end.pointID = 1;
+            end.transform.position = new Vector3(2000, 0, 0);
+            start.scroll_accel = start.scroll_max_speed = 600;
+        });
+        Transform cam = CameraScript.m_instance.transform;
+        Assert.Equal(0, MainScript.m_instance.currentCheckpoint.checkpointId);
+        Assert.Equal(200f, cam.position.x);
+        Play.Seconds(1f);
+        Assert.Equal(200f, cam.position.x);
+
+        Play.Press(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.IsDead(), 3f));
+        Assert.True(cam.position.x > 600);
+        Assert.True(Play.Until(() => hue.IsRespawning(), 1f));
+        Play.Seconds(1f);
+        Assert.InRange(cam.position.x, 199.5f, 200.5f);
+        Assert.Equal(0f, hue.transform.position.x);
         Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
     }
 }

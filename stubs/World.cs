@@ -192,15 +192,19 @@ namespace UnityEngine
             Input.BeginFrame();
 
             // Start before the first physics step and Update; Start may create more objects, whose Start also runs now.
-            for (int guard = 0; guard < 10 && toStart.Count > 0; guard++)
+            for (int guard = 0, n = 1; guard < 10 && n > 0; guard++)
+            {
+                n = 0;
                 foreach (MonoBehaviour mb in toStart.ToList())
                 {
                     if (!mb) { toStart.Remove(mb); continue; }
                     if (!mb.enabled || !mb.gameObject.activeInHierarchy) continue;
                     toStart.Remove(mb);
                     mb.started = true;
+                    n++;
                     Call(mb, "Start");
                 }
+            }
             Physics.Step(Time.deltaTime);
             // As in Unity, a script enabled during this Update pass gets its first Update next frame.
             foreach (MonoBehaviour mb in Running().Where(mb => mb.enabled).ToList())

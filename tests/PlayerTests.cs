@@ -1,0 +1,190 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PlayerTests
+{
+    /// <summary>A level scene: the MainScript object, a long ground with its top at y 0, and the player standing on it.</summary>
+    static MarioScript Level(string scene = "Purple_01", float x = 0)
+    {
+        Play.NewWorld(scene);
+        new GameObject("MainScript").AddComponent<MainScript>();
+        Play.Box("Ground", new Vector3(0, -16, 0), new Vector3(4000, 32, 1), MainScript.LAYER_GROUND);
+        var hue = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, 16, 0), Quaternion.identity);
+        Play.Frames(2);
+        return hue.GetComponent<MarioScript>();
+    }
+
+    /// <summary>A checkpoint as a level holds it: a trigger on layer Checkpoint with its sprite, animator and script.</summary>
+    static CheckpointScript Checkpoint(int id, float x)
+    {
+        GameObject g = Play.Box("Checkpoint", new Vector3(x, 16, 0), new Vector3(32, 64, 1), MainScript.LAYER_CHECKPOINT, true);
+        g.AddComponent<MeshRenderer>();
+        g.AddComponent<tk2dSpriteAnimator>();
+        CheckpointScript c = g.AddComponent<CheckpointScript>();
+        c.checkpointId = id;
+        return c;
+    }
+
+    static bool Lit(CheckpointScript c) => c.transform.Find("CheckpointLightsPrefab(Clone)").GetComponent<ParticleSystem>().emission.enabled;
+
+    static float Top(MarioScript hue, float seconds)
+    {
+        float top = hue.transform.position.y;
+        for (int i = 0; i < seconds / Play.Frame; i++) { Play.Frames(1); top = Mathf.Max(top, hue.transform.position.y); }
+        return top;
+    }
+
+    [Fact]
+    public void RunAndJump()
+    {
+        MarioScript hue = Level();
+        Input.Hold(KeyCode.RightArrow);
+        Play.Seconds(0.5f);
+        Assert.Equal(340f, hue.horzCurrent);
+        Input.Release(KeyCode.RightArrow);
+        Play.Seconds(0.25f);
+        Assert.Equal(0f, hue.horzCurrent);
+        float x = hue.transform.position.x;
+        Assert.True(x > 150, "ran " + x);
+
+        Input.Hold(KeyCode.Space);
+        float top = Top(hue, 1.2f);
+        Assert.InRange(top, 150f, 170f);
+        Assert.False(hue.inAir);
+        Assert.Equal(16f, hue.transform.position.y, 3);
+        Assert.Equal(x, hue.transform.position.x);
+        Input.Release(KeyCode.Space);
+
+        Play.Box("Ceiling", new Vector3(x, 96, 0), new Vector3(64, 32, 1), MainScript.LAYER_GROUND);
+        Play.Frames(2);
+        Input.Hold(KeyCode.Space);
+        Assert.Equal(76f, Top(hue, 1f), 3);
+        Assert.False(hue.inAir);
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void WallsAndFloat()
+    {
+        MarioScript hue = Level();
+        var anim = hue.GetComponent<tk2dSpriteAnimator>();
+        Play.Box("Wall", new Vector3(100, 200, 0), new Vector3(32, 400, 1), MainScript.LAYER_GROUND);
+        Input.Hold(KeyCode.RightArrow);
+        Input.Hold(KeyCode.Space);
+        Assert.True(Play.Until(() => anim.IsPlaying("WallJump"), 1f));
+        Assert.Equal(84f - 12.1f, hue.transform.position.x, 3);
+        Input.Release(KeyCode.RightArrow);
+        Input.Release(KeyCode.Space);
+        Play.Seconds(0.2f);
+        Assert.Equal(-130f, hue.prevVert);
+        Assert.Equal(84f - 12.1f, hue.transform.position.x, 3);
+
+        Play.Press(KeyCode.Space);
+        Assert.Equal(-400f, hue.horzCurrent);
+        Input.Hold(KeyCode.S);
+        Assert.True(Play.Until(() => hue.prevVert < -100, 2f));
+        Play.Seconds(0.3f);
+        Assert.InRange(hue.prevVert, -200f, -120f);
+        Assert.True(hue.inAir);
+        Assert.True(hue.transform.position.x < 0);
+    }
+
+    [Fact]
+    public void OneWayPlatforms()
+    {
+        MarioScript hue = Level();
+        Play.Box("Platform", new Vector3(0, 48, 0), new Vector3(128, 32, 1), MainScript.LAYER_ONEWAYPLATFORM);
+        Input.Hold(KeyCode.Space);
+        Play.Seconds(1.2f);
+        Input.Release(KeyCode.Space);
+        Assert.Equal(80f, hue.transform.position.y, 3);
+        Assert.Equal("Platform", hue.transform.parent.name);
+
+        Input.Hold(KeyCode.DownArrow);
+        Play.Press(KeyCode.Space);
+        Input.Release(KeyCode.DownArrow);
+        Play.Seconds(0.6f);
+        Assert.Equal(16f, hue.transform.position.y, 3);
+        Assert.Equal("Ground", hue.transform.parent.name);
+    }
+
+    [Fact]
+    public void DeathAndRespawn()
+    {
+        MarioScript hue = Level();
+        var anim = hue.GetComponent<tk2dSpriteAnimator>();
+        Play.Box("Spikes", new Vector3(100, 16, 0), new Vector3(32, 32, 1), MainScript.LAYER_DEATH);
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.IsDead(), 1f));
+        Input.Release(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => anim.IsPlaying("Death"), 0.5f));
+        Assert.False(hue.GetComponent<Collider>().enabled);
+        Assert.True(Play.Until(() => hue.IsRespawning(), 0.5f));
+        Assert.Equal(new Vector3(0, 16, 0), hue.transform.position);
+        Assert.True(Play.Until(() => !hue.IsRespawning(), 0.5f));
+        Assert.True(hue.GetComponent<Collider>().enabled);
+
+        Input.Hold(KeyCode.Q);
+        Play.Seconds(0.9f);
+        Assert.False(hue.IsDead());
+        Play.Seconds(0.2f);
+        Assert.True(hue.IsDead());
+        Input.Release(KeyCode.Q);
+        Assert.True(Play.Until(() => !hue.IsDead() && !hue.IsRespawning(), 1f));
+
+        hue.godMode = true;
+        Input.Hold(KeyCode.RightArrow);
+        Play.Seconds(0.5f);
+        Assert.False(hue.IsDead());
+        Assert.True(hue.transform.position.x > 100);
+        hue.godMode = false;
+        Input.Release(KeyCode.RightArrow);
+        Play.Seconds(0.5f);
+
+        hue.LockPlayer();
+        float x = hue.transform.position.x;
+        Input.Hold(KeyCode.LeftArrow);
+        Input.Hold(KeyCode.Space);
+        Input.Hold(KeyCode.Q);
+        Play.Seconds(1.2f);
+        Assert.Equal(x, hue.transform.position.x);
+        Assert.False(hue.inAir);
+        Assert.False(hue.IsDead());
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void Checkpoints()
+    {
+        MarioScript hue = Level();
+        CheckpointScript first = Checkpoint(0, 100), second = Checkpoint(1, 300);
+        GameObject pixie = Play.Box("Pixie", new Vector3(200, 16, 0), new Vector3(16, 16, 1), MainScript.LAYER_PIXIES, true);
+        pixie.AddComponent<MeshRenderer>();
+        pixie.AddComponent<tk2dSprite>();
+        pixie.AddComponent<tk2dSpriteAnimator>();
+        pixie.AddComponent<PixieScript>().needsCheckpointId = 1;
+        Play.Frames(1);
+        Assert.False(Lit(first));
+
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x > 100, 1f));
+        Assert.Same(first, MainScript.m_instance.currentCheckpoint);
+        Assert.True(Lit(first));
+        Assert.True(Play.Until(() => hue.transform.position.x > 230, 1f));
+        Assert.Equal(1, MainScript.m_instance.pixiesPending);
+        Assert.True(Play.Until(() => hue.transform.position.x > 300, 1f));
+        Input.Release(KeyCode.RightArrow);
+        Assert.Same(second, MainScript.m_instance.currentCheckpoint);
+        Assert.True(Lit(second));
+        Assert.False(Lit(first));
+        Assert.False(first.hasActivated);
+        Assert.Equal(1, MainScript.m_instance.pixiesCollected);
+        Assert.Equal(0, MainScript.m_instance.pixiesPending);
+
+        hue.kill();
+        Assert.True(Play.Until(() => hue.IsRespawning(), 1f));
+        Assert.Equal(300f, hue.transform.position.x);
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+}

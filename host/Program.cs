@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Plays Unity's part for a player: loads the named scene, steps frames at a fixed 1/60 s and
 /// reads typed commands (hold/release/press KEY, wait N, show, quit). Prints scene loads, the
-/// game's log lines and, on show, the active scene, the player's position and the UI texts shown (with their colour where it is not white).
+/// game's log lines and, on show, the active scene, the player's position and the UI texts and the images with a sprite shown (with their colour where it is not white).
 /// </summary>
 static class Host
 {
@@ -69,11 +69,15 @@ static class Host
         GameObject player = MainScript.m_instance && MainScript.m_instance.player ? MainScript.m_instance.player.gameObject : GameObject.FindGameObjectWithTag("Player");
         if (player) Console.WriteLine("player " + player.transform.position);
         foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>().Where(Drawn))
-            Console.WriteLine("  " + t.name + ": " + t.text.Replace("\n", " / ") + (t.color.r == 1 && t.color.g == 1 && t.color.b == 1 ? "" : "  " + t.color));
+            Console.WriteLine("  " + t.name + ": " + t.text.Replace("\n", " / ") + Colour(t));
+        foreach (Image i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.sprite && Drawn(i)))
+            Console.WriteLine("  " + i.name + ": [" + i.sprite.name + "]" + Colour(i));
     }
 
-    /// <summary>A text is on screen unless it is clear or a Canvas above it is switched off.</summary>
-    static bool Drawn(Text t)
+    static string Colour(Graphic g) => g.color.r == 1 && g.color.g == 1 && g.color.b == 1 ? "" : "  " + g.color;
+
+    /// <summary>A text or image is on screen unless it is clear or a Canvas above it is switched off.</summary>
+    static bool Drawn(Graphic t)
     {
         if (t.color.a == 0) return false;
         for (Transform p = t.transform; p != null; p = p.parent)

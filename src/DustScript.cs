@@ -118,11 +118,11 @@ public class DustScript : MonoBehaviour
             pending = 1;
         }
         GUIHandler.SetPending(pending);
+        MainScript.m_instance.dust_collected++;
         if (count == 0)
         {
             MainScript.m_instance.player.ExitLevel();
         }
-        MainScript.m_instance.dust_collected++;
         MainScript.PlaySound("Dust", false, true);
 
         GameObject particle = (GameObject)Instantiate(Resources.Load("Prefabs/Particles/DustExplosionPrefab"), transform.position, transform.rotation);

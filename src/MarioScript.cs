@@ -2060,6 +2060,13 @@ public class MarioScript : MonoBehaviour {
 		}
 	}
 	
+	/// <summary>
+	/// After the score screen the level's hub loads, as the menus load it.
+	/// </summary>
+	void LoadNextLevel() {
+		MainMenuScript.m_instance.SendMessage("LoadHub");
+	}
+	
 	internal void HubLevel(Vector3 pos) {
 		hub_teleport = pos;
 	}

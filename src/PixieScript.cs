@@ -295,12 +295,12 @@ public class PixieScript : MonoBehaviour {
 					ParticleSystem.EmissionModule emission = collection_particles.emission;
 					emission.enabled = true;
 					collection_particles.Play();
-					// Particles are unparented before the pixie is destroyed or hidden, so the
-					// burst stays at the portal.
+					// Particles are unparented before the pixie is hidden, so the burst stays at
+					// the portal; a collected pixie's burst object goes with it.
 					collection_particles.transform.parent = null;
 
 					if(collected){
-						Destroy(collection_particles);
+						Destroy(collection_particles.gameObject);
 						Destroy(gameObject);
 					}else{ //we not at spawn yet
 						// An uncollected pixie is hidden, moved out of the way and made

@@ -5,13 +5,13 @@ using Xunit;
 public class PlayerTests
 {
     /// <summary>A level scene: the MainScript object, a long ground with its top at y 0, and the player standing on it.</summary>
-    static MarioScript Level(string scene = "Purple_01", float x = 0, System.Action first = null)
+    static MarioScript Level(string scene = "Purple_01", float x = 0, System.Action first = null, float y = 16)
     {
         Play.NewWorld(scene);
         first?.Invoke();
         new GameObject("MainScript").AddComponent<MainScript>();
         Play.Box("Ground", new Vector3(0, -16, 0), new Vector3(4000, 32, 1), MainScript.LAYER_GROUND);
-        var hue = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, 16, 0), Quaternion.identity);
+        var hue = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, y, 0), Quaternion.identity);
         Play.Frames(2);
         return hue.GetComponent<MarioScript>();
     }
@@ -257,6 +257,42 @@ public class PlayerTests
         Play.Seconds(1f);
         Assert.InRange(cam.position.x, 199.5f, 200.5f);
         Assert.Equal(0f, hue.transform.position.x);
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void Riding()
+    {
+        MineCartScript cart = null;
+        MarioScript hue = Level(y: 48, first: () =>
+        {
+            Play.Box("Wall", new Vector3(600, 100, 0), new Vector3(32, 200, 1), MainScript.LAYER_GROUND);
+            GameObject g = Play.Box("Minecart", new Vector3(0, 8, 0), new Vector3(64, 16, 1), MainScript.LAYER_GROUND);
+            g.AddComponent<tk2dSpriteAnimator>();
+            cart = g.AddComponent<MineCartScript>();
+        });
+        Play.Seconds(2f);
+        Assert.Same(cart.transform, hue.transform.parent);
+        Assert.True(cart.transform.position.x > 100);
+        Assert.Equal(cart.transform.position.x, hue.transform.position.x, 3);
+
+        hue = Level(x: -250, first: () =>
+        {
+            var burst = new GameObject("Burst").AddComponent<ParticleSystem>();
+            foreach (var (name, x) in new[] { ("MushroomPurple", -300f), ("MushroomBlue", -600f) })
+                Play.Box(name, new Vector3(x, 16, 0), new Vector3(32, 32, 1), 0, true).AddComponent<MushroomScript>().particles = burst;
+        });
+        Input.Hold(KeyCode.LeftArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x < -500, 1f));
+        Input.Release(KeyCode.LeftArrow);
+        Assert.Equal(new Vector3(-600, 16, 0), hue.transform.position);
+        Play.Seconds(0.4f);
+        Assert.Equal(new Vector3(-600, 16, 0), hue.transform.position);
+
+        hue = Level("World_hub", 1640, () => Object.Instantiate(Resources.Load("Prefabs/Parallax_Purple")));
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x < 1000, 1f));
+        Assert.InRange(hue.transform.position.x, 326f, 340f);
         Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
     }
 }

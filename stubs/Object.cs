@@ -210,11 +210,12 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            Vector3 pos = position; Quaternion rot = rotation;
+            Vector3 pos = position, scale = lossyScale, ps = p?.lossyScale ?? Vector3.one; Quaternion rot = rotation;
             parentValue?.children.Remove(this);
             parentValue = p;
             p?.children.Add(this);
-            if (worldPositionStays) { position = pos; rotation = rot; }
+            // As Unity, the world position, rotation and scale stay.
+            if (worldPositionStays) { position = pos; rotation = rot; localScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z); }
         }
         public Transform root => parentValue == null ? this : parentValue.root;
         public int childCount => children.Count;

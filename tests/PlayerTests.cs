@@ -10,7 +10,7 @@ public class PlayerTests
         Play.NewWorld(scene);
         first?.Invoke();
         new GameObject("MainScript").AddComponent<MainScript>();
-        Play.Box("Ground", new Vector3(0, -16, 0), new Vector3(4000, 32, 1), MainScript.LAYER_GROUND);
+        Play.Box("Ground", new Vector3(0, -16, 0), Vector3.one, MainScript.LAYER_GROUND).transform.localScale = new Vector3(4000, 32, 1);
         var hue = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, y, 0), Quaternion.identity);
         Play.Frames(2);
         return hue.GetComponent<MarioScript>();

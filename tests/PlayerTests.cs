@@ -27,6 +27,17 @@ public class PlayerTests
         return c;
     }
 
+    static PixieScript Pixie(float x, int checkpoint)
+    {
+        GameObject g = Play.Box("Pixie", new Vector3(x, 16, 0), new Vector3(16, 16, 1), MainScript.LAYER_PIXIES, true);
+        g.AddComponent<MeshRenderer>();
+        g.AddComponent<tk2dSprite>();
+        g.AddComponent<tk2dSpriteAnimator>();
+        PixieScript p = g.AddComponent<PixieScript>();
+        p.needsCheckpointId = checkpoint;
+        return p;
+    }
+
     static bool Lit(CheckpointScript c) => c.transform.Find("CheckpointLightsPrefab(Clone)").GetComponent<ParticleSystem>().emission.enabled;
 
     static float Top(MarioScript hue, float seconds)
@@ -160,11 +171,7 @@ public class PlayerTests
     {
         MarioScript hue = Level();
         CheckpointScript first = Checkpoint(0, 100), second = Checkpoint(1, 300);
-        GameObject pixie = Play.Box("Pixie", new Vector3(200, 16, 0), new Vector3(16, 16, 1), MainScript.LAYER_PIXIES, true);
-        pixie.AddComponent<MeshRenderer>();
-        pixie.AddComponent<tk2dSprite>();
-        pixie.AddComponent<tk2dSpriteAnimator>();
-        pixie.AddComponent<PixieScript>().needsCheckpointId = 1;
+        Pixie(200, 1);
         Play.Frames(1);
         Assert.False(Lit(first));
 
@@ -294,5 +301,61 @@ public class PlayerTests
         Assert.True(Play.Until(() => hue.transform.position.x < 1000, 1f));
         Assert.InRange(hue.transform.position.x, 326f, 340f);
         Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void Jump_ShortHopCoyoteTimeNoDoubleJump()
+    {
+        MarioScript hue = Level(x: 1950);
+        Play.Press(KeyCode.Space);
+        float hop = Top(hue, 1f);
+        Input.Hold(KeyCode.Space);
+        Assert.True(Top(hue, 1.2f) > hop + 60);
+        Input.Release(KeyCode.Space);
+
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.inAir, 1f));
+        Play.Press(KeyCode.Space);
+        Assert.True(hue.prevVert > 700);
+        Play.Seconds(0.2f);
+        float v = hue.prevVert;
+        Play.Press(KeyCode.Space);
+        Assert.True(hue.prevVert < v);
+    }
+
+    [Fact]
+    public void Checkpoint_TouchedAgainOrWithOthersPixies_DeathDropsPending()
+    {
+        MarioScript hue = Level();
+        CheckpointScript one = Checkpoint(1, 100);
+        PixieScript pixie = Pixie(50, 2);
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x > 120, 1f));
+        Input.Release(KeyCode.RightArrow);
+        Assert.Same(one, MainScript.m_instance.currentCheckpoint);
+        Assert.Equal(1, MainScript.m_instance.pixiesPending);
+        Assert.Equal(0, MainScript.m_instance.pixiesCollected);
+        Assert.False(MainScript.m_instance.ActivateCheckpoint(one));
+        Assert.True(one.hasActivated);
+
+        hue.kill();
+        Assert.True(Play.Until(() => hue.IsRespawning(), 1f));
+        Assert.Equal(0, MainScript.m_instance.pixiesPending);
+        Assert.Equal(0, pixie.state);
+        Assert.True(pixie.GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void Camera_LockMarkerHoldsIt()
+    {
+        MarioScript hue = Level(first: () =>
+        {
+            var marker = new GameObject("Limit").AddComponent<LimitScript>();
+            marker.lock_camera = true;
+            marker.transform.position = new Vector3(500, 300, 0);
+        });
+        Input.Hold(KeyCode.RightArrow);
+        Play.Seconds(1f);
+        Assert.Equal(new Vector3(500, 300, -10), CameraScript.m_instance.transform.position);
     }
 }

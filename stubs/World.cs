@@ -192,15 +192,19 @@ namespace UnityEngine
             Input.BeginFrame();
 
             // Start before the first physics step and Update; Start may create more objects, whose Start also runs now.
-            for (int guard = 0; guard < 10 && toStart.Count > 0; guard++)
+            for (int guard = 0, n = 1; guard < 10 && n > 0; guard++)
+            {
+                n = 0;
                 foreach (MonoBehaviour mb in toStart.ToList())
                 {
                     if (!mb) { toStart.Remove(mb); continue; }
                     if (!mb.enabled || !mb.gameObject.activeInHierarchy) continue;
                     toStart.Remove(mb);
                     mb.started = true;
+                    n++;
                     Call(mb, "Start");
                 }
+            }
             Physics.Step(Time.deltaTime);
             // As in Unity, a script enabled during this Update pass gets its first Update next frame.
             foreach (MonoBehaviour mb in Running().Where(mb => mb.enabled).ToList())
@@ -244,7 +248,7 @@ namespace UnityEngine
         /// <summary>Forgets everything: a new start of the player (tests use it between cases).</summary>
         public static void Reset()
         {
-            foreach (GameObject g in Objects.ToList()) g.destroyed = true;
+            foreach (GameObject g in Objects.ToList()) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
             Objects.Clear(); toStart.Clear(); invokes.Clear(); coroutines.Clear(); waits.Clear(); destroys.Clear(); pendingOn.Clear();
             Time.Reset(); Input.Reset(); Physics.Reset(); Application.Reset(); Renderer.Reset();
             SceneManagement.SceneManager.Reset(); PlayerPrefs.Reload();

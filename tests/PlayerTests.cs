@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -58,7 +57,7 @@ public class PlayerTests
         Play.Seconds(0.25f);
         Assert.Equal(0f, hue.horzCurrent);
         float x = hue.transform.position.x;
-        Assert.True(x > 150, "ran " + x);
+        Assert.True(x > 150);
 
         Input.Hold(KeyCode.Space);
         float top = Top(hue, 1.2f);
@@ -348,7 +347,7 @@ public class PlayerTests
     [Fact]
     public void Camera_LockMarkerHoldsIt()
     {
-        MarioScript hue = Level(first: () =>
+        Level(first: () =>
         {
             var marker = new GameObject("Limit").AddComponent<LimitScript>();
             marker.lock_camera = true;

@@ -222,17 +222,17 @@ namespace UnityEngine.SceneManagement
             if (pendingOp != null) { pendingOp.isDone = true; pendingOp = null; }
         }
 
-        /// <summary>Ends the old scene's objects, builds the new scene's, then tells the survivors.</summary>
+        /// <summary>Ends the old scene's objects, builds the new scene's, then tells every active script (OnLevelWasLoaded).</summary>
         public static void LoadNow(string name)
         {
             World.ClearScene();
             active = name;
             loads++;
             Time.levelLoadTime = Time.time;
-            var survivors = World.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
             Prefabs.LoadScene(ScenesFolder, name);
             Loaded(name);
-            foreach (MonoBehaviour mb in survivors) if (mb && mb.enabled) World.Call(mb, "OnLevelWasLoaded", new object[] { loads });
+            foreach (MonoBehaviour mb in World.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList())
+                if (mb && mb.enabled) World.Call(mb, "OnLevelWasLoaded", new object[] { loads });
         }
         internal static void Reset() { active = ""; loads = 0; pending = null; pendingOp = null; }
     }

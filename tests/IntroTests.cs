@@ -52,4 +52,49 @@ public class IntroTests
         Assert.Null(GameObject.Find("Bubble(Clone)"));
         Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
     }
+
+    /// <summary>Purple_01 as it holds the tutorial: the MainScript object, ground, the player, checkpoint 0, the fairy and her triggers 0..6 (200 px apart, 6 at 1600; 2 and 6 stop, the rest pass).</summary>
+    [Fact]
+    public void Tutorial()
+    {
+        Play.NewWorld("Purple_01");
+        new GameObject("MainScript").AddComponent<MainScript>();
+        Play.Box("Ground", new Vector3(0, -16, 0), new Vector3(4000, 32, 1), MainScript.LAYER_GROUND);
+        var hue = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(0, 16, 0), Quaternion.identity)).GetComponent<MarioScript>();
+        GameObject checkpoint = Play.Box("Checkpoint", new Vector3(700, 16, 0), new Vector3(32, 64, 1), MainScript.LAYER_CHECKPOINT, true);
+        checkpoint.AddComponent<MeshRenderer>();
+        checkpoint.AddComponent<tk2dSpriteAnimator>();
+        checkpoint.AddComponent<CheckpointScript>().checkpointId = 0;
+        for (int i = 0; i <= 6; i++)
+        {
+            GameObject t = Play.Box("TutorialTrigger", new Vector3(i == 6 ? 1600 : 200 * i, 64, 0), new Vector3(16, 16, 1), 0, true);
+            t.AddComponent<MeshRenderer>();
+            var trigger = t.AddComponent<TutorialTriggerScript>();
+            trigger.triggerID = i;
+            trigger.triggerType = i == 2 || i == 6 ? TutorialTriggerScript.TYPE_STOP : TutorialTriggerScript.TYPE_PASS;
+        }
+        Transform fairy = new GameObject("TutorialPixie", typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(TutorialPixieScript)).transform;
+        fairy.position = new Vector3(0, 64, 0);
+
+        Assert.True(Play.Until(() => fairy.position.x == 400, 5f));
+        Play.Seconds(1f);
+        Assert.Equal(400f, fairy.position.x);
+        Assert.Same(hue.tutPix, fairy.GetComponent<TutorialPixieScript>());
+
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x > 900, 4f));
+        Input.Release(KeyCode.RightArrow);
+        float x = fairy.position.x;
+        Play.Seconds(0.25f);
+        Assert.True(fairy.position.x - x > 75, "caught up from " + x + " to " + fairy.position.x);
+
+        hue.kill();
+        Play.Seconds(0.2f);
+        Assert.Equal(800f, fairy.position.x);
+        Assert.True(Play.Until(() => hue.IsRespawning(), 1f));
+        Assert.Equal(1600f, fairy.position.x);
+        Play.Seconds(1f);
+        Assert.Equal(1600f, fairy.position.x);
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
 }

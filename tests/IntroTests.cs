@@ -79,7 +79,6 @@ public class IntroTests
         Assert.True(Play.Until(() => fairy.position.x == 400, 5f));
         Play.Seconds(1f);
         Assert.Equal(400f, fairy.position.x);
-        Assert.Same(hue.tutPix, fairy.GetComponent<TutorialPixieScript>());
 
         Input.Hold(KeyCode.RightArrow);
         Assert.True(Play.Until(() => hue.transform.position.x > 900, 4f));

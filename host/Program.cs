@@ -41,8 +41,9 @@ static class Host
                 case "press": if (Key(w, out KeyCode p)) { Input.Press(p); Frames(2); } break;
                 case "wait": Frames(w.Length > 1 && int.TryParse(w[1], out int n) ? n : 1); break;
                 case "show": Show(); break;
+                case "click": Click(w); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? commands: hold KEY, release KEY, press KEY, wait N, show, quit"); break;
+                default: Console.WriteLine("? commands: hold KEY, release KEY, press KEY, click NAME, wait N, show, quit"); break;
             }
         }
         Console.WriteLine("quit");
@@ -61,6 +62,15 @@ static class Host
     static void Frames(int n)
     {
         for (int i = 0; i < n && !Application.quitRequested; i++) World.Step(Frame);
+    }
+
+    /// <summary>A mouse click on the active button of that name, then one frame.</summary>
+    static void Click(string[] w)
+    {
+        Button b = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(x => w.Length > 1 && x.name == w[1]);
+        if (b == null) { Console.WriteLine("? no button " + (w.Length > 1 ? w[1] : "")); return; }
+        b.Click();
+        Frames(1);
     }
 
     static void Show()

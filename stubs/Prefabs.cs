@@ -321,7 +321,7 @@ namespace UnityEngine
                 if (g == null) throw new KeyNotFoundException("no object " + s + " from " + owner.name);
             }
             else throw new FormatException("a reference starts with # or @: " + s);
-            if (t == typeof(GameObject) || t == typeof(Object)) return g;
+            if (typeName == null && (t == typeof(GameObject) || t == typeof(Object))) return g;
             Type want = typeName != null ? FindType(typeName) : t;
             return g.GetComponent(want) ?? throw new KeyNotFoundException("no " + want.Name + " on " + s);
         }

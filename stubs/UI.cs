@@ -1,6 +1,7 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.EventSystems): state that the game's code
 // sets and reads back (texts, sprites, colours, alpha, the selected object). Nothing is drawn.
 using System;
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -51,7 +52,19 @@ namespace UnityEngine.UI
     }
     public class RawImage : MaskableGraphic { public Texture texture; }
     public class Selectable : MonoBehaviour { public bool interactable = true; public void Select() => EventSystem.current?.SetSelectedGameObject(gameObject); }
-    public class Button : Selectable { }
+    /// <summary>A click calls the methods the scene wires to it (Unity's persistent onClick calls), each with its one argument if any.</summary>
+    public class Button : Selectable
+    {
+        [Serializable]
+        public class PersistentCall { public MonoBehaviour target; public string method; public Object argument; }
+        public List<PersistentCall> onClick = new List<PersistentCall>();
+        public void Click()
+        {
+            if (!interactable || !IsActiveAndEnabled()) return;
+            foreach (PersistentCall c in onClick) World.Call(c.target, c.method, c.argument == null ? null : new object[] { c.argument });
+        }
+        bool IsActiveAndEnabled() => isActiveAndEnabled;
+    }
     public class Slider : Selectable { public float value, minValue, maxValue = 1; }
 }
 

@@ -17,6 +17,7 @@ static class Play
     public static string NewWorld(string scene)
     {
         World.Reset();
+        UnityEngine.Random.InitState(1);
         Log.Clear();
         Debug.Sink = Log.Add;
         Application.isEditor = false;

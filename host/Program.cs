@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Plays Unity's part for a player: loads the named scene, steps frames at a fixed 1/60 s and
 /// reads typed commands (hold/release/press KEY, wait N, show, quit). Prints scene loads, the
-/// game's log lines and, on show, the active scene, the player's position and the UI texts shown (with their colour where it is not white).
+/// game's log lines and, on show, the active scene, the player's position and the UI texts and the images with a sprite shown (with their colour where it is not white).
 /// </summary>
 static class Host
 {
@@ -41,8 +41,9 @@ static class Host
                 case "press": if (Key(w, out KeyCode p)) { Input.Press(p); Frames(2); } break;
                 case "wait": Frames(w.Length > 1 && int.TryParse(w[1], out int n) ? n : 1); break;
                 case "show": Show(); break;
+                case "click": Click(w); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? commands: hold KEY, release KEY, press KEY, wait N, show, quit"); break;
+                default: Console.WriteLine("? commands: hold KEY, release KEY, press KEY, click NAME, wait N, show, quit"); break;
             }
         }
         Console.WriteLine("quit");
@@ -63,21 +64,36 @@ static class Host
         for (int i = 0; i < n && !Application.quitRequested; i++) World.Step(Frame);
     }
 
+    /// <summary>A mouse click on the active button of that name, then one frame.</summary>
+    static void Click(string[] w)
+    {
+        Button b = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(x => w.Length > 1 && x.name == w[1]);
+        if (b == null) { Console.WriteLine("? no button " + (w.Length > 1 ? w[1] : "")); return; }
+        b.Click();
+        Frames(1);
+    }
+
     static void Show()
     {
         Console.WriteLine("scene " + SceneManager.GetActiveScene().name + ", frame " + Time.frameCount + ", time " + Time.time.ToString("0.00"));
         GameObject player = MainScript.m_instance && MainScript.m_instance.player ? MainScript.m_instance.player.gameObject : GameObject.FindGameObjectWithTag("Player");
         if (player) Console.WriteLine("player " + player.transform.position);
         foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>().Where(Drawn))
-            Console.WriteLine("  " + t.name + ": " + t.text.Replace("\n", " / ") + (t.color.r == 1 && t.color.g == 1 && t.color.b == 1 ? "" : "  " + t.color));
+            Console.WriteLine("  " + t.name + ": " + t.text.Replace("\n", " / ") + Colour(t));
+        foreach (Image i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.sprite && Drawn(i)))
+            Console.WriteLine("  " + i.name + ": [" + i.sprite.name + "]" + Colour(i));
+        foreach (tk2dBaseSprite s in UnityEngine.Object.FindObjectsOfType<tk2dBaseSprite>().Where(s => s.spriteName != "" && s.GetComponent<Renderer>() is Renderer r && r.isVisible))
+            Console.WriteLine("  " + s.name + " " + s.transform.position + ": <" + s.spriteName + ">");
     }
 
-    /// <summary>A text is on screen unless it is clear or a Canvas above it is switched off.</summary>
-    static bool Drawn(Text t)
+    static string Colour(Graphic g) => g.color.r == 1 && g.color.g == 1 && g.color.b == 1 ? "" : "  " + g.color;
+
+    /// <summary>A text or image is on screen unless it is clear or a Canvas above it is switched off or a CanvasGroup above it faded out.</summary>
+    static bool Drawn(Graphic t)
     {
         if (t.color.a == 0) return false;
         for (Transform p = t.transform; p != null; p = p.parent)
-            if (p.GetComponent<Canvas>() is Canvas c && !c.enabled) return false;
+            if (p.GetComponent<Canvas>() is Canvas c && !c.enabled || p.GetComponent<CanvasGroup>() is CanvasGroup g && g.alpha == 0) return false;
         return true;
     }
 }

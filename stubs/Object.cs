@@ -17,7 +17,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Class)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type t) { m_Type0 = t; } }
 
     public class Object
     {
@@ -101,6 +101,7 @@ namespace UnityEngine
         {
             UseRectTransformFor(t);
             if (t == typeof(RectTransform)) return transform;
+            foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true)) if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             Component c = (Component)Activator.CreateInstance(t);
             c.gameObject = this;
             Prefabs.FillSerialized(c);
@@ -210,11 +211,12 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            Vector3 pos = position; Quaternion rot = rotation;
+            Vector3 pos = position, scale = lossyScale, ps = p?.lossyScale ?? Vector3.one; Quaternion rot = rotation;
             parentValue?.children.Remove(this);
             parentValue = p;
             p?.children.Add(this);
-            if (worldPositionStays) { position = pos; rotation = rot; }
+            // As Unity, the world position, rotation and scale stay.
+            if (worldPositionStays) { position = pos; rotation = rot; localScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z); }
         }
         public Transform root => parentValue == null ? this : parentValue.root;
         public int childCount => children.Count;

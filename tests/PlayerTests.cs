@@ -1,16 +1,16 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class PlayerTests
 {
     /// <summary>A level scene: the MainScript object, a long ground with its top at y 0, and the player standing on it.</summary>
-    static MarioScript Level(string scene = "Purple_01", float x = 0)
+    static MarioScript Level(string scene = "Purple_01", float x = 0, System.Action first = null, float y = 16)
     {
         Play.NewWorld(scene);
+        first?.Invoke();
         new GameObject("MainScript").AddComponent<MainScript>();
-        Play.Box("Ground", new Vector3(0, -16, 0), new Vector3(4000, 32, 1), MainScript.LAYER_GROUND);
-        var hue = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, 16, 0), Quaternion.identity);
+        Play.Box("Ground", new Vector3(0, -16, 0), Vector3.one, MainScript.LAYER_GROUND).transform.localScale = new Vector3(4000, 32, 1);
+        var hue = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, y, 0), Quaternion.identity);
         Play.Frames(2);
         return hue.GetComponent<MarioScript>();
     }
@@ -24,6 +24,17 @@ public class PlayerTests
         CheckpointScript c = g.AddComponent<CheckpointScript>();
         c.checkpointId = id;
         return c;
+    }
+
+    static PixieScript Pixie(float x, int checkpoint)
+    {
+        GameObject g = Play.Box("Pixie", new Vector3(x, 16, 0), new Vector3(16, 16, 1), MainScript.LAYER_PIXIES, true);
+        g.AddComponent<MeshRenderer>();
+        g.AddComponent<tk2dSprite>();
+        g.AddComponent<tk2dSpriteAnimator>();
+        PixieScript p = g.AddComponent<PixieScript>();
+        p.needsCheckpointId = checkpoint;
+        return p;
     }
 
     static bool Lit(CheckpointScript c) => c.transform.Find("CheckpointLightsPrefab(Clone)").GetComponent<ParticleSystem>().emission.enabled;
@@ -46,7 +57,7 @@ public class PlayerTests
         Play.Seconds(0.25f);
         Assert.Equal(0f, hue.horzCurrent);
         float x = hue.transform.position.x;
-        Assert.True(x > 150, "ran " + x);
+        Assert.True(x > 150);
 
         Input.Hold(KeyCode.Space);
         float top = Top(hue, 1.2f);
@@ -159,11 +170,7 @@ public class PlayerTests
     {
         MarioScript hue = Level();
         CheckpointScript first = Checkpoint(0, 100), second = Checkpoint(1, 300);
-        GameObject pixie = Play.Box("Pixie", new Vector3(200, 16, 0), new Vector3(16, 16, 1), MainScript.LAYER_PIXIES, true);
-        pixie.AddComponent<MeshRenderer>();
-        pixie.AddComponent<tk2dSprite>();
-        pixie.AddComponent<tk2dSpriteAnimator>();
-        pixie.AddComponent<PixieScript>().needsCheckpointId = 1;
+        Pixie(200, 1);
         Play.Frames(1);
         Assert.False(Lit(first));
 
@@ -186,5 +193,168 @@ public class PlayerTests
         Assert.True(Play.Until(() => hue.IsRespawning(), 1f));
         Assert.Equal(300f, hue.transform.position.x);
         Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void HardMode()
+    {
+        CheckpointScript zero = null;
+        MarioScript hue = Level(first: () => { Checkpoint(1, 300); zero = Checkpoint(0, 100); new GameObject("flag_hardmode"); });
+        Assert.True(MainScript.m_instance.hardmode);
+        Assert.Same(zero, MainScript.m_instance.currentCheckpoint);
+        Assert.Null(GameObject.Find("flag_hardmode"));
+        Assert.Empty(Object.FindObjectsOfType<CheckpointScript>());
+    }
+
+    [Fact]
+    public void Camera_FollowsInsideTheLimitsAndShakes()
+    {
+        MarioScript hue = Level(first: () =>
+        {
+            foreach (var corner in new[] { new Vector3(-100, -100), new Vector3(300, -100), new Vector3(-100, 200), new Vector3(300, 200) })
+                new GameObject("Limit").AddComponent<LimitScript>().transform.position = corner;
+        });
+        Transform cam = CameraScript.m_instance.transform;
+        Assert.Equal(new Vector3(0, 16, -10), cam.position);
+        Assert.Null(GameObject.Find("Limit"));
+
+        Input.Hold(KeyCode.RightArrow);
+        Play.Seconds(2f);
+        Input.Release(KeyCode.RightArrow);
+        Play.Seconds(1f);
+        Assert.True(hue.transform.position.x > 500);
+        Assert.Equal(300f, cam.position.x);
+
+        Input.Hold(KeyCode.LeftArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x < 100, 2f));
+        Input.Release(KeyCode.LeftArrow);
+        Play.Seconds(1f);
+        Assert.InRange(cam.position.x - hue.transform.position.x, -8f, 8f);
+
+        Vector3 rest = cam.position;
+        CameraScript.CameraShake();
+        Play.Frames(1);
+        Assert.NotEqual(rest, cam.position);
+        Play.Seconds(1f);
+        Assert.Equal(rest, cam.position);
+    }
+
+    [Fact]
+    public void Camera_ScrollsByItselfAndKillsAPlayerLeftBehind()
+    {
+        MarioScript hue = Level("Purple_Scroll_01", first: () =>
+        {
+            ScrollPointScript start = Checkpoint(0, 0).gameObject.AddComponent<ScrollPointScript>();
+            ScrollPointScript end = new GameObject("ScrollPoint").AddComponent<ScrollPointScript>();
+            end.pointID = 1;
+            end.transform.position = new Vector3(2000, 0, 0);
+            start.scroll_accel = start.scroll_max_speed = 600;
+        });
+        Transform cam = CameraScript.m_instance.transform;
+        Assert.Equal(0, MainScript.m_instance.currentCheckpoint.checkpointId);
+        Assert.Equal(200f, cam.position.x);
+        Play.Seconds(1f);
+        Assert.Equal(200f, cam.position.x);
+
+        Play.Press(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.IsDead(), 3f));
+        Assert.True(cam.position.x > 600);
+        Assert.True(Play.Until(() => hue.IsRespawning(), 1f));
+        Play.Seconds(1f);
+        Assert.InRange(cam.position.x, 199.5f, 200.5f);
+        Assert.Equal(0f, hue.transform.position.x);
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void Riding()
+    {
+        MineCartScript cart = null;
+        MarioScript hue = Level(y: 48, first: () =>
+        {
+            Play.Box("Wall", new Vector3(600, 100, 0), new Vector3(32, 200, 1), MainScript.LAYER_GROUND);
+            GameObject g = Play.Box("Minecart", new Vector3(0, 8, 0), new Vector3(64, 16, 1), MainScript.LAYER_GROUND);
+            g.AddComponent<tk2dSpriteAnimator>();
+            cart = g.AddComponent<MineCartScript>();
+        });
+        Play.Seconds(2f);
+        Assert.Same(cart.transform, hue.transform.parent);
+        Assert.True(cart.transform.position.x > 100);
+        Assert.Equal(cart.transform.position.x, hue.transform.position.x, 3);
+
+        hue = Level(x: -250, first: () =>
+        {
+            var burst = new GameObject("Burst").AddComponent<ParticleSystem>();
+            foreach (var (name, x) in new[] { ("MushroomPurple", -300f), ("MushroomBlue", -600f) })
+                Play.Box(name, new Vector3(x, 16, 0), new Vector3(32, 32, 1), 0, true).AddComponent<MushroomScript>().particles = burst;
+        });
+        Input.Hold(KeyCode.LeftArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x < -500, 1f));
+        Input.Release(KeyCode.LeftArrow);
+        Assert.Equal(new Vector3(-600, 16, 0), hue.transform.position);
+        Play.Seconds(0.4f);
+        Assert.Equal(new Vector3(-600, 16, 0), hue.transform.position);
+
+        hue = Level("World_hub", 1640, () => Object.Instantiate(Resources.Load("Prefabs/Parallax_Purple")));
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x < 1000, 1f));
+        Assert.InRange(hue.transform.position.x, 326f, 340f);
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void Jump_ShortHopCoyoteTimeNoDoubleJump()
+    {
+        MarioScript hue = Level(x: 1950);
+        Play.Press(KeyCode.Space);
+        float hop = Top(hue, 1f);
+        Input.Hold(KeyCode.Space);
+        Assert.True(Top(hue, 1.2f) > hop + 60);
+        Input.Release(KeyCode.Space);
+
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.inAir, 1f));
+        Play.Press(KeyCode.Space);
+        Assert.True(hue.prevVert > 700);
+        Play.Seconds(0.2f);
+        float v = hue.prevVert;
+        Play.Press(KeyCode.Space);
+        Assert.True(hue.prevVert < v);
+    }
+
+    [Fact]
+    public void Checkpoint_TouchedAgainOrWithOthersPixies_DeathDropsPending()
+    {
+        MarioScript hue = Level();
+        CheckpointScript one = Checkpoint(1, 100);
+        PixieScript pixie = Pixie(50, 2);
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => hue.transform.position.x > 120, 1f));
+        Input.Release(KeyCode.RightArrow);
+        Assert.Same(one, MainScript.m_instance.currentCheckpoint);
+        Assert.Equal(1, MainScript.m_instance.pixiesPending);
+        Assert.Equal(0, MainScript.m_instance.pixiesCollected);
+        Assert.False(MainScript.m_instance.ActivateCheckpoint(one));
+        Assert.True(one.hasActivated);
+
+        hue.kill();
+        Assert.True(Play.Until(() => hue.IsRespawning(), 1f));
+        Assert.Equal(0, MainScript.m_instance.pixiesPending);
+        Assert.Equal(0, pixie.state);
+        Assert.True(pixie.GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void Camera_LockMarkerHoldsIt()
+    {
+        Level(first: () =>
+        {
+            var marker = new GameObject("Limit").AddComponent<LimitScript>();
+            marker.lock_camera = true;
+            marker.transform.position = new Vector3(500, 300, 0);
+        });
+        Input.Hold(KeyCode.RightArrow);
+        Play.Seconds(1f);
+        Assert.Equal(new Vector3(500, 300, -10), CameraScript.m_instance.transform.position);
     }
 }

@@ -56,6 +56,8 @@ public class BossTests
 
     static GameObject[] Clones(string name) => Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name + "(Clone)").ToArray();
 
+    /// <summary>The ice boss's scene with the player on the first floor. His status (private constants): 0 dormant, 1 rising,
+    /// 2 stomping, 3 chasing, 4 raining, 5 falling, 6 dying.</summary>
     static IceBossScript IceBossScene(float hueX, out MarioScript hue)
     {
         hue = Level("Blue_boss", IceBoss, hueX, 2960);
@@ -209,7 +211,7 @@ public class BossTests
 
     /// <summary>The vulture wizard's arena: a roof over the left of the floor (top at y 112) where the player stands, the wizard's
     /// markers A to G, his summoning particles, his four sleeping vultures (a hit box two levels below each), a flop on a ledge and
-    /// a few death particles.</summary>
+    /// a few death particles waiting out of sight.</summary>
     static readonly string VultureWizard = string.Join(", ", new[] {
         O("Roof", "Ground", -900, 96, Box(2200, 32)),
         O("VultureWizard", "Default", 600, 300, Sprite + """, { "type": "tk2dSpriteAnimator", "clips": [ { "name": "BlueIdle", "wrapMode": "Loop" },"""
@@ -222,7 +224,7 @@ public class BossTests
             .Select(p => O("Pos" + p.Item1, "Default", p.Item2, p.Item3, "")))
         .Concat(new[] { 200, 1000, 400, 1200 }.Select((x, id) => O("BossVulturePrefab " + id, "Monster", x, 480, Animator() + $", {{ \"type\": \"BossVultureScript\", \"id\": {id} }}",
             """, "children": [ { "name": "Body", "children": [ """ + O("HitBox", "Monster", 0, 0, Box(48, 48)) + " ] } ]")))
-        .Concat(Enumerable.Range(0, 5).Select(i => O("DeathParticle", "Default", 0, 0,
+        .Concat(Enumerable.Range(0, 5).Select(i => O("DeathParticle", "Default", -9999, -9999,
             Sprite + """, { "type": "TrailRenderer" }, { "type": "Rigidbody", "isKinematic": true }, { "type": "DeathParticleScript" }"""))));
 
     static VultureProjectileScript[] Shots(string kind) => Object.FindObjectsOfType<VultureProjectileScript>().Where(p => p.name.Contains(kind)).ToArray();

@@ -14,7 +14,7 @@ public class ColorMusicSoundTests
     [Fact]
     public void ColourProfile_WorldAndPigments()
     {
-        SceneManagersTests.Level("Blue_01");
+        Play.Level("Blue_01");
         MainScript.m_instance.pixiesCollected = 2;
         Play.Seconds(1.5f);
         Assert.Equal(225f, Main<HueFocus>().Hue);
@@ -34,7 +34,7 @@ public class ColorMusicSoundTests
     [Fact]
     public void ColourProfile_DustLeftAndAlwaysFullScenes()
     {
-        SceneManagersTests.Level("Purple_02");
+        Play.Level("Purple_02");
         var dust = Enumerable.Range(0, 21).Select(i => new GameObject("Dust", typeof(MeshRenderer), typeof(DustScript))).ToList();
         foreach (GameObject d in dust) d.transform.position = new Vector3(9000, 0, 0);
         Play.Seconds(1.5f);
@@ -45,7 +45,7 @@ public class ColorMusicSoundTests
         Assert.Equal(0f, Main<HueFocus>().Amount); // 20 left: 4
         Assert.Equal(0f, Parallax.MasterSaturation);
 
-        SceneManagersTests.Level("Purple_boss2");
+        Play.Level("Purple_boss2");
         Play.Seconds(1.5f);
         Assert.Equal(5, ColorProfileManagerScript.m_instance.pigment_count);
         Assert.Equal(0f, Main<HueSaturationValue>().MasterSaturation);
@@ -55,7 +55,7 @@ public class ColorMusicSoundTests
     [Fact]
     public void SuicideAndPauseEffects_MoveAndEaseBack()
     {
-        MarioScript hue = SceneManagersTests.Level("Blue_01");
+        MarioScript hue = Play.Level("Blue_01");
         MainScript.m_instance.pixiesCollected = 5;
         Play.Seconds(1.5f);
         Assert.False(Top<Pixelate>().enabled); // the level's pixelate-in has run its course
@@ -93,7 +93,7 @@ public class ColorMusicSoundTests
     [Fact]
     public void Music_TrackByScene_CrossFade_MuffleAndVolume()
     {
-        SceneManagersTests.Level("Blue_01");
+        Play.Level("Blue_01");
         Play.Seconds(3);
         MusicHandlerScript music = MusicHandlerScript.m_instance;
         AudioSource blue = music.music;
@@ -103,7 +103,7 @@ public class ColorMusicSoundTests
 
         SceneManager.LoadScene("Purple_01");
         Play.Frames(1);
-        SceneManagersTests.Level("Purple_01", false);
+        Play.Level("Purple_01", fresh: false);
         Play.Seconds(1);
         Assert.Same(music, MusicHandlerScript.m_instance);
         Assert.Equal("Coral(Clone)", music.music.name);
@@ -116,7 +116,7 @@ public class ColorMusicSoundTests
         AudioSource coral = music.music;
         SceneManager.LoadScene("Purple_04");
         Play.Frames(1);
-        SceneManagersTests.Level("Purple_04", false);
+        Play.Level("Purple_04", fresh: false);
         Play.Frames(2);
         Assert.Same(coral, music.music);
         Assert.Equal(0.6f, coral.volume);
@@ -143,7 +143,7 @@ public class ColorMusicSoundTests
     {
         Play.NewWorld("Blue_01");
         PlayerPrefs.SetFloat("soundVolume", 0.4f);
-        SceneManagersTests.Level("Blue_01", false);
+        Play.Level("Blue_01", fresh: false);
         Play.Frames(5);
         Play.Press(KeyCode.Space);
         Assert.True(Sound("Jump").isPlaying);
@@ -154,7 +154,7 @@ public class ColorMusicSoundTests
     [Fact]
     public void Sound_PlayStopFadeAndLoops()
     {
-        MarioScript hue = SceneManagersTests.Level("Purple_boss2");
+        MarioScript hue = Play.Level("Purple_boss2");
         Play.Frames(2);
         SoundHandlerScript sounds = SoundHandlerScript.m_instance;
         AudioSource land = Sound("Land"), pixie = Sound("Pixie");

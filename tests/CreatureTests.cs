@@ -8,14 +8,14 @@ using Xunit;
 /// MainScript object, the player "Hue" and the creature's objects from the scene file the test writes.</summary>
 public class CreatureTests
 {
-    /// <summary>A level scene (SceneManagersTests.Level) whose file holds the given objects, with the player at (hueX, hueY).</summary>
+    /// <summary>A level scene (Play.Level) whose file holds the given objects, with the player at (hueX, hueY).</summary>
     static MarioScript Level(string objects, int hueX = 0, int hueY = 16)
     {
         string dir = Play.NewWorld("Purple_01");
         File.WriteAllText(Path.Combine(dir, "Purple_01.json"), "{ \"objects\": [ " + objects + " ] }");
         SceneManager.ScenesFolder = dir;
         SceneManager.LoadNow("Purple_01");
-        MarioScript hue = SceneManagersTests.Level("Purple_01", fresh: false);
+        MarioScript hue = Play.Level("Purple_01", fresh: false);
         hue.transform.position = new Vector3(hueX, hueY, 0);
         return hue;
     }

@@ -7,14 +7,6 @@ using Xunit;
 public class LevelFinishTests
 {
     /// <summary>A level scene: the MainScript object, a long ground with its top at y 0 and the player standing on it at x.</summary>
-    static MarioScript Level(string scene, float x = 0)
-    {
-        Play.NewWorld(scene);
-        new GameObject("MainScript").AddComponent<MainScript>();
-        Play.Box("Ground", new Vector3(0, -16, 0), new Vector3(8000, 32, 1), MainScript.LAYER_GROUND);
-        return ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, 16, 0), Quaternion.identity)).GetComponent<MarioScript>();
-    }
-
     /// <summary>A scene object with a trigger box, a renderer and the given script.</summary>
     static T Placed<T>(string name, float x, int layer, float size) where T : MonoBehaviour
     {
@@ -46,7 +38,7 @@ public class LevelFinishTests
     [Fact]
     public void Pigments_PendingBankedAtTheirCheckpointLostOnDeath()
     {
-        MarioScript hue = Level("Purple_02");
+        MarioScript hue = Play.Level("Purple_02");
         PixieScript pixie = Pixie(200, 1);
         CheckpointScript checkpoint = Placed<CheckpointScript>("Checkpoint", 400, MainScript.LAYER_CHECKPOINT, 32);
         checkpoint.checkpointId = 1;
@@ -80,7 +72,7 @@ public class LevelFinishTests
     [Fact]
     public void DustLevel_CountsDustAndTheLastEndsTheLevel()
     {
-        Level("Purple_alt_01");
+        Play.Level("Purple_alt_01");
         Placed<DustScript>("Dust", 150, MainScript.LAYER_PIXIES, 8);
         Placed<DustScript>("Dust", 300, MainScript.LAYER_PIXIES, 8);
         GUIHandler gui = GUIHandler.m_instance;
@@ -98,7 +90,7 @@ public class LevelFinishTests
     [Fact]
     public void HardDustLevel_TimerShowsTheLimitAndTheLevelEndsThere()
     {
-        Level("Purple_alt_01");
+        Play.Level("Purple_alt_01");
         new GameObject("flag_hardmode");
         MainScript.m_instance.dustHardTimeLimit = 2;
         Placed<DustScript>("Dust", 600, MainScript.LAYER_PIXIES, 8);
@@ -116,7 +108,7 @@ public class LevelFinishTests
     [Fact]
     public void Exit_PortalOpensNearAndRecordsTheRun()
     {
-        MarioScript hue = Level("Purple_02");
+        MarioScript hue = Play.Level("Purple_02");
         Pixie(200, 1);
         PortalScript portal = Portal(600);
         Play.Frames(2);
@@ -140,7 +132,7 @@ public class LevelFinishTests
     [Fact]
     public void ScoreScreen_ShowsTheTimeAndPigmentsThenTheHubLoads()
     {
-        Level("Purple_02", 560);
+        Play.Level("Purple_02", 560);
         Portal(600);
         GUIHandler gui = GUIHandler.m_instance;
         var outro = gui.outro_panel.GetComponent<PigmentNS.GUIOutroHandler>();
@@ -163,7 +155,7 @@ public class LevelFinishTests
     [Fact]
     public void Hud_TimerTitleTutorialAndSaveIcon()
     {
-        Level("Purple_01", 1500);
+        Play.Level("Purple_01", 1500);
         GUIHandler gui = GUIHandler.m_instance;
         Play.Seconds(1.05f);
         Assert.Equal(("01.0", "PURPLE 01", ""), (gui.text_timer.text, gui.level_name.text, gui.level_mode.text));

@@ -8,12 +8,9 @@ public class PlatformTests
     /// <summary>A level scene: the MainScript object, ground with its top at y 0, and the player standing on it at x.</summary>
     internal static MarioScript Level(float x = 0, float y = 16)
     {
-        Play.NewWorld("Purple_01");
-        new GameObject("MainScript").AddComponent<MainScript>();
-        Play.Box("Ground", new Vector3(0, -16, 0), new Vector3(4000, 32, 1), MainScript.LAYER_GROUND);
-        var hue = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, y, 0), Quaternion.identity);
+        MarioScript hue = Play.Level("Purple_01", x, y);
         Play.Frames(2);
-        return hue.GetComponent<MarioScript>();
+        return hue;
     }
 
     /// <summary>An object of the level with a box, a renderer, a sprite with its animator, and the given scripts.</summary>

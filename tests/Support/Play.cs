@@ -53,6 +53,17 @@ static class Play
         Frames(1);
     }
 
+    /// <summary>What a level scene holds: the "MainScript" object, a long ground with its top at y 0 and the player prefab at (x, y).
+    /// With fresh false the objects come into the scene that has just been loaded.</summary>
+    public static MarioScript Level(string scene, float x = 0, float y = 16, bool fresh = true)
+    {
+        if (fresh) NewWorld(scene);
+        new GameObject("MainScript").AddComponent<MainScript>();
+        Box("Ground", new Vector3(0, -16, 0), new Vector3(8000, 32, 1), MainScript.LAYER_GROUND);
+        var hue = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3(x, y, 0), Quaternion.identity);
+        return hue.GetComponent<MarioScript>();
+    }
+
     /// <summary>An active object in the world with a box collider of the given size on a layer.</summary>
     public static GameObject Box(string name, Vector3 position, Vector3 size, int layer, bool trigger = false)
     {

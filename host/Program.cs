@@ -21,7 +21,6 @@ static class Host
             Console.Error.WriteLine("usage: Host <data folder> <scenes folder> <scene>");
             return 2;
         }
-        AppDomain.CurrentDomain.Load("Assembly-CSharp"); // the game's scripts, which scene files name by type
         Application.dataPath = Path.GetFullPath(args[0]);
         Directory.CreateDirectory(Application.dataPath);
         SceneManager.ScenesFolder = Path.GetFullPath(args[1]);

@@ -17,7 +17,6 @@ namespace UnityEngine
         public static void LogError(object message) => Sink(message?.ToString() ?? "Null");
         public static void LogException(Exception e) => Sink(e.ToString());
         public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
     }
 
     public static class Application
@@ -96,7 +95,6 @@ namespace UnityEngine
         public static string GetString(string key, string d = "") => Values.TryGetValue(key, out object v) && v is string s ? s : d;
         public static void SetInt(string key, int v) => Set(key, v);
         public static void SetFloat(string key, float v) => Set(key, v);
-        public static void SetString(string key, string v) => Set(key, v);
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void Save() { }
         internal static void Reload() => values = null;
@@ -142,18 +140,14 @@ namespace UnityEngine
         public static bool GetKey(string name) => GetKey(KeyFromName(name));
         public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
         public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
-        public static bool anyKey => now.Count > 0;
         public static bool anyKeyDown => now.Any(k => !last.Contains(k));
         public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
-        public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
-        public static Vector3 mousePosition;
         public static string[] GetJoystickNames() => new string[0];
 
         /// <summary>The keyboard's axes: arrows give -1, 0 or 1; no pad is plugged in.</summary>
         public static float GetAxis(string axis) =>
             axis == "Horizontal" ? (GetKey(KeyCode.RightArrow) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) ? 1 : 0)
             : axis == "Vertical" ? (GetKey(KeyCode.UpArrow) ? 1 : 0) - (GetKey(KeyCode.DownArrow) ? 1 : 0) : 0f;
-        public static float GetAxisRaw(string axis) => GetAxis(axis);
 
         /// <summary>Unity's key names: "a", "1", "space", "`", "\\", "left shift", "up", "[1]"...</summary>
         public static KeyCode KeyFromName(string name)
@@ -185,8 +179,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public struct Scene
     {
         public string name { get; internal set; }
@@ -210,7 +202,6 @@ namespace UnityEngine.SceneManagement
 
         /// <summary>Like Unity, the load happens at the end of the frame in which it was asked for.</summary>
         public static void LoadScene(string name) { pending = name; }
-        public static void LoadScene(string name, LoadSceneMode mode) => LoadScene(name);
         public static AsyncOperation LoadSceneAsync(string name) { pending = name; return pendingOp = new AsyncOperation(); }
 
         internal static void LoadPending()

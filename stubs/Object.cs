@@ -8,15 +8,10 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum Space { World, Self }
-    public enum HideFlags { None }
 
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string t) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type t) { m_Type0 = t; } }
 
     public class Object
@@ -42,7 +37,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Prefabs.Copy(original, position, rotation, null);
 
         public static void Destroy(Object obj, float t = 0f) { if (obj) World.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (obj) World.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -77,7 +71,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -115,18 +108,15 @@ namespace UnityEngine
         public Component GetComponent(Type t) => components.FirstOrDefault(c => !c.destroyed && t.IsInstanceOfType(c));
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             transform.SelfAndDescendants().Where(x => includeInactive || x.gameObject.activeInHierarchy)
                 .SelectMany(x => x.gameObject.components).Where(c => !c.destroyed).OfType<T>().ToArray();
 
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string method, object value = null)
         {
             foreach (Component c in components.ToArray())
                 if (c is MonoBehaviour mb) World.Call(mb, method, value == null ? null : new[] { value });
         }
-        public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
 
         public static GameObject Find(string name)
         {
@@ -138,8 +128,6 @@ namespace UnityEngine
             return World.Objects.FirstOrDefault(g => !g.destroyed && g.name == name && g.activeInHierarchy);
         }
         public static GameObject FindGameObjectWithTag(string tag) => World.Objects.FirstOrDefault(g => !g.destroyed && g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => World.Objects.Where(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
     public class Component : Object
@@ -149,14 +137,11 @@ namespace UnityEngine
         public Transform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
         public string tag { get => owner.tag; set => owner.tag = value; }
-        public bool CompareTag(string t) => owner.tag == t;
         public Component GetComponent(Type t) => owner.GetComponent(t);
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(string type) => owner.GetComponent(type);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessage(method, value, options);
+        public void SendMessage(string method, object value = null) => owner.SendMessage(method, value);
     }
 
     public class Behaviour : Component
@@ -183,8 +168,7 @@ namespace UnityEngine
 
         public static void print(object message) => Debug.Log(message);
 
-        public void Invoke(string method, float time) => World.AddInvoke(this, method, time, -1);
-        public void InvokeRepeating(string method, float time, float repeatRate) => World.AddInvoke(this, method, time, repeatRate);
+        public void Invoke(string method, float time) => World.AddInvoke(this, method, time);
         public void CancelInvoke() => World.CancelInvoke(this, null);
         public void CancelInvoke(string method) => World.CancelInvoke(this, method);
         public bool IsInvoking(string method) => World.IsInvoking(this, method);
@@ -193,10 +177,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string method, object value = null) =>
             World.StartCoroutine(this, (IEnumerator)World.Call(this, method, value == null ? null : new[] { value }), method);
-        public void StopCoroutine(string method) => World.StopCoroutines(this, c => c.method == method);
-        public void StopCoroutine(IEnumerator routine) => World.StopCoroutines(this, c => c.stack.Contains(routine));
-        public void StopCoroutine(Coroutine routine) => World.StopCoroutines(this, c => c == routine);
-        public void StopAllCoroutines() => World.StopCoroutines(this, c => true);
     }
 
     public class Transform : Component, IEnumerable
@@ -219,7 +199,6 @@ namespace UnityEngine
             if (worldPositionStays) { position = pos; rotation = rot; localScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z); }
         }
         public Transform root => parentValue == null ? this : parentValue.root;
-        public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         internal IEnumerable<Transform> SelfAndDescendants() => new[] { this }.Concat(children.ToList().SelectMany(c => c.SelfAndDescendants()));
@@ -243,8 +222,6 @@ namespace UnityEngine
             n.children.AddRange(children);
             children.Clear();
         }
-        public bool IsChildOf(Transform p) => this == p || (parentValue != null && parentValue.IsChildOf(p));
-        public void DetachChildren() { foreach (Transform c in children.ToList()) c.parent = null; }
 
         public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
         public Vector3 position
@@ -258,7 +235,6 @@ namespace UnityEngine
             set => localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 right { get => rotation * Vector3.right; set => rotation = FromTo(Vector3.right, value); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = FromTo(Vector3.up, value); }
         public Vector3 forward => rotation * Vector3.forward;
@@ -276,8 +252,6 @@ namespace UnityEngine
             Vector3 s = lossyScale, v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void Translate(Vector3 v, Space space = Space.Self) => position += space == Space.Self ? rotation * v : v;
         public void Translate(float x, float y, float z, Space space = Space.Self) => Translate(new Vector3(x, y, z), space);
@@ -289,12 +263,6 @@ namespace UnityEngine
         }
         public void Rotate(float x, float y, float z, Space space = Space.Self) => Rotate(new Vector3(x, y, z), space);
         public void Rotate(Vector3 axis, float angle, Space space = Space.Self) => Rotate(Quaternion.AngleAxis(angle, axis).eulerAngles, space);
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
         public void LookAt(Vector3 target) => forward2(target - position);
         void forward2(Vector3 d) { if (d.sqrMagnitude > 0) rotation = FromTo(Vector3.forward, d.normalized); }
         public void LookAt(Transform target) => LookAt(target.position);

@@ -30,14 +30,11 @@ namespace UnityEngine
             names[28] = "Parallax3"; names[30] = "Parallax1"; names[31] = "Parallax2";
         }
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
-        public static string LayerToName(int layer) => names[layer] ?? "";
-        public static int GetMask(params string[] layers) => layers.Aggregate(0, (m, l) => m | 1 << NameToLayer(l));
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
 
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
     [Flags]
     public enum RigidbodyConstraints
     {
@@ -59,7 +56,6 @@ namespace UnityEngine
             Vector3 p = transform.position, s = transform.lossyScale;
             return (new Vector2(p.x - Math.Abs(s.x) / 2, p.y - Math.Abs(s.y) / 2), new Vector2(p.x + Math.Abs(s.x) / 2, p.y + Math.Abs(s.y) / 2));
         }
-        public Bounds bounds { get { var b = Box(); return new Bounds((Vector3)((b.min + b.max) / 2), (Vector3)(b.max - b.min)); } }
     }
 
     public class BoxCollider : Collider
@@ -71,27 +67,6 @@ namespace UnityEngine
             Vector3 c = transform.TransformPoint(center), s = Vector3.Scale(size, transform.lossyScale);
             return (new Vector2(c.x - Math.Abs(s.x) / 2, c.y - Math.Abs(s.y) / 2), new Vector2(c.x + Math.Abs(s.x) / 2, c.y + Math.Abs(s.y) / 2));
         }
-    }
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override (Vector2 min, Vector2 max) Box()
-        {
-            Vector3 c = transform.TransformPoint(center); float r = radius * Math.Abs(transform.lossyScale.x);
-            return (new Vector2(c.x - r, c.y - r), new Vector2(c.x + r, c.y + r));
-        }
-    }
-    public class MeshCollider : Collider { }
-    public class CapsuleCollider : BoxCollider { }
-
-    public struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents => size * 0.5f;
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
     }
 
     public class Rigidbody : Component
@@ -112,7 +87,6 @@ namespace UnityEngine
         public float angularDrag = 0.05f;
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) =>
             angularVelocity += mode == ForceMode.Force ? torque * Time.fixedDeltaTime / mass : mode == ForceMode.Impulse ? torque / mass : torque;
-        public void MovePosition(Vector3 p) => transform.position = p;
     }
 
     public static class Physics
@@ -123,14 +97,13 @@ namespace UnityEngine
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { ignored[a, b] = ignore; ignored[b, a] = ignore; }
-        public static bool GetIgnoreLayerCollision(int a, int b) => ignored[a, b];
         internal static void Reset() { Array.Clear(ignored, 0, ignored.Length); touching.Clear(); }
 
         static IEnumerable<Collider> Live() =>
             World.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled && !c.destroyed);
 
         /// <summary>The first box along the ray in x/y, within the distance and the mask; a box that holds the origin is not hit.</summary>
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             hit = default;
             Vector3 d = direction.normalized;
@@ -138,7 +111,7 @@ namespace UnityEngine
             bool found = false;
             foreach (Collider c in Live())
             {
-                if ((layerMask & 1 << c.gameObject.layer) == 0 || (q == QueryTriggerInteraction.Ignore && c.isTrigger)) continue;
+                if ((layerMask & 1 << c.gameObject.layer) == 0) continue;
                 var (min, max) = c.Box();
                 if (origin.x >= min.x && origin.x <= max.x && origin.y >= min.y && origin.y <= max.y) continue;
                 float tmin = 0, tmax = best;
@@ -163,8 +136,6 @@ namespace UnityEngine
         }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Raycast(origin, direction, out _, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
         public static bool Linecast(Vector3 a, Vector3 b, int layerMask = DefaultRaycastLayers) => Raycast(a, b - a, out _, (b - a).magnitude, layerMask);
         public static bool Linecast(Vector3 a, Vector3 b, out RaycastHit hit, int layerMask = DefaultRaycastLayers) => Raycast(a, b - a, out hit, (b - a).magnitude, layerMask);
 
@@ -219,9 +190,4 @@ namespace UnityEngine
         }
     }
 
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-    }
 }

@@ -226,9 +226,11 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+        /// <summary>A component type by name, from the loaded assemblies and the game's script assembly (Unity's "Assembly-CSharp").</summary>
         internal static Type FindType(string name)
         {
             if (types.TryGetValue(name, out Type t)) return t;
+            try { AppDomain.CurrentDomain.Load("Assembly-CSharp"); } catch (System.IO.FileNotFoundException) { }
             t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return Type.EmptyTypes; } })
                 .FirstOrDefault(x => (x.Name == name || x.FullName == name) && typeof(Component).IsAssignableFrom(x));
             return types[name] = t;

@@ -23,22 +23,15 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-    }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
         public bool allowSceneActivation = true;
     }
 
     public static class World
     {
-        class Invocation { public MonoBehaviour target; public string method; public float at, repeat; }
+        class Invocation { public MonoBehaviour target; public string method; public float at; }
 
         public static readonly List<GameObject> Objects = new List<GameObject>();
         internal static bool BuildingAsset;
@@ -110,8 +103,8 @@ namespace UnityEngine
                     foreach (Component c in t.gameObject.components.ToList()) Wake(c);
         }
 
-        internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat) =>
-            invokes.Add(new Invocation { target = mb, method = method, at = Time.time + time, repeat = repeat });
+        internal static void AddInvoke(MonoBehaviour mb, string method, float time) =>
+            invokes.Add(new Invocation { target = mb, method = method, at = Time.time + time });
         internal static void CancelInvoke(MonoBehaviour mb, string method) => invokes.RemoveAll(i => i.target == (object)mb && (method == null || i.method == method));
         internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.target == (object)mb && (method == null || i.method == method));
 
@@ -140,7 +133,6 @@ namespace UnityEngine
                 object y = e.Current;
                 if (y is IEnumerator inner) { c.stack.Push(inner); continue; }
                 if (y is WaitForSeconds w) waits[c] = Time.time + w.seconds;
-                else if (y is WaitForSecondsRealtime r) waits[c] = -(Time.realtimeSinceStartup + r.seconds);
                 else if (y is Coroutine other && !other.done) { waits[c] = float.NaN; pendingOn[c] = other; }
                 return;
             }
@@ -213,7 +205,7 @@ namespace UnityEngine
             foreach (Invocation i in invokes.Where(i => i.at <= Time.time).OrderBy(i => i.at).ToList())
             {
                 if (!invokes.Contains(i)) continue;
-                if (i.repeat > 0) i.at += i.repeat; else invokes.Remove(i);
+                invokes.Remove(i);
                 if (i.target) Call(i.target, i.method);
                 else invokes.Remove(i);
             }
@@ -224,7 +216,7 @@ namespace UnityEngine
                 if (waits.TryGetValue(c, out float until))
                 {
                     if (float.IsNaN(until)) { if (!pendingOn[c].done) continue; pendingOn.Remove(c); }
-                    else if (until >= 0 ? Time.time < until : Time.realtimeSinceStartup < -until) continue;
+                    else if (Time.time < until) continue;
                     waits.Remove(c);
                 }
                 Advance(c);
@@ -266,7 +258,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; private set; }

@@ -8,10 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class tk2dSpriteCollectionData : MonoBehaviour
-{
-    public string[] spriteNames = new string[0];
-}
+public class tk2dSpriteCollectionData : MonoBehaviour { }
 
 public class tk2dSpriteDefinition
 {
@@ -38,21 +35,14 @@ public class tk2dBaseSprite : MonoBehaviour
     public tk2dSpriteDefinition CurrentSprite => new tk2dSpriteDefinition { name = spriteName };
     public void SetSprite(string name) => spriteName = name;
     public void SetSprite(tk2dSpriteCollectionData collection, string name) { Collection = collection; spriteName = name; }
-    public void SetSprite(int id) => spriteName = id.ToString();
-    public int spriteId => Collection != null ? Array.IndexOf(Collection.spriteNames, spriteName) : 0;
 }
 
 public class tk2dSprite : tk2dBaseSprite { }
-public class tk2dSlicedSprite : tk2dBaseSprite { }
-public class tk2dTiledSprite : tk2dBaseSprite { }
 
 [Serializable]
 public class tk2dSpriteAnimationFrame
 {
     public bool triggerEvent;
-    public string eventInfo = "";
-    public int eventInt;
-    public float eventFloat;
 }
 
 [Serializable]
@@ -66,7 +56,6 @@ public class tk2dSpriteAnimationClip
     public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
     public bool loops => wrapMode == WrapMode.Loop || wrapMode == WrapMode.LoopSection || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.RandomLoop;
     public float Length => frames.Length / fps;
-    public tk2dSpriteAnimationFrame GetFrame(int i) => frames[i];
 }
 
 public class tk2dSpriteAnimation : MonoBehaviour
@@ -96,11 +85,8 @@ public class tk2dSpriteAnimator : MonoBehaviour
     [NonSerialized] readonly Dictionary<string, tk2dSpriteAnimationClip> placeholders = new Dictionary<string, tk2dSpriteAnimationClip>();
 
     public bool Paused { get; set; }
-    public bool Playing => playing;
     public tk2dSpriteAnimationClip CurrentClip => current;
     public tk2dBaseSprite Sprite => GetComponent<tk2dBaseSprite>();
-    public int CurrentFrame => current == null ? 0 : Math.Min(lastFrame < 0 ? 0 : lastFrame, Math.Max(0, current.frames.Length - 1));
-    public float ClipFps => current?.fps ?? 0;
 
     public tk2dSpriteAnimationClip GetClipByName(string name)
     {
@@ -125,8 +111,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         if (clip == current && playing) return;
         PlayFromFrame(clip, 0);
     }
-    public void PlayFromFrame(int frame) => PlayFromFrame(current, frame);
-    public void PlayFromFrame(string name, int frame) => PlayFromFrame(GetClipByName(name), frame);
     public void PlayFromFrame(tk2dSpriteAnimationClip clip, int frame)
     {
         current = clip;
@@ -137,8 +121,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         FireEvents(frame);
     }
     public void Stop() => playing = false;
-    public void Pause() => Paused = true;
-    public void Resume() => Paused = false;
     public bool IsPlaying(string name) => playing && current != null && current.name == name;
     public bool IsPlaying(tk2dSpriteAnimationClip clip) => playing && current == clip;
 
@@ -181,7 +163,6 @@ public class tk2dCamera : MonoBehaviour
     public int nativeHeight = 720;
     public float ZoomFactor = 1f;
     internal float HalfHeight => nativeHeight / 2f / pixelsPerMeter / ZoomFactor;
-    public Camera ScreenCamera => GetComponent<Camera>();
 }
 
 [Serializable]
@@ -207,6 +188,4 @@ public class tk2dTileMap : MonoBehaviour
         int i = y * width + x;
         return i < t.Length ? t[i] : -1;
     }
-    public void SetTile(int x, int y, int layer, int tile) { if (layer < Layers.Length && y * width + x < Layers[layer].tiles.Length) Layers[layer].tiles[y * width + x] = tile; }
-    public void Build() { }
 }

@@ -35,7 +35,8 @@ public class KeybindingsControllerScript : GUIParentScript
 	{
 		this.text_setkey.enabled = this.text_setting != null;
 		int row = System.Array.IndexOf(new Text[] { this.text_jump, this.text_float, this.text_action, this.text_death }, this.text_setting);
-		KeyCode key = PlayerConfig.m_instance.CheckTriggers() != 0 ? PlayerConfig.m_instance.CheckTriggers() : this.PressedKey();
+		KeyCode key = row < 0 ? 0 : PlayerConfig.m_instance.CheckTriggers();
+		if (row >= 0 && key == 0) { key = this.PressedKey(); }
 		CONTROL_TYPE cont = PlayerConfig.m_instance.getPluggedInController();
 		if (row < 0 || key == 0 || PlayerConfig.m_instance.getIcon(cont, key) == null)
 		{

@@ -137,7 +137,7 @@ public class KeybindingsUIScript : GUIParentScript
     {
         text_setkey.enabled = text_setting != null;
         int row = System.Array.IndexOf(new Text[] { text_left, text_right, text_up, text_down, text_jump, text_float, text_action, text_death }, text_setting);
-        KeyCode key = PressedKey();
+        KeyCode key = row < 0 ? 0 : PressedKey();
         if (row < 0 || key == 0 || PlayerConfig.m_instance.getIcon(CONTROL_TYPE.KEYBOARD, key) == null)
             return;
         SetKey(images[row], key);

@@ -188,9 +188,9 @@ public class MainScript : MonoBehaviour
 
         // load all achievements here
         initSaveHandlers();
-        // The slots must be filled before one is selected. The achievement handler is created
-        // afterwards.
-        setSaveHandler(0);
+        // The slots must be filled before one is selected: the slot chosen in the menu (saveID)
+        // stays selected from scene to scene. The achievement handler is created afterwards.
+        setSaveHandler(saveID);
         achievementHandler = new Achievement();
         achievementHandler.init();
     }

@@ -87,6 +87,21 @@ public class MenuTests
     }
 
     [Fact]
+    public void ChosenSlot_KeepsTheRunOfTheNextScene()
+    {
+        MenuScene.Load("World_hub");
+        string data = Application.dataPath;
+        MenuScene.Press(KeyCode.A, KeyCode.Return, KeyCode.DownArrow, KeyCode.Return);
+        SceneManager.LoadNow("Purple_02");
+        MarioScript hue = Play.Level("Purple_02", fresh: false);
+        Play.Frames(2);
+        MainScript.m_instance.pixiesCollected = 2;
+        hue.ExitLevel();
+        Assert.Equal(2, SaveScript.Load(Path.Combine(data, "save1")).GetNormalPigments("Purple_02"));
+        Assert.False(File.Exists(Path.Combine(data, "save0")));
+    }
+
+    [Fact]
     public void Feats_InTheDemoOpenTheStorePage()
     {
         MainMenuScript menu = MenuScene.Load("World_hub");

@@ -21,6 +21,7 @@ static class Play
         Log.Clear();
         Debug.Sink = Log.Add;
         Application.isEditor = false;
+        MainScript.saveID = 0;
         Application.dataPath = Path.Combine(Path.GetTempPath(), "hue-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Application.dataPath);
         SceneManager.ScenesFolder = null;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Plays Unity's part for a player: loads the named scene, steps frames at a fixed 1/60 s and
-/// reads typed commands (hold/release/press KEY, wait N, show, quit). Prints scene loads, the
+/// reads typed commands (hold/release/press KEY, click NAME, pad NAME, wait N, show, quit). Prints scene loads, the
 /// game's log lines and, on show, the active scene, the player's position and the UI texts and the images with a sprite shown (with their colour where it is not white).
 /// </summary>
 static class Host
@@ -41,8 +41,9 @@ static class Host
                 case "wait": Frames(w.Length > 1 && int.TryParse(w[1], out int n) ? n : 1); break;
                 case "show": Show(); break;
                 case "click": Click(w); break;
+                case "pad": Input.pad = string.Join(" ", w.Skip(1)); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? commands: hold KEY, release KEY, press KEY, click NAME, wait N, show, quit"); break;
+                default: Console.WriteLine("? commands: hold KEY, release KEY, press KEY, click NAME, pad NAME, wait N, show, quit"); break;
             }
         }
         Console.WriteLine("quit");

@@ -43,7 +43,7 @@ public class PlayerConfig : MonoBehaviour {
    /// </summary>
    public static int[,] defaults =
                     { { 32, 115, 304, 113, 27, 273, 274, 276, 275 },
-                      { 330, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button7, 0, 0, 0, 0 },
+                      { (int)KeyCode.Joystick1Button0, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button7, 0, 0, 0, 0 },
                       { (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button0, (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button4, 0, 0, 0, 0 },
                       { (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button0, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button6, 0, 0, 0, 0 },
                       { (int)KeyCode.Joystick1Button0, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button7, 0, 0, 0, 0 },

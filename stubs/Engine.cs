@@ -1,6 +1,6 @@
 // Stand-in for Unity's services: Debug, Application, Screen, PlayerPrefs, Resources, Input,
 // SceneManager, Cursor, QualitySettings. Plain code, not Unity's; the host sets what a player
-// would (keys held, the data folder, the scenes folder).
+// would (keys held, a pad plugged in, the data folder, the scenes folder).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -132,7 +132,7 @@ namespace UnityEngine
             now.UnionWith(pressed);
             pressed.Clear();
         }
-        internal static void Reset() { held.Clear(); pressed.Clear(); now.Clear(); last.Clear(); }
+        internal static void Reset() { held.Clear(); pressed.Clear(); now.Clear(); last.Clear(); pad = ""; }
 
         public static bool GetKey(KeyCode k) => now.Contains(k);
         public static bool GetKeyDown(KeyCode k) => now.Contains(k) && !last.Contains(k);
@@ -142,9 +142,11 @@ namespace UnityEngine
         public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
         public static bool anyKeyDown => now.Any(k => !last.Contains(k));
         public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
-        public static string[] GetJoystickNames() => new string[0];
+        /// <summary>The plugged-in pad's name, set by the host; empty: none. Its buttons are KeyCodes (Joystick1Button0...).</summary>
+        public static string pad = "";
+        public static string[] GetJoystickNames() => pad == "" ? new string[0] : new[] { pad };
 
-        /// <summary>The keyboard's axes: arrows give -1, 0 or 1; no pad is plugged in.</summary>
+        /// <summary>The keyboard's axes: arrows give -1, 0 or 1; a pad's sticks are not stood in.</summary>
         public static float GetAxis(string axis) =>
             axis == "Horizontal" ? (GetKey(KeyCode.RightArrow) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) ? 1 : 0)
             : axis == "Vertical" ? (GetKey(KeyCode.UpArrow) ? 1 : 0) - (GetKey(KeyCode.DownArrow) ? 1 : 0) : 0f;

@@ -78,6 +78,23 @@ public class KeybindingTests
     }
 
     [Fact]
+    public void PadPage_ARowClickedTwiceTakesThePadsButtonOnly()
+    {
+        MainMenuScript menu = MenuScene.Load("World_hub");
+        Input.pad = "Xbox 360 Controller";
+        MenuScene.Press(KeyCode.A, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
+        KeybindingsControllerScript page = menu.controllerScript;
+        Assert.Equal("Xbox 360 >", page.text_input_set.text);
+        Assert.Equal("GUI/Buttons/Xbox 360/360_A", page.image_jump.sprite.name);
+        page.text_jump.GetComponent<UnityEngine.UI.Button>().Click();
+        page.text_jump.GetComponent<UnityEngine.UI.Button>().Click();
+        MenuScene.Press(KeyCode.J, KeyCode.Joystick1Button3);
+        Assert.Equal(KeyCode.Joystick1Button3, PlayerConfig.m_instance.getJoystickKey(CONTROL_TYPE.XBOX_360, BUTTON.JUMP));
+        Assert.Equal((KeyCode)0, PlayerConfig.m_instance.getJoystickKey(CONTROL_TYPE.XBOX_360, BUTTON.FLOAT));
+        Assert.Null(page.image_float.sprite);
+    }
+
+    [Fact]
     public void TheGameReadsTheBindings()
     {
         string data = Play.NewWorld("Purple_01");

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Plays Unity's part for a player: loads the named scene, steps frames at a fixed 1/60 s and
 /// reads typed commands (hold/release/press KEY, click NAME, pad NAME, wait N, show, quit). Prints scene loads, the
-/// game's log lines and, on show, the active scene, the player's position and the UI texts and the images with a sprite shown (with their colour where it is not white).
+/// game's log lines and, on show, the active scene, the player's position and the UI texts and the images with a sprite shown (with their colour where it is not white) and the sounds playing.
 /// </summary>
 static class Host
 {
@@ -84,6 +84,8 @@ static class Host
             Console.WriteLine("  " + i.name + ": [" + i.sprite.name + "]" + Colour(i));
         foreach (tk2dBaseSprite s in UnityEngine.Object.FindObjectsOfType<tk2dBaseSprite>().Where(s => s.spriteName != "" && s.GetComponent<Renderer>() is Renderer r && r.isVisible))
             Console.WriteLine("  " + s.name + " " + s.transform.position + ": <" + s.spriteName + ">");
+        foreach (AudioSource a in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying))
+            Console.WriteLine("  sound " + a.name + " " + a.volume.ToString("0.00"));
     }
 
     static string Colour(Graphic g) => g.color.r == 1 && g.color.g == 1 && g.color.b == 1 ? "" : "  " + g.color;

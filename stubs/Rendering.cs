@@ -1,6 +1,7 @@
 // Stand-in for Unity's rendering and audio components: state that the game's code sets and reads
-// back. Nothing is drawn or played. A renderer is visible while its object's position lies in the
-// main camera's view, and its scripts hear OnBecameVisible / OnBecameInvisible. Plain code, not Unity's.
+// back. Nothing is drawn or played; an audio source that does not loop ends after its clip's
+// length. A renderer is visible while its object's position lies in the main camera's view, and
+// its scripts hear OnBecameVisible / OnBecameInvisible. Plain code, not Unity's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -114,10 +115,12 @@ namespace UnityEngine
         public bool mute;
         public bool playOnAwake = true;
         [NonSerialized] bool playing;
+        [NonSerialized] float playedAt;
         [NonSerialized] public int timesPlayed;
-        public bool isPlaying => playing;
+        /// <summary>A source that does not loop ends once its clip's length (1 s without a clip) has passed since Play.</summary>
+        public bool isPlaying => playing && (loop || Time.unscaledTime - playedAt < (clip != null ? clip.length : 1f));
         public float time;
-        public void Play() { playing = true; timesPlayed++; }
+        public void Play() { playing = true; playedAt = Time.unscaledTime; timesPlayed++; }
         public void Stop() => playing = false;
         public void Pause() => playing = false;
     }

@@ -139,7 +139,7 @@ public class ColorMusicSoundTests
     }
 
     [Fact]
-    public void Sound_JumpPlaysAtTheSetVolume()
+    public void Sound_JumpPlaysAtTheSetVolumeEachTime()
     {
         Play.NewWorld("Blue_01");
         PlayerPrefs.SetFloat("soundVolume", 0.4f);
@@ -149,6 +149,9 @@ public class ColorMusicSoundTests
         Assert.True(Sound("Jump").isPlaying);
         Assert.Equal(0.4f, Sound("Jump").volume);
         Assert.Equal(0.7f, AudioListener.volume);
+        Play.Seconds(3);
+        Play.Press(KeyCode.Space);
+        Assert.Equal(2, Sound("Jump").timesPlayed);
     }
 
     [Fact]

@@ -1390,14 +1390,14 @@ public class MarioScript : MonoBehaviour {
 	
 	/// <summary>
 	/// Runs when the Death animation ends. Dust levels end the run instead of respawning; boss
-	/// fights reload the scene.
+	/// fights and endless runs reload the scene.
 	/// </summary>
 	private void RespawnPlayer(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip clip) {
 		if(MainScript.m_instance.isDustLevel){
 			ExitLevel();
 			return;
 		}
-		if(isBossFight){
+		if(isBossFight || SceneManager.GetActiveScene().name.ToLower().Contains("endless")){
 			//restart level
 			SceneManager.LoadScene(SceneManager.GetActiveScene().name);
 		}

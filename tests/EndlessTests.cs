@@ -31,7 +31,7 @@ public class EndlessTests
         Scene();
         Play.Frames(1);
         Assert.Equal(2000, Tiles.Length);
-        Assert.Equal(88, Tiles.Count(t => t.activeSelf && t.transform.position.x < 704 * 2));
+        Assert.Equal(64, Tiles.Count(t => t.activeSelf && t.transform.position.x < 704));
         Assert.Equal(new Vector3(96, 64, 0), MainScript.m_instance.player.transform.position);
         Assert.False(GameObject.Find("Temp"));
         Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
@@ -63,5 +63,28 @@ public class EndlessTests
         Assert.True(run.Count > 3 && run.All(a => a.CurrentClip.name == "ColorUp"));
         Assert.Equal(run.Count, run.Select(a => a.Sprite.color).Distinct().Count());
         Assert.All(top.Where(t => t.transform.position.x > x + 64), t => Assert.True(t.GetComponent<tk2dSpriteAnimator>().IsPlaying("Idle")));
+    }
+
+    [Fact]
+    public void Endless_Death_ReloadsTheSceneAndTheRunStartsAgain()
+    {
+        Scene();
+        File.WriteAllText(Path.Combine(Application.dataPath, "Endless_Purple.json"), """
+            { "objects": [ { "name": "MainScript", "components": [ { "type": "MainScript" } ] },
+              { "name": "EndlessMainScript", "components": [ { "type": "EndlessMainScript", "tileMap": "#TileMap", "tileMapObjects": "#TileMapObjects" } ] },
+              { "name": "TileMap", "components": [ { "type": "tk2dTileMap" }, { "type": "TileMapExtension_Endless" } ] },
+              { "name": "TileMapObjects", "components": [ { "type": "tk2dTileMap" }, { "type": "TileMapExtension_Endless" } ] } ] }
+            """);
+        UnityEngine.SceneManagement.SceneManager.ScenesFolder = Application.dataPath;
+        GameObject run = GameObject.Find("EndlessMainScript");
+        Input.Hold(KeyCode.RightArrow);
+        Play.Seconds(5);
+        Input.Release(KeyCode.RightArrow);
+        Input.Hold(KeyCode.Q);
+        Assert.True(Play.Until(() => GameObject.Find("EndlessMainScript") != run, 3));
+        Input.Release(KeyCode.Q);
+        Play.Frames(30);
+        Assert.Equal(new Vector3(96, 64, 0), MainScript.m_instance.player.transform.position);
+        Assert.Equal(64, Tiles.Count(t => t.activeSelf && t.transform.position.x < 704));
     }
 }

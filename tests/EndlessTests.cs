@@ -2,25 +2,26 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class EndlessTests
 {
-    /// <summary>The endless scene: the MainScript object, the EndlessMainScript object with its two tile maps, and "Temp".
+    /// <summary>The endless scene, loaded from its file (a death loads it again): the MainScript object, the EndlessMainScript object with its two tile maps, and "Temp".
     /// The game reads its rooms from Assets/EndlessPrefabs/ under the current folder: the host runs from the project root, and so do these tests.</summary>
     static void Scene()
     {
-        Play.NewWorld("Endless_Purple");
+        string dir = Play.NewWorld("Endless_Purple");
         for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
             if (Directory.Exists(Path.Combine(d.FullName, "Assets", "EndlessPrefabs"))) { Directory.SetCurrentDirectory(d.FullName); break; }
-        new GameObject("MainScript").AddComponent<MainScript>();
-        new GameObject("Temp");
-        var e = new GameObject("EndlessMainScript");
-        e.SetActive(false);
-        var endless = e.AddComponent<EndlessMainScript>();
-        endless.tileMap = new GameObject("TileMap", typeof(tk2dTileMap), typeof(TileMapExtension_Endless));
-        endless.tileMapObjects = new GameObject("TileMapObjects", typeof(tk2dTileMap), typeof(TileMapExtension_Endless));
-        e.SetActive(true);
+        File.WriteAllText(Path.Combine(dir, "Endless_Purple.json"), """
+            { "objects": [ { "name": "MainScript", "components": [ { "type": "MainScript" } ] }, { "name": "Temp" },
+              { "name": "EndlessMainScript", "components": [ { "type": "EndlessMainScript", "tileMap": "#TileMap", "tileMapObjects": "#TileMapObjects" } ] },
+              { "name": "TileMap", "components": [ { "type": "tk2dTileMap" }, { "type": "TileMapExtension_Endless" } ] },
+              { "name": "TileMapObjects", "components": [ { "type": "tk2dTileMap" }, { "type": "TileMapExtension_Endless" } ] } ] }
+            """);
+        SceneManager.ScenesFolder = dir;
+        SceneManager.LoadNow("Endless_Purple");
     }
 
     static GameObject[] Tiles => World.Objects.Where(g => g.name == "EndlessGroundPrefab(Clone)").ToArray();
@@ -69,13 +70,6 @@ public class EndlessTests
     public void Endless_Death_ReloadsTheSceneAndTheRunStartsAgain()
     {
         Scene();
-        File.WriteAllText(Path.Combine(Application.dataPath, "Endless_Purple.json"), """
-            { "objects": [ { "name": "MainScript", "components": [ { "type": "MainScript" } ] },
-              { "name": "EndlessMainScript", "components": [ { "type": "EndlessMainScript", "tileMap": "#TileMap", "tileMapObjects": "#TileMapObjects" } ] },
-              { "name": "TileMap", "components": [ { "type": "tk2dTileMap" }, { "type": "TileMapExtension_Endless" } ] },
-              { "name": "TileMapObjects", "components": [ { "type": "tk2dTileMap" }, { "type": "TileMapExtension_Endless" } ] } ] }
-            """);
-        UnityEngine.SceneManagement.SceneManager.ScenesFolder = Application.dataPath;
         GameObject run = GameObject.Find("EndlessMainScript");
         Input.Hold(KeyCode.RightArrow);
         Play.Seconds(5);

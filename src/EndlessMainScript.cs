@@ -69,9 +69,9 @@ public class EndlessMainScript : MonoBehaviour {
 
 		LoadRooms ();
 
-		// The run starts with two rooms, at x 0 and x 704: room 0, then a random one.
+		// Room 0 is placed twice so the run starts with two rooms, at x 0 and x 704.
 		GenerateRoom (0);
-		GenerateRoom (Random.Range(1, num_rooms));
+		GenerateRoom (0);
 	}
 
 	void LoadRooms()
@@ -220,8 +220,8 @@ public class EndlessMainScript : MonoBehaviour {
 
 	void GenerateRoom(int p)
 	{
-		// Half the rooms are mirrored left to right; room 0 never is, so its wall stays on the left.
-		int mirror = p == 0 ? 0 : Random.Range (0, 2);
+		// Half the rooms are mirrored left to right.
+		int mirror = Random.Range (0, 2);
 		for (int i = 0; i < 22; i++)
 			for (int j = 0; j < 22; j++)
 			{

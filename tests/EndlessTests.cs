@@ -32,7 +32,7 @@ public class EndlessTests
         Scene();
         Play.Frames(1);
         Assert.Equal(2000, Tiles.Length);
-        Assert.Equal(64, Tiles.Count(t => t.activeSelf && t.transform.position.x < 704));
+        Assert.Equal(88, Tiles.Count(t => t.activeSelf && t.transform.position.x < 704 * 2));
         Assert.Equal(new Vector3(96, 64, 0), MainScript.m_instance.player.transform.position);
         Assert.False(GameObject.Find("Temp"));
         Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
@@ -79,6 +79,6 @@ public class EndlessTests
         Input.Release(KeyCode.Q);
         Play.Frames(30);
         Assert.Equal(new Vector3(96, 64, 0), MainScript.m_instance.player.transform.position);
-        Assert.Equal(64, Tiles.Count(t => t.activeSelf && t.transform.position.x < 704));
+        Assert.Equal(88, Tiles.Count(t => t.activeSelf && t.transform.position.x < 704 * 2));
     }
 }

@@ -44,6 +44,8 @@ public class ChaserScript : MonoBehaviour {
 	
     void Update()
     {
+        // A dead skull's collider is off, which sends no exit, so it leaves the list here.
+        collisions.RemoveAll(ob => (bool)ob && !ob.GetComponent<Collider>().enabled);
         if (collisions.Count > 0)
         {
             foreach (GameObject ob in collisions)

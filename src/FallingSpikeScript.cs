@@ -73,8 +73,9 @@ public class FallingSpikeScript : MonoBehaviour {
 				Debug.DrawLine (transform.position, rayHit.point, Color.magenta);
 			}
 			
-			// Falls only over ground or once falling. Landing uses rayHit alone, the left-hand
-			// ray.
+			// Falls only over ground or once falling. Landing uses rayHit, the left-hand ray, or
+			// the right-hand one where the left missed.
+			if (rayHit.collider == null) rayHit = rayHit2;
 			if ((rayHit.collider != null && rayHit.collider.gameObject.layer == MainScript.LAYER_GROUND) ||
 				(rayHit2.collider != null && rayHit2.collider.gameObject.layer == MainScript.LAYER_GROUND) ||
 				isFalling ||

@@ -96,10 +96,11 @@ public class LiftScript : MonoBehaviour {
         if (mainScript.player.parentPlatform == transform)
         {
 
-            // Probes start 16 units to each side and 16 ahead along liftDir, about the lift's
-            // edges, and look 2 units for ground so the lift stops at walls.
-            Vector3 offset_right = transform.position + Vector3.right * 16;
-            Vector3 offset_left = transform.position + Vector3.left * 16;
+            // Probes start 16 units to each side across liftDir and 16 ahead along it, about the
+            // lift's edges, and look 2 units for ground so the lift stops at walls.
+            Vector3 side = moveHorz ? Vector3.up : Vector3.right;
+            Vector3 offset_right = transform.position + side * 16;
+            Vector3 offset_left = transform.position - side * 16;
 
             offset_right += liftDir * 16;
             offset_left += liftDir * 16;

@@ -71,6 +71,9 @@ public class MerpScript : MonoBehaviour {
 						}
 						Flip ();
 					}
+				} else {
+					// Nothing ahead in range: open space, so keep walking.
+					transform.Translate (-Vector3.right * Time.deltaTime * rate);
 				}
 				
 				// check if ledge
@@ -79,6 +82,9 @@ public class MerpScript : MonoBehaviour {
 					if (rayHit.distance > 16.0f) {
 						Flip();
 					}
+				} else {
+					// No ground below in range: a pit, so turn.
+					Flip();
 				}
 			}
 
@@ -99,6 +105,8 @@ public class MerpScript : MonoBehaviour {
 						}
 						Flip ();
 					}
+				} else {
+					transform.Translate (Vector3.right * Time.deltaTime * rate);
 				}
 				
 				// check if ledge
@@ -107,6 +115,8 @@ public class MerpScript : MonoBehaviour {
 					if (rayHit.distance > 16.0f) {
 						Flip();
 					}
+				} else {
+					Flip();
 				}
 			}
 		}

@@ -172,7 +172,8 @@ namespace UnityEngine
                     if (Overlap(a, b)) now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
                 }
             foreach (var p in now) Send(p, touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
-            foreach (var p in touching.Where(p => !now.Contains(p)).ToList()) Send(p, "OnTriggerExit");
+            // As in Unity, a pair whose collider was disabled, deactivated or destroyed gets no exit.
+            foreach (var p in touching.Where(p => !now.Contains(p) && all.Contains(p.Item1) && all.Contains(p.Item2)).ToList()) Send(p, "OnTriggerExit");
             touching.Clear();
             touching.UnionWith(now);
         }

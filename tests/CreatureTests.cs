@@ -177,6 +177,16 @@ public class CreatureTests
         Assert.InRange(merp.position.x, -185, -183);
         Assert.True(Play.Until(() => !merp.GetComponent<tk2dSprite>().FlipX, 5));
         Assert.InRange(merp.position.x, -17, -15);
+
+        // no wall in sight, and a pit with no ground below past the ledge's left end (the level's ground ends at x -4000)
+        Level(Creature("Merp", -4100, 80, """{ "type": "MerpScript", "layers": { "value": 65792 } }""", Clips("Merp_Walking")) + "," + """
+            { "name": "Ledge", "layer": "Ground", "position": [-4100, 32, 0], "components": [ { "type": "BoxCollider", "size": [200, 64, 1] } ] }
+            """, hueX: 1000);
+        merp = Find("Merp").transform;
+        Assert.True(Play.Until(() => merp.GetComponent<tk2dSprite>().FlipX, 3));
+        Assert.InRange(merp.position.x, -4185, -4183);
+        Assert.True(Play.Until(() => !merp.GetComponent<tk2dSprite>().FlipX, 5));
+        Assert.InRange(merp.position.x, -4017, -4015);
     }
 
     [Fact]
@@ -203,6 +213,26 @@ public class CreatureTests
         Play.Frames(1);
         Assert.False(chaser.GetComponent<Renderer>().enabled);
         Assert.False(hue.IsDead());
+    }
+
+    static string Skull(string name, int x) => Creature(name, x, 100, """
+        { "type": "BoxCollider", "size": [24, 24, 1], "isTrigger": true }, { "type": "Rigidbody", "isKinematic": true },
+        { "type": "ChaserScript", "vanish": "#NAME/P", "particles1": "#NAME/P", "particles2": "#NAME/P" }
+        """.Replace("NAME", name), more: """ "layer": "Monster", "children": [ { "name": "P", "components": [ { "type": "ParticleSystem" } ] } ], """);
+
+    [Fact]
+    public void Chasers_PushEachOtherApart_ADeadOneNoLonger()
+    {
+        Level(Skull("ChaserA", 0) + "," + Skull("ChaserB", 12), hueX: 1000);
+        Transform b = Find("ChaserB").transform;
+        Play.Frames(3);
+        Assert.True(b.position.x > 12);
+
+        Find("ChaserA").GetComponent<ChaserScript>().kill();
+        Play.Frames(2);
+        float x = b.position.x;
+        Play.Seconds(1);
+        Assert.Equal(x, b.position.x);
     }
 
     [Fact]

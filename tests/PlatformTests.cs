@@ -42,6 +42,14 @@ public class PlatformTests
 
         DieAndRespawn(hue);
         Assert.Equal(100, lift.transform.position.y);
+
+        // a lift to the right stops at a wall 16 units past its right edge
+        Level(300, 130);
+        lift = Thing("Lift", new Vector3(300, 100, 0), new Vector3(32, 16, 1), MainScript.LAYER_GROUND, false, typeof(LiftScript));
+        lift.GetComponent<LiftScript>().moveHorz = true;
+        Play.Box("Wall", new Vector3(348, 200, 0), new Vector3(32, 400, 1), MainScript.LAYER_GROUND);
+        Play.Seconds(3);
+        Assert.InRange(lift.transform.position.x, 314, 316);
     }
 
     [Fact]
@@ -75,6 +83,15 @@ public class PlatformTests
         Assert.Equal(16, spike.transform.position.y, 3);
         Assert.True(Play.Until(() => anim.IsPlaying("Respawn"), 1));
         Assert.Equal(200, spike.transform.position.y);
+
+        // over the ground's left end (x -4000): its left ray misses, its right one finds the player, then the ground
+        hue = Level(-3990);
+        spike = Thing("FallingSpike", new Vector3(-3994, 200, 0), new Vector3(24, 32, 1), MainScript.LAYER_DEATH, true, typeof(FallingSpikeScript));
+        spike.GetComponent<FallingSpikeScript>().collidesWithOneWayPlatforms = true;
+        Assert.True(Play.Until(() => hue.IsDead(), 4));
+        Assert.True(Play.Until(() => spike.GetComponent<tk2dSpriteAnimator>().IsPlaying("Ground"), 1));
+        Assert.Equal(16, spike.transform.position.y, 3);
+        Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
     }
 
     [Fact]

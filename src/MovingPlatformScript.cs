@@ -56,20 +56,21 @@ public class MovingPlatformScript : MonoBehaviour
 			if (diffX > 0) {
 				direction = Vector3.right;
 				if (position >= diffX) {
-					// Snapping to the waypoint on overshoot stops drift. With speed 20 and
-					// deltaTime 0.1, a step of 2 past a gap of 1.5 lands exactly on it.
-					transform.position = toPosition;
+					// Snapping to the waypoint's x on overshoot stops drift. With speed 20 and
+					// deltaTime 0.1, a step of 2 past a gap of 1.5 lands exactly on it. The
+					// route goes on once y is there too.
+					transform.position = new Vector3(toPosition.x, transform.position.y, transform.position.z);
 					position = diffX;
 					flag = false;
-					updateRoute ();
+					if (AlmostEquals (diffY, 0f, 0.001f)) updateRoute ();
 				}
 			} else {
 				direction = Vector3.left;
 				if (position >= -diffX) {
-					transform.position = toPosition;
+					transform.position = new Vector3(toPosition.x, transform.position.y, transform.position.z);
 					position = diffX;
 					flag = false;
-					updateRoute ();
+					if (AlmostEquals (diffY, 0f, 0.001f)) updateRoute ();
 				}
 			}
 		} else if (!AlmostEquals (diffY, 0f, 0.001f)) {

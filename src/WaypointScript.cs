@@ -16,10 +16,14 @@ public class WaypointScript : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		// Registration order follows Start order, which sets the cycle order. The static list is
-		// never cleared here.
+		// Registration order follows Start order, which sets the cycle order. A waypoint leaves
+		// the static list when it is destroyed, as on a scene load.
 		wayPoints.Add (this);
 		currentWaypoint = 0;
+	}
+
+	void OnDestroy () {
+		wayPoints.Remove (this);
 	}
 	
 	// Update is called once per frame

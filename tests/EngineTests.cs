@@ -13,6 +13,10 @@ public class EngineTests
         var p2 = Platform("MovingPlatform2 1", new Vector3(700, 300, 0));
         var p3 = Platform("MovingPlatform3 1", new Vector3(400, 50, 0));
         new GameObject("Scene").AddComponent<Scene>().sceneNumber = 1;
+        var p4 = Platform("Loop", new Vector3(1500, 400, 0));
+        p4.addRoute(Vector3.right, 100); p4.addRoute(Vector3.up, 100); p4.addRoute(Vector3.left, 50); p4.addRoute(Vector3.down, 50);
+        p4.loops = true;
+        p4.initFlag = true;
 
         Play.Seconds(1);
         Assert.Equal(50, p1.transform.position.y);
@@ -31,6 +35,9 @@ public class EngineTests
         Assert.True(Play.Until(() => p3.transform.position == new Vector3(400, 150, 0), 20));
         Assert.True(Play.Until(() => p3.transform.position == new Vector3(400, 50, 0), 20));
         Assert.True(Play.Until(() => p3.transform.position == new Vector3(500, 50, 0), 20));
+        // looping back from (1550, 450) to its first waypoint (1600, 400): along x, then y
+        Assert.True(Play.Until(() => p4.transform.position == new Vector3(1600, 450, 0), 20));
+        Assert.True(Play.Until(() => p4.transform.position == new Vector3(1600, 400, 0), 20));
     }
 
     [Fact]
@@ -76,6 +83,21 @@ public class EngineTests
         Assert.Equal("Purple_01", SceneManager.GetActiveScene().name);
         Play.Seconds(0.1f);
         Assert.Equal("Demo_purple", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void Waypoints_AfterASceneLoadCycleThroughTheNewScenesOnly()
+    {
+        PlatformTests.Level();
+        new GameObject("Waypoint").AddComponent<WaypointScript>();
+        Play.Frames(1);
+        SceneManager.LoadNow("Purple_02");
+        foreach (int x in new[] { 100, 200 })
+            new GameObject("Waypoint").AddComponent<WaypointScript>().transform.position = new Vector3(x, 0, 0);
+        Play.Frames(1);
+        WaypointScript.spawnAtWaypoint = true;
+        Assert.Equal(new Vector3(200, 0, 0), WaypointScript.getWaypointRespawnLoc(true));
+        Assert.Equal(new Vector3(100, 0, 0), WaypointScript.getWaypointRespawnLoc(true));
     }
 
     static MovingPlatformScript Platform(string name, Vector3 at)

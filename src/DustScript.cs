@@ -132,6 +132,7 @@ public class DustScript : MonoBehaviour
         }
         
         mainScript.dust.Remove(this);
+        Destroy(orbitPivot);
         Destroy(gameObject);
     }
 }

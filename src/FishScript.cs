@@ -99,14 +99,15 @@ public class FishScript : MonoBehaviour {
 		{
 			bool isInverted = false;
 			
-			// Past the target already, so it keeps moving rather than slow down short of it.
+			// Past the target already (the speed-up carried it there), so it slows down and
+			// turns at once.
 			if ((moveDir == Vector3.left && orbitPivot.transform.position.x < toLoc.x) ||
 				(moveDir == Vector3.right && orbitPivot.transform.position.x > toLoc.x))
 			{
 				isInverted = true;
 			}
 			
-			if (Vector3.Distance(orbitPivot.transform.position, toLoc) > decelDist || isInverted)
+			if (Vector3.Distance(orbitPivot.transform.position, toLoc) > decelDist && !isInverted)
 			{
 				orbitPivot.transform.Translate((moveDir*currentSpeed*Time.deltaTime), Space.World);
 			}

@@ -138,7 +138,7 @@ public class FrogScript : MonoBehaviour
 
             float xDiff = baseSpeed * Time.deltaTime;
 
-			Vector3 newLoc = new Vector3(transform.position.x + xDiff, transform.position.y+yDiff, transform.position.z);
+			Vector3 newLoc = new Vector3(transform.position.x + (sprite.FlipX ? xDiff : -xDiff), transform.position.y+yDiff, transform.position.z);
 
 			Vector3 wayPoint = anchor2;
 			Vector3 direction = Vector3.right;
@@ -263,8 +263,8 @@ public class FrogScript : MonoBehaviour
 		shouldEmitDPs = true;
 		emittedDPTime = -1;
 
-		// Restores the facing from the anchor order after a respawn.
-		if( anchor1.x > anchor2.x ) {
+		// Restores the facing that Start gave after a respawn.
+		if( !jumpsRightFirst ) {
 			sprite.FlipX = true;
 		} else {
 			sprite.FlipX = false;

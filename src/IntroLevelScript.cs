@@ -32,8 +32,9 @@ public class IntroLevelScript : MonoBehaviour
 				return;
 			}
 		}
-		// index starts at 0 and is reset to 1, 2, 3 each frame, so each slot of events is only
-		// ever set true once and never cleared. Shakes come at 5 s and 10 s.
+		// index is set to 0, 1, 2, 3 each frame, so each slot of events is only ever set true once
+		// and never cleared. Shakes come at 5 s and 10 s.
+		this.index = 0;
 		if ((!this.events[this.index]) && Time.timeSinceLevelLoad > 5f)
 		{
 			this.cameraScript.Shake(7f, 1f);

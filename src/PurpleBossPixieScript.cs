@@ -241,6 +241,7 @@ public class PurpleBossPixieScript : MonoBehaviour {
             // timer may already have expired when raising starts.
             if(time - lastAttackedTime > killTime)
             {
+                Destroy(orbitPivot);
                 Destroy(gameObject);
             }
         }
@@ -319,6 +320,7 @@ public class PurpleBossPixieScript : MonoBehaviour {
             Destroy(particles_fire.gameObject, 5);
         }
 
+        Destroy(orbitPivot);
         Destroy(gameObject);
     }
 

@@ -112,6 +112,7 @@ public class ShadeSquidScript : MonoBehaviour
 
     public void kill()
     {
+        Destroy(orbitPivot);
         Destroy(gameObject);
     }
 

@@ -120,8 +120,8 @@ public class SpitterScript : MonoBehaviour {
 			pro.horz = isHorz;
 			pro.speed = speed;
 			pro.transform.parent = MarioScript.junk.transform;
-			// Moves the shot forward by the late time, in units, but not multiplied by speed.
-			pro.transform.Translate (correctDir * extra_delay);
+			// Moves the shot forward by the way it would have flown in the late time.
+			pro.transform.Translate (correctDir * extra_delay * speed);
 			pro.endLoc = wallLoc;
 			// Destroyed after 10 s even if it never passes its end point.
 			Destroy (pro.gameObject, 10.0f);

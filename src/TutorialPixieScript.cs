@@ -206,6 +206,8 @@ public class TutorialPixieScript : MonoBehaviour {
         orbitPivot.transform.position = currTrig.transform.position;
         currentSpeed = 0;
         sprite.FlipX = false;
-
+        // The legs brake as before the last leg again.
+        decelDist = 32;
+        stopDecelFactor = 3;
     }
 }

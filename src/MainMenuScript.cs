@@ -651,6 +651,9 @@ public class MainMenuScript : GUIParentScript
                 stage = (int)pages.Main;
         }
 
+        if (stage == (int)pages.Feats)
+            stage = (int)pages.Main;
+
         if (stage == (int)pages.Credits)
             stage = (int)pages.Main;
 

@@ -97,7 +97,7 @@ public class KeybindingsControllerScript : GUIParentScript
 	{
 		// The first click on an entry only selects it with a tick; a second click on the same
 		// entry begins rebinding, unless one is already in progress.
-		if (this.text_selection != text)
+		if (this.text_selection != text && !(text == this.text_apply && this.text_selection == this.text_reset))
 		{
 			this.text_selection = text;
 			MainScript.PlaySound("UI_tick", false, false);
@@ -136,13 +136,14 @@ public class KeybindingsControllerScript : GUIParentScript
 		sprite = PlayerConfig.m_instance.getIcon(BUTTON.JUMP);
 		if (sprite == null)
 		{
-			// A button without an icon is hidden by clearing its colour; the colour is not
+			// A button without an icon is hidden by clearing its colour; the colour is
 			// restored when an icon comes back.
 			this.image_jump.color = Color.clear;
 		}
 		else
 		{
 			this.image_jump.sprite = sprite;
+			this.image_jump.color = Color.white;
 		}
 		sprite = PlayerConfig.m_instance.getIcon(BUTTON.FLOAT);
 		if (sprite == null)
@@ -152,6 +153,7 @@ public class KeybindingsControllerScript : GUIParentScript
 		else
 		{
 			this.image_float.sprite = sprite;
+			this.image_float.color = Color.white;
 		}
 		sprite = PlayerConfig.m_instance.getIcon(BUTTON.ACTION);
 		if (sprite == null)
@@ -161,6 +163,7 @@ public class KeybindingsControllerScript : GUIParentScript
 		else
 		{
 			this.image_action.sprite = sprite;
+			this.image_action.color = Color.white;
 		}
 		sprite = PlayerConfig.m_instance.getIcon(BUTTON.SUICIDE);
 		if (sprite == null)
@@ -170,6 +173,7 @@ public class KeybindingsControllerScript : GUIParentScript
 		else
 		{
 			this.image_death.sprite = sprite;
+			this.image_death.color = Color.white;
 		}
 	}
 

@@ -220,9 +220,8 @@ public class KeybindingsUIScript : GUIParentScript
             if (!missing_set)
             {
 
-                // The profile saved is for the plugged-in controller, not necessarily the
-                // keyboard.
-                PlayerConfig.m_instance.saveControllerProfile(PlayerConfig.m_instance.getPluggedInController());
+                // The keyboard profile is saved, even with a controller plugged in.
+                PlayerConfig.m_instance.saveControllerProfile(CONTROL_TYPE.KEYBOARD);
 
                 updateOriginals();
             }
@@ -240,7 +239,7 @@ public class KeybindingsUIScript : GUIParentScript
     {
         // A first click on a different binding only moves the selection; a second click on the
         // same one starts setting it.
-        if (text_selection != text)
+        if (text_selection != text && !(text == text_apply && text_selection == text_reset))
         {
             text_selection = text;
             MainScript.PlaySound("UI_tick", false, false);

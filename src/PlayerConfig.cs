@@ -45,7 +45,7 @@ public class PlayerConfig : MonoBehaviour {
                     { { 32, 115, 304, 113, 27, 273, 274, 276, 275 },
                       { (int)KeyCode.Joystick1Button0, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button7, 0, 0, 0, 0 },
                       { (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button0, (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button4, 0, 0, 0, 0 },
-                      { (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button0, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button6, 0, 0, 0, 0 },
+                      { (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button0, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button4, 0, 0, 0, 0 },
                       { (int)KeyCode.Joystick1Button0, (int)KeyCode.Joystick1Button3, (int)KeyCode.Joystick1Button2, (int)KeyCode.Joystick1Button1, (int)KeyCode.Joystick1Button7, 0, 0, 0, 0 },
     };
 
@@ -81,7 +81,7 @@ public class PlayerConfig : MonoBehaviour {
         // that resetDefaultsByController and matchesDefaultsByController compare against.
         bindings = (int[,])defaults.Clone();
         // This must run after the Clone, because saved values overwrite the defaults cell by cell.
-        // Missing prefs read as 0, and 0 is skipped, so unsaved buttons keep their default.
+        // Missing prefs are skipped, so unsaved buttons keep their default.
         populateBindingsFromSavedPrefs();
     }
 
@@ -150,11 +150,10 @@ public class PlayerConfig : MonoBehaviour {
         {
             foreach (BUTTON butt in (BUTTON[])Enum.GetValues(typeof(BUTTON)))
             {
-                // GetInt returns 0 when the key is absent. A binding saved as 0 (cleared by
-                // setKey) is therefore also skipped here and comes back as the default after a
-                // restart.
+                // An absent key keeps the default. A binding saved as 0 (cleared by setKey) stays
+                // unbound after a restart.
                 int key  = PlayerPrefs.GetInt(getSaveValue(control,butt));
-                if (key != 0)
+                if (PlayerPrefs.HasKey(getSaveValue(control,butt)))
                     bindings[(int)control, (int)butt] = key;
             }
 
@@ -591,7 +590,7 @@ public class PlayerConfig : MonoBehaviour {
 
     /// <summary>
     /// Every button for the device is written, including 0 for unbound ones, so that they load back
-    /// as the default.
+    /// unbound.
     /// </summary>
     public void saveControllerProfile(CONTROL_TYPE cont)
     {

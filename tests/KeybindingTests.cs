@@ -92,6 +92,38 @@ public class KeybindingTests
         Assert.Equal(KeyCode.Joystick1Button3, PlayerConfig.m_instance.getJoystickKey(CONTROL_TYPE.XBOX_360, BUTTON.JUMP));
         Assert.Equal((KeyCode)0, PlayerConfig.m_instance.getJoystickKey(CONTROL_TYPE.XBOX_360, BUTTON.FLOAT));
         Assert.Null(page.image_float.sprite);
+
+        page.ClickedResetToDefaults();
+        page.ClickedResetToDefaults();
+        Assert.Equal("GUI/Buttons/Xbox 360/360_Y", page.image_float.sprite.name);
+        Assert.Equal(Color.white, page.image_float.color);
+    }
+
+    [Fact]
+    public void PadPage_AKeyTakenFromPauseStaysOffItAfterARestart()
+    {
+        MainMenuScript menu = MenuScene.Load("World_hub");
+        Input.pad = "Xbox 360 Controller";
+        MenuScene.Press(KeyCode.A, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
+        menu.controllerScript.text_jump.GetComponent<UnityEngine.UI.Button>().Click();
+        menu.controllerScript.text_jump.GetComponent<UnityEngine.UI.Button>().Click();
+        MenuScene.Press(KeyCode.Joystick1Button7, KeyCode.Escape);
+        MenuScene.Load("World_hub", Application.dataPath);
+        Assert.Equal(KeyCode.Joystick1Button7, PlayerConfig.m_instance.getJoystickKey(CONTROL_TYPE.XBOX_360, BUTTON.JUMP));
+        Assert.Equal((KeyCode)0, PlayerConfig.m_instance.getJoystickKey(CONTROL_TYPE.XBOX_360, BUTTON.PAUSE));
+    }
+
+    [Fact]
+    public void KeyboardPage_WithAPadPluggedIn_SavesTheKeyboardKeys()
+    {
+        KeybindingsUIScript page = Open();
+        MenuScene.Press(KeyCode.Escape);
+        Input.pad = "Xbox 360 Controller";
+        MenuScene.Press(KeyCode.Return);
+        Assert.True(page.gameObject.activeInHierarchy);
+        Set(page, page.text_jump, KeyCode.J);
+        MenuScene.Press(KeyCode.Escape);
+        Assert.Equal((int)KeyCode.J, PlayerPrefs.GetInt("keyb-JUMP"));
     }
 
     [Fact]

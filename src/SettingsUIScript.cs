@@ -105,8 +105,9 @@ public class SettingsUIScript : GUIParentScript {
 		original_music = music;
 		original_sfx = sfx;
 
-		// Resolution and fullscreen are only stored and applied outside the editor.
-		if(!Application.isEditor)
+		// Resolution and fullscreen are only stored and applied outside the editor, and only
+		// with a resolution of the list chosen.
+		if(!Application.isEditor && res_index != -1)
 		{
 			PlayerPrefs.SetInt("res_width",Screen.resolutions[res_index].width);
 			PlayerPrefs.SetInt("res_height",Screen.resolutions[res_index].height);

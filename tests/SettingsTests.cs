@@ -60,6 +60,18 @@ public class SettingsTests
     }
 
     [Fact]
+    public void Apply_WithAScreenSizeNotInTheList_StoresTheVolumes()
+    {
+        string data = Play.NewWorld("World_hub");
+        PlayerPrefs.SetInt("res_width", 1024);
+        PlayerPrefs.SetInt("res_height", 768);
+        Open(data);
+        MenuScene.Press(KeyCode.LeftArrow, KeyCode.Return);
+        Assert.True(MainMenuScript.m_instance.image_floppy_top.enabled);
+        Assert.Equal(0.65f, PlayerPrefs.GetFloat("masterVolume"), 4);
+    }
+
+    [Fact]
     public void Back_RestoresTheValuesThePanelOpenedWith()
     {
         SettingsUIScript settings = Open();

@@ -238,9 +238,9 @@ public class SoundHandlerScript : MonoBehaviour {
 			if (script.audioSource != null) {
 				if (script.audioSource.isPlaying) {
 					script.audioSource.volume -= p2 * Time.unscaledDeltaTime;
-					// Stops only once volume goes below zero; the source keeps the lowered volume
-					// until PlaySound resets it.
-					if (script.audioSource.volume < 0) {
+					// Stops once volume reaches zero; the source keeps the lowered volume until
+					// PlaySound resets it.
+					if (script.audioSource.volume <= 0) {
 						script.audioSource.Stop();	
 					}
 				}

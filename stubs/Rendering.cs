@@ -109,7 +109,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
+        float volumeValue = 1f;
+        public float volume { get => volumeValue; set => volumeValue = Mathf.Clamp01(value); }
         public float pitch = 1f;
         public bool loop;
         public bool mute;

@@ -185,6 +185,9 @@ public class ColorMusicSoundTests
         Assert.True(pixie.isPlaying);
         for (int i = 0; i < 40; i++) { MainScript.FadeSound("Pixie", 1.5f); Play.Frames(1); }
         Assert.False(pixie.isPlaying);
+        MainScript.PlaySound("Pixie", true);
+        for (int i = 0; i < 40; i++) { MainScript.FadeSound("Pixie", 1.5f); Play.Frames(1); }
+        Assert.False(pixie.isPlaying);
 
         sounds.LoadSounds("PurpleBossSoundsPrefab");
         hue.kill();

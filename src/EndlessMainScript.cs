@@ -14,7 +14,7 @@ public class EndlessMainScript : MonoBehaviour {
 	/// them.
 	/// </summary>
 	Vector3 vector_offset = new Vector3 (-5000, -5000, -5000);
-	string path = "Assets/EndlessPrefabs/";
+	string path = "EndlessPrefabs/";
 
 	/// <summary>
 	/// Width of one room: 22 tiles of 32 units each gives 704.
@@ -79,9 +79,10 @@ public class EndlessMainScript : MonoBehaviour {
 		//load the room information
 		for (int i = 0; i < num_rooms; i++)
 		{
-			// The name is the index padded to five digits, so room 3 reads "00003.dat".
+			// The name is the index padded to five digits, so room 3 reads "00003.dat", from the
+			// StreamingAssets folder (Assets/StreamingAssets in the editor), which a built player keeps.
 			string s = string.Format("{0,5}", i.ToString("D5"));
-			string text = File.ReadAllText(path + s + ".dat");
+			string text = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, path + s + ".dat"));
 			string[] blocks = text.Split(',');
 			
 			for (int x = 0; x < 22; x++)
@@ -285,7 +286,7 @@ public class EndlessMainScript : MonoBehaviour {
 		if (tile == 0 && room_count == 0)
 		{
 			//start pad
-			Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3 (x * 32, y  * 32, 0), Quaternion.identity);
+			Instantiate(Resources.Load("Prefabs/Hue/HuePrefab"), new Vector3 ((mirror ? 21 - x : x) * 32, y  * 32, 0), Quaternion.identity);
 		}
 	}
 

@@ -22,6 +22,7 @@ namespace UnityEngine
     public static class Application
     {
         public static string dataPath = Directory.GetCurrentDirectory();
+        public static string streamingAssetsPath => Path.Combine(Prefabs.AssetsRoot, "StreamingAssets");
         public static bool isEditor;
         public static int targetFrameRate = -1;
         public static bool quitRequested;

@@ -123,7 +123,7 @@ namespace UnityEngine
         // ---- files: prefabs under Assets/Resources, scenes in a folder the host names ----
 
         static string resourcesRoot;
-        /// <summary>The folder that holds Resources/ and EndlessPrefabs/ (Unity's Assets folder).</summary>
+        /// <summary>The folder that holds Resources/ and StreamingAssets/ (Unity's Assets folder).</summary>
         internal static string AssetsRoot
         {
             get

@@ -8,12 +8,12 @@ using Xunit;
 public class EndlessTests
 {
     /// <summary>The endless scene, loaded from its file (a death loads it again): the MainScript object, the EndlessMainScript object with its two tile maps, and "Temp".
-    /// The game reads its rooms from Assets/EndlessPrefabs/ under the current folder: the host runs from the project root, and so do these tests.</summary>
-    static void Scene()
+    /// The game reads its rooms from the streaming assets folder, whatever the current folder (a built player runs from its own); `seed` picks the rooms and their mirroring.</summary>
+    static void Scene(int seed = 1)
     {
         string dir = Play.NewWorld("Endless_Purple");
-        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-            if (Directory.Exists(Path.Combine(d.FullName, "Assets", "EndlessPrefabs"))) { Directory.SetCurrentDirectory(d.FullName); break; }
+        Directory.SetCurrentDirectory(dir);
+        UnityEngine.Random.InitState(seed);
         File.WriteAllText(Path.Combine(dir, "Endless_Purple.json"), """
             { "objects": [ { "name": "MainScript", "components": [ { "type": "MainScript" } ] }, { "name": "Temp" },
               { "name": "EndlessMainScript", "components": [ { "type": "EndlessMainScript", "tileMap": "#TileMap", "tileMapObjects": "#TileMapObjects" } ] },
@@ -36,6 +36,10 @@ public class EndlessTests
         Assert.Equal(new Vector3(96, 64, 0), MainScript.m_instance.player.transform.position);
         Assert.False(GameObject.Find("Temp"));
         Assert.DoesNotContain(Play.Log, l => l.Contains("Exception"));
+
+        Scene(2); // its first room is mirrored, and the start with it
+        Play.Frames(1);
+        Assert.Equal(new Vector3(21 * 32 - 96, 64, 0), MainScript.m_instance.player.transform.position);
     }
 
     [Fact]

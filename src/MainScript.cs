@@ -256,6 +256,7 @@ public class MainScript : MonoBehaviour
         {
             saveHandler = new SaveScript();
         }
+        saveHandler.Save(_savePath);
     }
 
     void Update()

@@ -106,6 +106,15 @@ public class SaveTests
         Assert.Equal(4, SaveScript.Load(Slot(0)).GetNormalPigments("Purple_01"));
     }
 
+    [Fact]
+    public void Quit_SavesTheSlot()
+    {
+        Play.NewWorld("Purple_02");
+        Main();
+        Application.Quit();
+        Assert.Contains(SaveScript.Load(Slot(0)).Levels, l => l.id == "Purple_02");
+    }
+
     // Rules the jobs rest on
 
     [Fact]

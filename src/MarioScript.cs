@@ -303,13 +303,13 @@ public class MarioScript : MonoBehaviour {
 		if (other.gameObject.layer == MainScript.LAYER_CHECKPOINT) {
 			if(!isFrozen && other.gameObject.name.Contains("Torch")){
 				TorchScript t = other.gameObject.GetComponent<TorchScript>();
-				float switchTime = t.hueBurnTime;
+				float burnTime = t.hueBurnTime;
 				if(t.IsBurning()){
-					fire(switchTime, t.color);
+					fire(burnTime, t.color);
 				}
 				if(onFire){
 					t.Ignite();
-					fire(switchTime, t.color);
+					fire(burnTime, t.color);
 				}
 				return;
 			}
@@ -1566,7 +1566,7 @@ public class MarioScript : MonoBehaviour {
 		}
 	}
 	
-	private void PlayInAir(tk2dSpriteAnimator sprite, tk2dSpriteAnimationClip clip) {
+	private void PlayInAir(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip clip) {
 		spriteAnimation.Play("InAir");
 		play_inair = true;
 	}
@@ -2022,11 +2022,11 @@ public class MarioScript : MonoBehaviour {
 	/// <summary>
 	/// Starts the portal move that Update applies on its next frame.
 	/// </summary>
-	internal void PortalTo(Vector3 vector3, float portTime) {
+	internal void PortalTo(Vector3 location, float portTime) {
 		var emit = runningEffect.emission;
 		emit.enabled = false;
 
-		portal_to_location = vector3;
+		portal_to_location = location;
 		mushroomPorting = true;
 		mushroomPortTime = Time.time;
         mushroomPortInit = true;

@@ -146,9 +146,9 @@ public class CameraScript : MonoBehaviour {
         // This measures the time between calls in milliseconds, stored in prevX, and prints only
         // gaps above moveDetailsCeiling.
         float difference = (Time.time - prevX)*1000;
-        string str2 = " " + useLateUpdate;
+        string updateMode = " " + useLateUpdate;
         if (Mathf.Abs((Time.time - prevX)*1000) > moveDetailsCeiling)
-            print(difference+str2);
+            print(difference+updateMode);
         prevX = Time.time;
     }
 
@@ -421,11 +421,11 @@ public class CameraScript : MonoBehaviour {
         CameraScript.m_instance.Shake(intensity, decay);
     }
 
-    internal void ForceToPosition(Vector3 vector3)
+    internal void ForceToPosition(Vector3 position)
     {
         shake_intensity = 0;
         // Resets the shake so the new position is not thrown off by a leftover random offset.
-        originPosition = new Vector3(vector3.x, vector3.y - yOffsetPlus, transform.position.z);
+        originPosition = new Vector3(position.x, position.y - yOffsetPlus, transform.position.z);
         transform.position = originPosition;
         if (scroll)
         {

@@ -494,14 +494,14 @@ public class MainScript : MonoBehaviour
 
     }
 
-    public static void PlaySound(string p, bool enableLoop = false, bool play_multiple = false)
+    public static void PlaySound(string soundName, bool enableLoop = false, bool play_multiple = false)
     {
-        SoundHandlerScript.m_instance.PlaySound(p,enableLoop,play_multiple);
+        SoundHandlerScript.m_instance.PlaySound(soundName,enableLoop,play_multiple);
     }
 
-    public static void StopSound(string p, bool disableLoop = false)
+    public static void StopSound(string soundName, bool disableLoop = false)
     {
-        SoundHandlerScript.m_instance.StopSound(p, disableLoop);
+        SoundHandlerScript.m_instance.StopSound(soundName, disableLoop);
     }
 
     public void muffleMusic(bool muffle)
@@ -609,9 +609,9 @@ public class MainScript : MonoBehaviour
         m_instance.saveHandler.Save(m_instance._savePath);
     }
 
-    internal static void FadeSound(string p1, float p2)
+    internal static void FadeSound(string soundName, float rate)
     {
-        SoundHandlerScript.m_instance.FadeSound(p1, p2);
+        SoundHandlerScript.m_instance.FadeSound(soundName, rate);
     }
 
     internal void CollectPendingPixies()

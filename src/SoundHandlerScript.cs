@@ -137,16 +137,16 @@ public class SoundHandlerScript : MonoBehaviour {
 	/// <summary>
 	/// Plays the sound
 	/// </summary>
-	/// <param name="p">Name of the sound.</param>
+	/// <param name="soundName">Name of the sound.</param>
 	/// <param name="enableLoop">If set to <c>true</c> loop.</param>
 	/// <param name="play_multiple">If set to <c>true</c> play multiple.</param>
-	public void PlaySound(string p, bool enableLoop = false, bool play_multiple = false) {
+	public void PlaySound(string soundName, bool enableLoop = false, bool play_multiple = false) {
 		// Unknown names are ignored silently; the error below is logged only when a name is in the
 		// bank but its source is gone.
-		if (soundBank.ContainsKey(p)) {
-			p = p.Replace("Prefab", string.Empty);
+		if (soundBank.ContainsKey(soundName)) {
+			soundName = soundName.Replace("Prefab", string.Empty);
 			AudioSourceStruct script;
-			soundBank.TryGetValue(p, out script);
+			soundBank.TryGetValue(soundName, out script);
 			
 			if (script.audioSource != null) {
 				// Without play_multiple a sound that is still playing is not restarted, so rapid
@@ -158,12 +158,12 @@ public class SoundHandlerScript : MonoBehaviour {
 							// set until StopSound clears it.
 							script.audioSource.loop = true;
 						}
-						if (p.Equals ("Jump")) {
+						if (soundName.Equals ("Jump")) {
 							// Jump pitch varies between 0.98 and 1.05 so repeated jumps don't
 							// sound identical.
 							script.audioSource.pitch = 1.0f + Random.Range (-0.02f, 0.05f);
 						}
-						if (p.Equals("Run")) {
+						if (soundName.Equals("Run")) {
 							run_source = script.audioSource;	
 						} else {
 							// Example: a prefab volume of 0.8 with soundVolume 0.7 plays at 0.56.
@@ -173,7 +173,7 @@ public class SoundHandlerScript : MonoBehaviour {
 					}
 				}
 			} else {
-				Debug.LogError( "Unable to locate sound; " + p);
+				Debug.LogError( "Unable to locate sound; " + soundName);
 			}
 		}
 	}
@@ -181,20 +181,20 @@ public class SoundHandlerScript : MonoBehaviour {
 	/// <summary>
 	/// Throws if no manager has reached Awake yet, since m_instance is still null.
 	/// </summary>
-	public static void Play(string p, bool enableLoop = false, bool play_multiple = false) {
-		m_instance.PlaySound (p, enableLoop, play_multiple);
+	public static void Play(string soundName, bool enableLoop = false, bool play_multiple = false) {
+		m_instance.PlaySound (soundName, enableLoop, play_multiple);
 	}
 
 	/// <summary>
 	/// Stops the sound.
 	/// </summary>
-	/// <param name="p">Name of the sound.</param>
+	/// <param name="soundName">Name of the sound.</param>
 	/// <param name="disableLoop">If set to <c>true</c> disable loop.</param>
-	public void StopSound(string p, bool disableLoop = false) {
-		if (soundBank.ContainsKey(p)) {
-			p = p.Replace("Prefab", string.Empty);
+	public void StopSound(string soundName, bool disableLoop = false) {
+		if (soundBank.ContainsKey(soundName)) {
+			soundName = soundName.Replace("Prefab", string.Empty);
 			AudioSourceStruct script;
-			soundBank.TryGetValue(p, out script);
+			soundBank.TryGetValue(soundName, out script);
 			
 			if (script.audioSource != null) {
 				if (script.audioSource.isPlaying) {
@@ -207,7 +207,7 @@ public class SoundHandlerScript : MonoBehaviour {
 					}
 				}
 			} else {
-				Debug.LogError( "Unable to locate sound; " + p);
+				Debug.LogError( "Unable to locate sound; " + soundName);
 			}
 		}
 	}
@@ -226,18 +226,18 @@ public class SoundHandlerScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Meant to be called every frame; p2 is volume lost per second in real time, so it still fades
+	/// Meant to be called every frame; rate is volume lost per second in real time, so it still fades
 	/// while the game is paused via timeScale.
 	/// </summary>
-	internal void FadeSound(string p, float p2) {
-		if (soundBank.ContainsKey(p)) {
-			p = p.Replace("Prefab", string.Empty);
+	internal void FadeSound(string soundName, float rate) {
+		if (soundBank.ContainsKey(soundName)) {
+			soundName = soundName.Replace("Prefab", string.Empty);
 			AudioSourceStruct script;
-			soundBank.TryGetValue(p, out script);
+			soundBank.TryGetValue(soundName, out script);
 			
 			if (script.audioSource != null) {
 				if (script.audioSource.isPlaying) {
-					script.audioSource.volume -= p2 * Time.unscaledDeltaTime;
+					script.audioSource.volume -= rate * Time.unscaledDeltaTime;
 					// Stops once volume reaches zero; the source keeps the lowered volume until
 					// PlaySound resets it.
 					if (script.audioSource.volume <= 0) {
@@ -245,7 +245,7 @@ public class SoundHandlerScript : MonoBehaviour {
 					}
 				}
 			} else {
-				Debug.LogError( "Unable to locate sound; " + p);
+				Debug.LogError( "Unable to locate sound; " + soundName);
 			}
 		}
 	}

@@ -326,14 +326,14 @@ public class ColorProfileManagerScript : MonoBehaviour {
 		top_RadialBlur.Strength = .4f;
 	}
 
-	internal void FlashBrightness(float p) {
-		top_Brightness.Brightness = p;
+	internal void FlashBrightness(float brightness) {
+		top_Brightness.Brightness = brightness;
 	}
 
-	internal void ForceBrightness(float p) {
+	internal void ForceBrightness(float brightness) {
 		// Brightness is eased toward this value every frame, while FlashBrightness sets it at once
 		// and then fades back.
-		force_brightness = p;
+		force_brightness = brightness;
 	}
 	
 	internal float GetBrightness() {

@@ -578,14 +578,14 @@ public class MainScript : MonoBehaviour
         return m_instance.saveHandler.GetWorldPigments(p);
     }
 
-    internal static void FlashBrightness(float p)
+    internal static void FlashBrightness(float brightness)
     {
-        m_instance.colorProfileManager.FlashBrightness(p);
+        m_instance.colorProfileManager.FlashBrightness(brightness);
     }
 
-    internal static void ForceBrightness(float p)
+    internal static void ForceBrightness(float brightness)
     {
-        m_instance.colorProfileManager.ForceBrightness(p);
+        m_instance.colorProfileManager.ForceBrightness(brightness);
     }
 
     internal static void SetNormalTime(float end_time)

@@ -560,22 +560,22 @@ public class MainScript : MonoBehaviour
     /// Each later scene-name check overwrites the earlier one, so a name containing both "blue" and
     /// "red" resolves to "red". A hub scene returns 0 only when no world is passed in.
     /// </summary>
-    internal static int GetWorldPixies(string p = null)
+    internal static int GetWorldPixies(string world = null)
     {
-        if (p == null)
+        if (world == null)
         {
             if (SceneManager.GetActiveScene().name.ToLower().Contains("purple"))
-                p = "purple";
+                world = "purple";
             if (SceneManager.GetActiveScene().name.ToLower().Contains("blue"))
-                p = "blue";
+                world = "blue";
             if (SceneManager.GetActiveScene().name.ToLower().Contains("green"))
-                p = "green";
+                world = "green";
             if (SceneManager.GetActiveScene().name.ToLower().Contains("red"))
-                p = "red";
+                world = "red";
             if( SceneManager.GetActiveScene().name.ToLower().Contains("hub"))
                 return 0; // we're only going to worry about this for the worldmap (at world level)
         }
-        return m_instance.saveHandler.GetWorldPigments(p);
+        return m_instance.saveHandler.GetWorldPigments(world);
     }
 
     internal static void FlashBrightness(float brightness)

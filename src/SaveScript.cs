@@ -127,23 +127,23 @@ public class SaveScript {
 		return wmlevel;
 	}
 
-	public void SetWMLevel(string l) {
-		wmlevel = l;
+	public void SetWMLevel(string levelName) {
+		wmlevel = levelName;
 	}
 
 	/// <summary>
 	/// Finds the level by exact id, or creates and appends a new one, so currentLevel is set after
 	/// this call.
 	/// </summary>
-	internal void SetLevel(string p) {
+	internal void SetLevel(string levelId) {
 		foreach(Level l in Levels) {
-			if(l.id == p) {
+			if(l.id == levelId) {
 				currentLevel = l;
 				return;
 			}
 		}
 
-		currentLevel = new Level(p);
+		currentLevel = new Level(levelId);
 		Levels.Add(currentLevel);
 	}
 
@@ -151,22 +151,22 @@ public class SaveScript {
 		return currentLevel;
 	}
 
-	internal bool SetNormalTime(float p, int pigments) {
+	internal bool SetNormalTime(float time, int pigments) {
 		bool isUpdated = false;
 		Debug.Log(currentLevel.normal_pigments+" : "+pigments);
 		// A time of -1 means no run has been recorded in this mode yet, so any first time is kept
 		// whatever its pigment count.
 		if(currentLevel.normal_time == -1) {
-			currentLevel.normal_time = p;
+			currentLevel.normal_time = time;
 			isUpdated = true;
 		}
 		else if(currentLevel.normal_pigments < pigments) {
-			currentLevel.normal_time = p;
+			currentLevel.normal_time = time;
 			isUpdated = true;
 		}
 		else if(currentLevel.normal_pigments == pigments) {
-			if(currentLevel.normal_time > p) {
-				currentLevel.normal_time = p;
+			if(currentLevel.normal_time > time) {
+				currentLevel.normal_time = time;
 				isUpdated = true;
 			}
 		}
@@ -176,20 +176,20 @@ public class SaveScript {
 	/// <summary>
 	/// Same rule as SetNormalTime, applied to the hard-mode fields.
 	/// </summary>
-	internal bool SetHardTime(float p, int pigments) {
+	internal bool SetHardTime(float time, int pigments) {
 		bool isUpdated = false;
 		Debug.Log(currentLevel.hard_pigments+" : "+pigments);
 		if(currentLevel.hard_time == -1) {
-			currentLevel.hard_time = p;
+			currentLevel.hard_time = time;
 			isUpdated = true;
 		}
 		else if(currentLevel.hard_pigments < pigments) {
-			currentLevel.hard_time = p;
+			currentLevel.hard_time = time;
 			isUpdated = true;
 		}
 		else if(currentLevel.hard_pigments == pigments) {
-			if(currentLevel.hard_time > p) {
-				currentLevel.hard_time = p;
+			if(currentLevel.hard_time > time) {
+				currentLevel.hard_time = time;
 				isUpdated = true;
 			}
 		}
@@ -273,28 +273,28 @@ public class SaveScript {
 		return 0;
 	}
 
-	internal void SetNormalPigments(int num) {
-		Debug.Log(num+" "+currentLevel.id+" "+currentLevel.normal_pigments);
+	internal void SetNormalPigments(int pigments) {
+		Debug.Log(pigments+" "+currentLevel.id+" "+currentLevel.normal_pigments);
 		// Pigment and dust counts only ever rise; a lower score from a later run is ignored.
-		if(num > currentLevel.normal_pigments) {
-			currentLevel.normal_pigments = num;
+		if(pigments > currentLevel.normal_pigments) {
+			currentLevel.normal_pigments = pigments;
 		}
 	}
 	
-	internal void SetHardPigments(int num) {
-		Debug.Log(num+" "+currentLevel.id+" "+currentLevel.hard_pigments);
-		if(num > currentLevel.hard_pigments) {
-			currentLevel.hard_pigments = num;
+	internal void SetHardPigments(int pigments) {
+		Debug.Log(pigments+" "+currentLevel.id+" "+currentLevel.hard_pigments);
+		if(pigments > currentLevel.hard_pigments) {
+			currentLevel.hard_pigments = pigments;
 		}
 	}
 
-	internal float GetNormalTime(string s = null) {
-		if(s == null) {
+	internal float GetNormalTime(string levelId = null) {
+		if(levelId == null) {
 			return currentLevel.normal_time;
 		}
 
 		foreach(Level l in Levels) {
-			if(l.id == s) {
+			if(l.id == levelId) {
 				return l.normal_time;
 			}
 		}
@@ -302,13 +302,13 @@ public class SaveScript {
 		return 0;
 	}
 	
-	internal float GetHardTime(string s = null) {
-		if(s == null) {
+	internal float GetHardTime(string levelId = null) {
+		if(levelId == null) {
 			return currentLevel.hard_time;
 		}
 		
 		foreach(Level l in Levels) {
-			if(l.id == s) {
+			if(l.id == levelId) {
 				return l.hard_time;
 			}
 		}
@@ -413,8 +413,8 @@ public class Level {
 	public int hard_dust = -1;
 
 	public Level() {}
-	public Level(string p) {
-		id = p;
+	public Level(string levelId) {
+		id = levelId;
 	}
 
 	/// <summary>
@@ -441,8 +441,8 @@ public class Feat {
 	public bool complete = true;
 	
 	public Feat() {}
-	public Feat(string f) {
-		id = f;
+	public Feat(string featName) {
+		id = featName;
 		complete = true;
 	}
 }

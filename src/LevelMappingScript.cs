@@ -114,9 +114,9 @@ public class LevelMappingScript {
         {
             if (name.ToLower().Equals(mapping[i, 0].ToLower()))
             {
-                int d = 0;
-                int.TryParse(mapping[i, 3], out d);
-                return d;
+                int requirement = 0;
+                int.TryParse(mapping[i, 3], out requirement);
+                return requirement;
             }
         }
         return 0;
@@ -127,26 +127,26 @@ public class LevelMappingScript {
     /// </summary>
     public static string [] GetUnlocks(string world, int then, int now)
     {
-        string[] temp = new string[3];
+        string[] unlocks = new string[3];
         int index = 0;
         for (int i = 0; i < 56; i++)
         {
             // This is a substring test, so a world string can match several prefixes.
             if (mapping[i, 0].ToLower().Contains(world.ToLower()))
             {
-                int d = 0;
-                int.TryParse(mapping[i, 3], out d);
+                int requirement = 0;
+                int.TryParse(mapping[i, 3], out requirement);
                 // Rows with equal requirements, such as alt_02 and the boss at 40, can both unlock
                 // at once and take up slots.
-                if (then < d && now >= d)
+                if (then < requirement && now >= requirement)
                 {
-                    temp[index] = mapping[i,0];
+                    unlocks[index] = mapping[i,0];
                     index++;
-                    if (index >= temp.Length)
-                        return temp;
+                    if (index >= unlocks.Length)
+                        return unlocks;
                 }
             }
         }
-        return temp;
+        return unlocks;
     }
 }

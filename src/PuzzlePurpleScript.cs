@@ -35,11 +35,11 @@ public class PuzzlePurpleScript : MonoBehaviour
         SetSprite(order[0]);
     }
 
-    void SetSprite(string p)
+    void SetSprite(string suffix)
     {
         // Keeps the first 9 characters of the current sprite name and swaps the rest, so every
         // sprite name must be at least 9 characters.
-        sprite.SetSprite(sprite.CurrentSprite.name.Substring(0, 9) + p);
+        sprite.SetSprite(sprite.CurrentSprite.name.Substring(0, 9) + suffix);
     }
 
     // Update is called once per frame
@@ -210,25 +210,25 @@ public class PuzzlePurpleScript : MonoBehaviour
     /// A dial is solved when its entry is one of "02", "04", "06", "08" or "10"; all three must be
     /// solved at once.
     /// </summary>
-    private bool IsValid(int p)
+    private bool IsValid(int orderIndex)
     {
-        if (order[p] == "02")
+        if (order[orderIndex] == "02")
         {
             return true;
         }
-        if(order[p] == "04")
+        if(order[orderIndex] == "04")
         {
             return true;
         }
-        if (order[p] == "06")
+        if (order[orderIndex] == "06")
         {
             return true;
         }
-        if(order[p] == "08")
+        if(order[orderIndex] == "08")
         {
             return true;
         }
-        if(order[p] == "10")
+        if(order[orderIndex] == "10")
         {
             return true;
         }

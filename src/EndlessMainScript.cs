@@ -81,8 +81,8 @@ public class EndlessMainScript : MonoBehaviour {
 		{
 			// The name is the index padded to five digits, so room 3 reads "00003.dat", from the
 			// StreamingAssets folder (Assets/StreamingAssets in the editor), which a built player keeps.
-			string s = string.Format("{0,5}", i.ToString("D5"));
-			string text = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, path + s + ".dat"));
+			string fileName = string.Format("{0,5}", i.ToString("D5"));
+			string text = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, path + fileName + ".dat"));
 			string[] blocks = text.Split(',');
 			
 			for (int x = 0; x < 22; x++)
@@ -94,17 +94,16 @@ public class EndlessMainScript : MonoBehaviour {
 			
 			// Each comma-separated entry is six digits: x, y, then the tile value, two digits
 			// each. An entry under six characters makes Substring throw.
-			foreach (string s2 in blocks)
+			foreach (string entry in blocks)
 			{
-				int first = 0;
-				int second = 0;
-				int.TryParse(s2.Substring(0, 2), out first);
-				int.TryParse(s2.Substring(2, 2), out second);
+				int x = 0;
+				int y = 0;
+				int.TryParse(entry.Substring(0, 2), out x);
+				int.TryParse(entry.Substring(2, 2), out y);
 				
-				string third = s2.Substring(4, 2);
-				int num = -1;
-				int.TryParse(third, out num);
-				rooms[i, first, second] = num;
+				int tile = -1;
+				int.TryParse(entry.Substring(4, 2), out tile);
+				rooms[i, x, y] = tile;
 			}
 		}
 	}
@@ -129,11 +128,11 @@ public class EndlessMainScript : MonoBehaviour {
 				float dist = Vector3.Distance(player_pos, pool [i].g.transform.position);
 				if (dist < 36) {
 					bool flip = false;
-					string s = GetSplatterAnimation(i, out flip);
-					if (s != null)
+					string clip = GetSplatterAnimation(i, out flip);
+					if (clip != null)
 					{
 						pool[i].anim.Sprite.FlipX = flip;
-						pool[i].anim.Play (s);
+						pool[i].anim.Play (clip);
 						// Each splatter steps the hue by 0.01, wrapping to 0 past 1, so colours
 						// cycle about every hundred tiles.
 						splatter_color.h += 0.01f;
@@ -219,20 +218,20 @@ public class EndlessMainScript : MonoBehaviour {
 
 	}
 
-	void GenerateRoom(int p)
+	void GenerateRoom(int room)
 	{
 		// Half the rooms are mirrored left to right.
 		int mirror = Random.Range (0, 2);
 		for (int i = 0; i < 22; i++)
 			for (int j = 0; j < 22; j++)
 			{
-				int tile = rooms[p, i, j];
+				int tile = rooms[room, i, j];
 
 				if (mirror == 0)
-				ProcessRoomTile (tile, p, i, j);
+				ProcessRoomTile (tile, room, i, j);
 
 				if (mirror == 1)
-					ProcessRoomTile(tile, p, i, j, true);
+					ProcessRoomTile(tile, room, i, j, true);
 		}
 
 		room_count++;
@@ -241,7 +240,7 @@ public class EndlessMainScript : MonoBehaviour {
 	/// <summary>
 	/// Tile 1 is solid ground. Tile 0 in the first room places a start pad.
 	/// </summary>
-	void ProcessRoomTile(int tile, int p, int x, int y, bool mirror = false)
+	void ProcessRoomTile(int tile, int room, int x, int y, bool mirror = false)
 	{
 		if (tile == 1)
 		{
@@ -263,19 +262,19 @@ public class EndlessMainScript : MonoBehaviour {
 			
 			// Neighbour flags read the unmirrored grid, so a mirrored room keeps left and right as
 			// in the file.
-			if (y > 0 && rooms[p, x, y - 1] == 1) {
+			if (y > 0 && rooms[room, x, y - 1] == 1) {
 				pool[i].down = true;
 			}
 			
-			if (y < 21 && rooms[p, x, y + 1] == 1) {
+			if (y < 21 && rooms[room, x, y + 1] == 1) {
 				pool[i].up = true;
 			}
 			
-			if (x > 0 && rooms[p, x - 1, y] == 1) {
+			if (x > 0 && rooms[room, x - 1, y] == 1) {
 				pool[i].left = true;
 			}
 			
-			if (x < 21 && rooms[p, x + 1, y] == 1) {
+			if (x < 21 && rooms[room, x + 1, y] == 1) {
 				pool[i].right = true;
 			}
 			

@@ -285,7 +285,7 @@ public class GUIHandler : GUIParentScript {
 			if (Time.time > fps_timer) {
 				// Divides by the full window length, so with 60 FPS held and only 50 frames
 				// sampled it shows 30 FPS until the window fills.
-				int fps = Mathf.RoundToInt(average_fps/((float)moving_average.Length));
+				int fps = Mathf.RoundToInt(average_fps/moving_average.Length);
 				if (fps < 0) { fps = 0; }
 				text_fps.text = fps + " FPS";
 				fps_timer = Time.time + 0.5f;
@@ -312,7 +312,7 @@ public class GUIHandler : GUIParentScript {
 		if (MainScript.m_instance.isDustLevel) {
             dust_count.enabled = true;
             image_dust.enabled = true;
-			dust_count.text = MainScript.m_instance.dust_collected + "" + "";
+			dust_count.text = MainScript.m_instance.dust_collected + "";
 		} else {
 			dust_count.enabled = false;
 			image_dust.enabled = false;
@@ -327,7 +327,7 @@ public class GUIHandler : GUIParentScript {
 			show_timelimit = true;
 			// The limit is cut to whole seconds before formatting, so a limit of 90.7 shows as
 			// 01:30 and the tenths digit of the sub-minute form is always 0.
-			total_span = System.TimeSpan.FromSeconds( (double) (int) MainScript.m_instance.dustHardTimeLimit);
+			total_span = System.TimeSpan.FromSeconds( (int) MainScript.m_instance.dustHardTimeLimit);
 			total_time += " \n/ ";
 			if (total_span.Hours > 0) {
 				total_time += String.Format("{0}:{1:D2}:{2:D2}", total_span.Hours, total_span.Minutes, total_span.Seconds);
@@ -340,7 +340,7 @@ public class GUIHandler : GUIParentScript {
 			}
 		}
 
-		System.TimeSpan display_span = System.TimeSpan.FromMilliseconds( (double) (Time.timeSinceLevelLoad * 1000) );
+		System.TimeSpan display_span = System.TimeSpan.FromMilliseconds( Time.timeSinceLevelLoad * 1000 );
 		// Once the run reaches the hard-mode limit the clock freezes at the limit, so it never
 		// reads past it, e.g. with a 90 s limit at 95 s it shows "01:30 \n/ 01:30".
 		if (show_timelimit && display_span.TotalMilliseconds >= total_span.TotalMilliseconds) {

@@ -631,8 +631,8 @@ public class GUIHandler : GUIParentScript {
 		return !m_instance.outro_panel.gameObject.activeSelf;
 	}
 
-	internal static void SwipeBlack(bool p) {
-		m_instance.swipe_black = p;
+	internal static void SwipeBlack(bool black) {
+		m_instance.swipe_black = black;
 	}
 
 	/// <summary>

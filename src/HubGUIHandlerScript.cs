@@ -566,8 +566,8 @@ public class HubGUIHandlerScript : MonoBehaviour
         m_instance.HidePortalInternal(p);
     }
 
-    internal static void SwipeBlack(bool p)
+    internal static void SwipeBlack(bool black)
     {
-        m_instance.swipe_black = p;
+        m_instance.swipe_black = black;
     }
 }

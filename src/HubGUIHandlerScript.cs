@@ -13,7 +13,7 @@ public class HubGUIHandlerScript : MonoBehaviour
 	public static HubGUIHandlerScript m_instance;
 
 	bool show_portal_info = false;
-    bool show_portal_info2 = false;
+    bool show_portal_info_locked = false;
 
     GameObject portal;
 
@@ -355,7 +355,7 @@ public class HubGUIHandlerScript : MonoBehaviour
             panel_level_info.alpha -= moveamt4;
         }
 
-        if (show_portal_info2 && !show_unlocked)
+        if (show_portal_info_locked && !show_unlocked)
         {
             panel_level_info_locked.alpha += moveamt4;
         }
@@ -417,9 +417,9 @@ public class HubGUIHandlerScript : MonoBehaviour
             text_level_requirement.text = LevelMappingScript.GetRequirement(p.level_name) + " TO UNLOCK";
             text_level_requirement.color = Color.white;
 
-            if (!show_portal_info2)
+            if (!show_portal_info_locked)
             {
-                show_portal_info2 = true;
+                show_portal_info_locked = true;
             }
             show_portal_info = false;
         }
@@ -536,7 +536,7 @@ public class HubGUIHandlerScript : MonoBehaviour
             {
                 show_portal_info = true;
             }
-            show_portal_info2 = false;
+            show_portal_info_locked = false;
 
             image_button_submit.sprite = PlayerConfig.m_instance.getIconUISubmit();
             image_button_switch.sprite = PlayerConfig.m_instance.getIconUISwitch();
@@ -552,7 +552,7 @@ public class HubGUIHandlerScript : MonoBehaviour
         if (portal == p)
         {
             show_portal_info = false;
-            show_portal_info2 = false;
+            show_portal_info_locked = false;
         }
     }
 

@@ -291,8 +291,8 @@ public class HubGUIHandlerScript : MonoBehaviour
                 // Takes the scene name after its first underscore (the demo hub's world, "purple" in
                 // Demo_purple) as the unlock key.
                 int sep = SceneManager.GetActiveScene().name.IndexOf("_");
-                string key_suffix_ = SceneManager.GetActiveScene().name.Substring(sep + 1);
-                unlocks = LevelMappingScript.GetUnlocks(key_suffix_, previous_pigment, world_pigment);
+                string key_suffix = SceneManager.GetActiveScene().name.Substring(sep + 1);
+                unlocks = LevelMappingScript.GetUnlocks(key_suffix, previous_pigment, world_pigment);
                 MainScript.SetPreviousPigments(world_pigment);
             }
 
@@ -313,11 +313,11 @@ public class HubGUIHandlerScript : MonoBehaviour
 			}
 
             // Scales the count to a 200-pixel bar, e.g. 70 of 140 gives 100 pixels.
-            float v = (float)world_pigment / max_pigment * 200f;
-            image_progress_bar.rectTransform.sizeDelta = new Vector2(v, 20);
+            float bar_width = world_pigment / max_pigment * 200f;
+            image_progress_bar.rectTransform.sizeDelta = new Vector2(bar_width, 20);
             // Moves the bar half its width right of the marker, so the bar's left edge stays at
             // the marker if its pivot is centred.
-            markerPos.x += v / 2;
+            markerPos.x += bar_width / 2;
 
             image_progress_bar.rectTransform.localPosition = markerPos;
             // The hue cycles slowly, a full turn taking about 100 seconds, and wraps to 0 after 1.

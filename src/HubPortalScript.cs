@@ -419,15 +419,15 @@ public class HubPortalScript : MonoBehaviour {
     /// <summary>
     /// Also sets each direct child, and does nothing if the object is already in that state.
     /// </summary>
-    void SetActive(GameObject g, bool b){
+    void SetActive(GameObject g, bool active){
 
 
 
-        if(g && g.activeSelf != b){
+        if(g && g.activeSelf != active){
 
             
 
-            g.SetActive(b);
+            g.SetActive(active);
 
 
 
@@ -435,7 +435,7 @@ public class HubPortalScript : MonoBehaviour {
 
                 if(t){
 
-                    t.gameObject.SetActive(b);
+                    t.gameObject.SetActive(active);
 
                 }
 

@@ -177,21 +177,21 @@ public class KeybindingsControllerScript : GUIParentScript
 		}
 	}
 
-	private void SetKey(Image s, KeyCode kcode)
+	private void SetKey(Image image, KeyCode kcode)
 	{
-		if (s == this.image_jump)
+		if (image == this.image_jump)
 		{
 			PlayerConfig.m_instance.setKey(BUTTON.JUMP, kcode);
 		}
-		if (s == this.image_float)
+		if (image == this.image_float)
 		{
 			PlayerConfig.m_instance.setKey(BUTTON.FLOAT, kcode);
 		}
-		if (s == this.image_action)
+		if (image == this.image_action)
 		{
 			PlayerConfig.m_instance.setKey(BUTTON.ACTION, kcode);
 		}
-		if (s == this.image_death)
+		if (image == this.image_death)
 		{
 			PlayerConfig.m_instance.setKey(BUTTON.SUICIDE, kcode);
 		}

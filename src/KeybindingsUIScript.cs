@@ -291,24 +291,24 @@ public class KeybindingsUIScript : GUIParentScript
     }
 
     //Update the key bindings in playerconfig
-    private void SetKey(Image s, KeyCode kcode)
+    private void SetKey(Image image, KeyCode kcode)
     {
         // Not else-if chained, but the images are distinct, so at most one branch runs.
-        if (s == image_left)
+        if (image == image_left)
             PlayerConfig.m_instance.setKey(CONTROL_TYPE.KEYBOARD, BUTTON.LEFT, kcode);
-        if (s == image_right)
+        if (image == image_right)
             PlayerConfig.m_instance.setKey(CONTROL_TYPE.KEYBOARD, BUTTON.RIGHT, kcode);
-        if (s == image_up)
+        if (image == image_up)
             PlayerConfig.m_instance.setKey(CONTROL_TYPE.KEYBOARD, BUTTON.UP, kcode);
-        if (s == image_down)
+        if (image == image_down)
             PlayerConfig.m_instance.setKey(CONTROL_TYPE.KEYBOARD, BUTTON.DOWN, kcode);
-        if (s == image_jump)
+        if (image == image_jump)
             PlayerConfig.m_instance.setKey(CONTROL_TYPE.KEYBOARD, BUTTON.JUMP, kcode);
-        if (s == image_float)
+        if (image == image_float)
             PlayerConfig.m_instance.setKey(CONTROL_TYPE.KEYBOARD, BUTTON.FLOAT, kcode);
-        if (s == image_action)
+        if (image == image_action)
             PlayerConfig.m_instance.setKey(CONTROL_TYPE.KEYBOARD, BUTTON.ACTION, kcode);
-        if (s == image_death)
+        if (image == image_death)
             PlayerConfig.m_instance.setKey(CONTROL_TYPE.KEYBOARD, BUTTON.SUICIDE, kcode);
 
     }

@@ -281,7 +281,7 @@ public class MainMenuScript : GUIParentScript
 
         // Every page except Start blurs the scene. The Start branch below turns the blur off again
         // in the same frame.
-        if (stage > 0)
+        if (stage > (int)pages.Start)
         {
             MainScript.m_instance.SetBlur(true);
         }
@@ -407,7 +407,7 @@ public class MainMenuScript : GUIParentScript
 
             // With no controller plugged in, or with the keyboard chosen as backup, the keyboard
             // binding panel is shown. Otherwise the controller panel is shown.
-            if (PlayerConfig.m_instance.getPluggedInController() == 0 || keybindings.keyboard_as_backup) 
+            if (PlayerConfig.m_instance.getPluggedInController() == CONTROL_TYPE.KEYBOARD || keybindings.keyboard_as_backup) 
             {
                 keybindings.gameObject.SetActive(true);
                 keybindings.color = image_dye_full.color;

@@ -567,14 +567,14 @@ public class MainMenuScript : GUIParentScript
         var scene = SceneManager.GetActiveScene();
 
         int n = scene.name.IndexOf("_");
-        string l = scene.name.Substring(0, n);
+        string world = scene.name.Substring(0, n);
 
         if (MainScript.is_Demo && scene.name.ToLower().Contains("purple"))
             SceneManager.LoadScene("Demo_purple");
         else if (MainScript.is_Demo && scene.name.ToLower().Contains("blue"))
             SceneManager.LoadScene("Demo_blue");
         else
-            SceneManager.LoadScene(l + "_hub");
+            SceneManager.LoadScene(world + "_hub");
     }
 
     /// <summary>
@@ -760,33 +760,33 @@ public class MainMenuScript : GUIParentScript
     /// -1 means use the highlighted slot. A click on a slot that is not highlighted only selects
     /// it. A second click, or submit, loads that save and moves to the World page.
     /// </summary>
-    public void ClickProfile(int v)
+    public void ClickProfile(int slot)
     {
-        if (v == -1)
+        if (slot == -1)
         {
             if (stage2_selection == text_slot1)
             {
-                v = 0;
+                slot = 0;
             }
             else if (stage2_selection == text_slot2)
             {
-                v = 1;
+                slot = 1;
             }
             else if (stage2_selection == text_slot3)
             {
-                v = 2;
+                slot = 2;
             }
             else if (stage2_selection == text_slot4)
             {
-                v = 3;
+                slot = 3;
             }
             else if (stage2_selection == text_slot5)
             {
-                v = 4;
+                slot = 4;
             }
         }
 
-        if (v == 0)
+        if (slot == 0)
         {
             if (stage2_selection != text_slot1)
             {
@@ -794,7 +794,7 @@ public class MainMenuScript : GUIParentScript
                 return;
             }
         }
-        else if (v == 1)
+        else if (slot == 1)
         {
             if (stage2_selection != text_slot2)
             {
@@ -802,7 +802,7 @@ public class MainMenuScript : GUIParentScript
                 return;
             }
         }
-        else if (v == 2)
+        else if (slot == 2)
         {
             if (stage2_selection != text_slot3)
             {
@@ -810,7 +810,7 @@ public class MainMenuScript : GUIParentScript
                 return;
             }
         }
-        else if (v == 3)
+        else if (slot == 3)
         {
             if (stage2_selection != text_slot4)
             {
@@ -818,7 +818,7 @@ public class MainMenuScript : GUIParentScript
                 return;
             }
         }
-        else if (v == 4)
+        else if (slot == 4)
         {
             if (stage2_selection != text_slot5)
             {
@@ -827,7 +827,7 @@ public class MainMenuScript : GUIParentScript
             }
         }
 
-        MainScript.m_instance.setSaveHandler(v);
+        MainScript.m_instance.setSaveHandler(slot);
         stage = (int)pages.World;
     }
 

@@ -553,8 +553,7 @@ public class PlayerConfig : MonoBehaviour {
 
         if ( validKeys.ContainsKey( getDictKey(cont,key)))
         {
-            string s =  validKeys[getDictKey(cont,key)];
-            return s;
+            return validKeys[getDictKey(cont,key)];
         }
 
 

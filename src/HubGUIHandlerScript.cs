@@ -13,7 +13,7 @@ public class HubGUIHandlerScript : MonoBehaviour
 	public static HubGUIHandlerScript m_instance;
 
 	bool show_portal_info = false;
-    bool show_portal_info2 = false;
+    bool show_portal_info_locked = false;
 
     GameObject portal;
 
@@ -291,8 +291,8 @@ public class HubGUIHandlerScript : MonoBehaviour
                 // Takes the scene name after its first underscore (the demo hub's world, "purple" in
                 // Demo_purple) as the unlock key.
                 int sep = SceneManager.GetActiveScene().name.IndexOf("_");
-                string key_suffix_ = SceneManager.GetActiveScene().name.Substring(sep + 1);
-                unlocks = LevelMappingScript.GetUnlocks(key_suffix_, previous_pigment, world_pigment);
+                string key_suffix = SceneManager.GetActiveScene().name.Substring(sep + 1);
+                unlocks = LevelMappingScript.GetUnlocks(key_suffix, previous_pigment, world_pigment);
                 MainScript.SetPreviousPigments(world_pigment);
             }
 
@@ -313,11 +313,11 @@ public class HubGUIHandlerScript : MonoBehaviour
 			}
 
             // Scales the count to a 200-pixel bar, e.g. 70 of 140 gives 100 pixels.
-            float v = (float)world_pigment / max_pigment * 200f;
-            image_progress_bar.rectTransform.sizeDelta = new Vector2(v, 20);
+            float bar_width = world_pigment / max_pigment * 200f;
+            image_progress_bar.rectTransform.sizeDelta = new Vector2(bar_width, 20);
             // Moves the bar half its width right of the marker, so the bar's left edge stays at
             // the marker if its pivot is centred.
-            markerPos.x += v / 2;
+            markerPos.x += bar_width / 2;
 
             image_progress_bar.rectTransform.localPosition = markerPos;
             // The hue cycles slowly, a full turn taking about 100 seconds, and wraps to 0 after 1.
@@ -355,7 +355,7 @@ public class HubGUIHandlerScript : MonoBehaviour
             panel_level_info.alpha -= moveamt4;
         }
 
-        if (show_portal_info2 && !show_unlocked)
+        if (show_portal_info_locked && !show_unlocked)
         {
             panel_level_info_locked.alpha += moveamt4;
         }
@@ -417,9 +417,9 @@ public class HubGUIHandlerScript : MonoBehaviour
             text_level_requirement.text = LevelMappingScript.GetRequirement(p.level_name) + " TO UNLOCK";
             text_level_requirement.color = Color.white;
 
-            if (!show_portal_info2)
+            if (!show_portal_info_locked)
             {
-                show_portal_info2 = true;
+                show_portal_info_locked = true;
             }
             show_portal_info = false;
         }
@@ -536,7 +536,7 @@ public class HubGUIHandlerScript : MonoBehaviour
             {
                 show_portal_info = true;
             }
-            show_portal_info2 = false;
+            show_portal_info_locked = false;
 
             image_button_submit.sprite = PlayerConfig.m_instance.getIconUISubmit();
             image_button_switch.sprite = PlayerConfig.m_instance.getIconUISwitch();
@@ -552,7 +552,7 @@ public class HubGUIHandlerScript : MonoBehaviour
         if (portal == p)
         {
             show_portal_info = false;
-            show_portal_info2 = false;
+            show_portal_info_locked = false;
         }
     }
 
@@ -566,8 +566,8 @@ public class HubGUIHandlerScript : MonoBehaviour
         m_instance.HidePortalInternal(p);
     }
 
-    internal static void SwipeBlack(bool p)
+    internal static void SwipeBlack(bool black)
     {
-        m_instance.swipe_black = p;
+        m_instance.swipe_black = black;
     }
 }

@@ -69,14 +69,14 @@ public class LiftScript : MonoBehaviour {
     // Update is called once per frame
     void Update()
     {
-        // qq and y are the current and start positions on the active axis: x for horizontal lifts,
+        // axisPos and axisStart are the current and start positions on the active axis: x for horizontal lifts,
         // y for vertical ones.
-        float qq = transform.position.y;
-        float y = start_pos.y;
+        float axisPos = transform.position.y;
+        float axisStart = start_pos.y;
         if (moveHorz)
         {
-            qq = transform.position.x;
-            y = start_pos.x;
+            axisPos = transform.position.x;
+            axisStart = start_pos.x;
         }
 
 
@@ -108,8 +108,8 @@ public class LiftScript : MonoBehaviour {
             if (!Physics.Raycast(offset_right, liftDir, 2, 1 << MainScript.LAYER_GROUND) && !Physics.Raycast(offset_left, liftDir, 2, 1 << MainScript.LAYER_GROUND))
             {
                 // For example, maxLiftTiles 5 lets the lift travel up to 160 units from start.
-                if ((liftUpOrRight && qq < (maxLiftTiles * 32) + y) ||
-                 (!liftUpOrRight && qq > y - (maxLiftTiles * 32)))
+                if ((liftUpOrRight && axisPos < (maxLiftTiles * 32) + axisStart) ||
+                 (!liftUpOrRight && axisPos > axisStart - (maxLiftTiles * 32)))
                 {
 
                     transform.Translate(liftDir * Time.deltaTime * 32 * rate_up);
@@ -118,8 +118,8 @@ public class LiftScript : MonoBehaviour {
         }
         else
         {
-            if ((liftUpOrRight && qq > y) ||
-                 (!liftUpOrRight && qq < y))
+            if ((liftUpOrRight && axisPos > axisStart) ||
+                 (!liftUpOrRight && axisPos < axisStart))
             {
                 transform.Translate(fallDir * Time.deltaTime * 32 * rate_down);
             }

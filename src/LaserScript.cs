@@ -21,10 +21,10 @@ public class LaserScript : MonoBehaviour {
     {
         // If the prefab fails to load, particles_ground stays null and Off, On and SetPosition
         // will throw.
-        GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/Pacers/PurplePacerParticlesPrefab"));
+        GameObject particlesObject = (GameObject)Instantiate(Resources.Load("Prefabs/Pacers/PurplePacerParticlesPrefab"));
 
-        if (obj)
-            particles_ground = obj.GetComponent<ParticleSystem>();
+        if (particlesObject)
+            particles_ground = particlesObject.GetComponent<ParticleSystem>();
 
         Off();
 

@@ -119,8 +119,7 @@ public class DeathParticleScript : MonoBehaviour {
                 return;
             }
             
-		    float time = Time.time;
-			if (time - bornTime > lifetimeInSeconds) {
+			if (Time.time - bornTime > lifetimeInSeconds) {
 				activated = false;
 				GetComponent<Rigidbody>().isKinematic = true;
 				trailR.enabled = false;

@@ -191,8 +191,7 @@ public class FallingSpikeScript : MonoBehaviour {
 	public void fall()
 	{
 		// Speed grows by accelRate per second and is capped at speed.
-		float dist = accelRate*Time.deltaTime;
-		vertCurrent += dist;
+		vertCurrent += accelRate*Time.deltaTime;
 		if (vertCurrent > speed)
 		{
 			vertCurrent= speed;

@@ -220,9 +220,8 @@ public class FrogScript : MonoBehaviour
 
     bool shouldJump()
     {
-		float t = Time.time;
 		// landedTime starts at -1, so the first jump comes almost at once after Start.
-		if( t - landedTime > timeTilJump && !isJumping ) {
+		if( Time.time - landedTime > timeTilJump && !isJumping ) {
 			return true;
 		}
 

@@ -57,8 +57,7 @@ public class IntroWizardAnimatorScript : MonoBehaviour
 				{
 					// 256 units per second; at 60 frames that is about 4.3 units a frame, close to
 					// the 4-unit arrival distance below.
-					float num = 256f * Time.deltaTime;
-					this.projectiles[i].transform.position = Vector3.MoveTowards(this.projectiles[i].transform.position, this.pixies_to_bubble[i].transform.position, num);
+					this.projectiles[i].transform.position = Vector3.MoveTowards(this.projectiles[i].transform.position, this.pixies_to_bubble[i].transform.position, 256f * Time.deltaTime);
 					if (Vector3.Distance(this.projectiles[i].transform.position, this.pixies_to_bubble[i].transform.position) < 4f)
 					{
 						this.pixies_to_bubble[i].bubble = true;

@@ -56,7 +56,7 @@ public class BubbleMakerScript : MonoBehaviour {
 
     void makeBubble()
     {
-        BubbleScript b = (BubbleScript)Instantiate(bubble, transform.position, transform.rotation);
+        BubbleScript b = Instantiate(bubble, transform.position, transform.rotation);
         b.maxSpeed = bubble_maxSpeed;
         b.accelVal = bubble_accelVal;
         b.pops = bubble_pops;

@@ -42,7 +42,7 @@ public class ExploderScript : MonoBehaviour {
 	void Fire(Vector3 direction)
 	{	
 		// Bullets copy this object's rotation; speed is set after Fire.
-		BulletScript p = (BulletScript)Instantiate(bullet, this.transform.position, this.transform.rotation);
+		BulletScript p = Instantiate(bullet, this.transform.position, this.transform.rotation);
 		if (p)
 		{
 			p.Fire (direction);

@@ -208,7 +208,7 @@ public class FrogScript : MonoBehaviour
 			// Length divided by Rank gives the row count; for the 3 by 2 table that is 6 / 2 = 3
 			// projectiles.
 			for( int i = 0; i < projVectors.Length/projVectors.Rank; i++ ) {
-				proj = (IceFrogProjectile)Instantiate(projectile, new Vector3(transform.position.x + dir*projXOffset, transform.position.y, transform.position.z), transform.rotation);
+				proj = Instantiate(projectile, new Vector3(transform.position.x + dir*projXOffset, transform.position.y, transform.position.z), transform.rotation);
 				// The x spread is mirrored by facing direction, and y is used as given.
 				proj.explodeScaleX = projVectors[i, 0]*dir;
 				proj.explodeScaleY = projVectors[i, 1];

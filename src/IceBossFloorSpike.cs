@@ -96,7 +96,7 @@ public class IceBossFloorSpike : MonoBehaviour {
                     newSpikePos = new Vector3(transform.position.x + nextSpikeX, startY, transform.position.z);
                 }
                 IceBossFloorSpike newSpike = null;
-                newSpike = (IceBossFloorSpike)Instantiate(nextSpike, newSpikePos, transform.rotation);
+                newSpike = Instantiate(nextSpike, newSpikePos, transform.rotation);
                 newSpike.numSpikes = numSpikes - 1f;
                 newSpike.goingLeft = goingLeft;
                 newSpike.goingUp = true;

@@ -1438,7 +1438,7 @@ public class IceBossScript : MonoBehaviour {
         }
 			
 		// create the left spike set
-		IceBossFloorSpike leftInstance = (IceBossFloorSpike)Instantiate(floorSpike, spawnLeft, this.transform.rotation);
+		IceBossFloorSpike leftInstance = Instantiate(floorSpike, spawnLeft, this.transform.rotation);
 		leftInstance.numSpikes = levelNumFloorSpikes;
 		leftInstance.raiseSpeed = 200f;
 		leftInstance.spawnNextTime = level1SpikeSpawnSpeed;
@@ -1449,7 +1449,7 @@ public class IceBossScript : MonoBehaviour {
 		leftInstance.nextSpikeX = levelSpikeNextX;
 			
 		// create the right spike set
-		IceBossFloorSpike rightInstance = (IceBossFloorSpike)Instantiate(floorSpike, spawnRight, this.transform.rotation);
+		IceBossFloorSpike rightInstance = Instantiate(floorSpike, spawnRight, this.transform.rotation);
 		rightInstance.numSpikes = levelNumFloorSpikes;
 		rightInstance.raiseSpeed = 200f;
 		rightInstance.goingLeft = false;

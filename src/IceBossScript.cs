@@ -1328,32 +1328,32 @@ public class IceBossScript : MonoBehaviour {
 	/// Moves and rotates one part toward its reform pose. Each half stops independently once its
 	/// own flag is set.
 	/// </summary>
-	private void reformPart(tk2dSprite sprite, float startRH, float startRX, Quaternion toRot, ref bool doneFlag, ref bool doneFlagRot, Vector2 toLoc){
+	private void reformPart(tk2dSprite sprite, float toY, float toX, Quaternion toRot, ref bool doneFlag, ref bool doneFlagRot, Vector2 fromLoc){
 
 		if(!doneFlag){
 			// move position
-			reformPartMove(sprite,startRH,startRX,ref doneFlag, toLoc);
+			reformPartMove(sprite,toY,toX,ref doneFlag, fromLoc);
 		}
 		if(!doneFlagRot){
 			// rotate
 			reformPartRotate(sprite, toRot, ref doneFlagRot);
 		}
 	}
-	private void reformPartMove(tk2dSprite sprite, float startRH, float startRX, ref bool flag, Vector2 toLoc){
+	private void reformPartMove(tk2dSprite sprite, float toY, float toX, ref bool doneFlag, Vector2 fromLoc){
 		// move part
-		Vector3 to = new Vector3(startRX, startRH, sprite.transform.position.z);
+		Vector3 to = new Vector3(toX, toY, sprite.transform.position.z);
 		// The last argument holds the start position that initReform captured, not the
 		// destination. Lerp clamps t at 1, so each part reaches its target reformTimeTo seconds
 		// after reforming begins. With the default 2 seconds, t is .5 one second in.
-		sprite.transform.position = Vector3.Lerp(new Vector3(toLoc.x, toLoc.y, sprite.transform.position.z), to, (Time.time-reformStartTime)/reformTimeTo);
+		sprite.transform.position = Vector3.Lerp(new Vector3(fromLoc.x, fromLoc.y, sprite.transform.position.z), to, (Time.time-reformStartTime)/reformTimeTo);
 
 		// if we're almost there, snap to spot
 		if(Vector3.Distance(sprite.transform.position, to) <= reformFudge){
-			flag = true;
+			doneFlag = true;
 			sprite.transform.position = to;
 		}
 	}
-	private void reformPartRotate(tk2dSprite sprite, Quaternion toRot, ref bool flag){
+	private void reformPartRotate(tk2dSprite sprite, Quaternion toRot, ref bool doneFlag){
 
 		// if rotating the body itself
 		if(sprite == this.body){
@@ -1363,13 +1363,13 @@ public class IceBossScript : MonoBehaviour {
 			// crosses over.
 			if(Mathf.Abs(sprite.transform.rotation.eulerAngles.z-toRot.eulerAngles.z) <= .03f){
 				sprite.transform.rotation = toRot;
-				flag = true;
+				doneFlag = true;
 			}
 		}else{
 			sprite.transform.localRotation = Quaternion.Slerp(sprite.transform.localRotation, toRot, currentReformRotSpeed);
 			if(Mathf.Abs(sprite.transform.localRotation.eulerAngles.z-toRot.eulerAngles.z) <= .03f){
 				sprite.transform.localRotation = toRot;
-				flag = true;
+				doneFlag = true;
 			}
 		}
 	}

@@ -1378,12 +1378,12 @@ public class IceBossScript : MonoBehaviour {
 	/// Applies the layer to every part, including the head and this object, so the whole boss
 	/// collides as one set.
 	/// </summary>
-	private void toggleLayer(byte p){
+	private void toggleLayer(byte layer){
 		foreach(tk2dSprite sp in bodyparts){
-			sp.gameObject.layer = p;
+			sp.gameObject.layer = layer;
 		}
-		head.gameObject.layer = p;
-		this.gameObject.layer = p;
+		head.gameObject.layer = layer;
+		this.gameObject.layer = layer;
 	}
 
 	private void triggerStaticSpikes(){
@@ -1400,11 +1400,11 @@ public class IceBossScript : MonoBehaviour {
 	private void sendFallingSpikes(){
         // Only spikes whose iteration matches the current group are triggered. Each call advances
         // the group.
-        foreach (IceBossFallingSpikeScript sBlock in fallingSpikeSets[level])
+        foreach (IceBossFallingSpikeScript spike in fallingSpikeSets[level])
         {
-            if (sBlock.iteration == spikeIterator)
+            if (spike.iteration == spikeIterator)
             {
-                sBlock.notice();
+                spike.notice();
             }
         }
 		spikeIterator++;

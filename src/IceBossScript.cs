@@ -1496,7 +1496,7 @@ public class IceBossScript : MonoBehaviour {
 		bool shouldFallNow = false;
 		// Fall direction alternates by level. On levels 1 and 3 the player must be right of the
 		// trigger x; on level 2, left of it. Level 4 has no trigger and falls whenever the level
-		// has melted (see 1393).
+		// has melted.
 		if (level == 1 || level == 3) {
 			if(chargeToLoc.x > levelFallTriggerX){
 				shouldFallNow = true;

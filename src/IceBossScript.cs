@@ -1609,16 +1609,16 @@ public class IceBossScript : MonoBehaviour {
 				if(enable){
 
 					// boost out of reality
-					float dampenX = fallExplodeFactor*(Random.value*2f-1f)*fallExplodeMagnitude;
-					sp.GetComponent<Rigidbody>().AddForce(dampenX, 0f, 0f);
-					float dampenRot = fallExplodeRotFactor*(Random.value*2f-1f)*fallExplodeRotMagnitude;
+					float forceX = fallExplodeFactor*(Random.value*2f-1f)*fallExplodeMagnitude;
+					sp.GetComponent<Rigidbody>().AddForce(forceX, 0f, 0f);
+					float torque = fallExplodeRotFactor*(Random.value*2f-1f)*fallExplodeRotMagnitude;
 					if(sp == body){
-						dampenRot *= fallExplodeRotFactorBody;
+						torque *= fallExplodeRotFactorBody;
 					}
 					if(sp == mid || sp == tail){
-						dampenRot *= fallExplodeRotFactorMidTail;
+						torque *= fallExplodeRotFactorMidTail;
 					}
-					sp.GetComponent<Rigidbody>().AddTorque(Vector3.forward*dampenRot);
+					sp.GetComponent<Rigidbody>().AddTorque(Vector3.forward*torque);
 					// Frees z rotation and x/y movement, so the pieces tumble flat in the 2D
 					// plane.
 					sp.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;			

@@ -1328,32 +1328,32 @@ public class IceBossScript : MonoBehaviour {
 	/// Moves and rotates one part toward its reform pose. Each half stops independently once its
 	/// own flag is set.
 	/// </summary>
-	private void reformPart(tk2dSprite sprite, float startRH, float startRX, Quaternion toRot, ref bool doneFlag, ref bool doneFlagRot, Vector2 toLoc){
+	private void reformPart(tk2dSprite sprite, float toY, float toX, Quaternion toRot, ref bool doneFlag, ref bool doneFlagRot, Vector2 fromLoc){
 
 		if(!doneFlag){
 			// move position
-			reformPartMove(sprite,startRH,startRX,ref doneFlag, toLoc);
+			reformPartMove(sprite,toY,toX,ref doneFlag, fromLoc);
 		}
 		if(!doneFlagRot){
 			// rotate
 			reformPartRotate(sprite, toRot, ref doneFlagRot);
 		}
 	}
-	private void reformPartMove(tk2dSprite sprite, float startRH, float startRX, ref bool flag, Vector2 toLoc){
+	private void reformPartMove(tk2dSprite sprite, float toY, float toX, ref bool doneFlag, Vector2 fromLoc){
 		// move part
-		Vector3 to = new Vector3(startRX, startRH, sprite.transform.position.z);
+		Vector3 to = new Vector3(toX, toY, sprite.transform.position.z);
 		// The last argument holds the start position that initReform captured, not the
 		// destination. Lerp clamps t at 1, so each part reaches its target reformTimeTo seconds
 		// after reforming begins. With the default 2 seconds, t is .5 one second in.
-		sprite.transform.position = Vector3.Lerp(new Vector3(toLoc.x, toLoc.y, sprite.transform.position.z), to, (Time.time-reformStartTime)/reformTimeTo);
+		sprite.transform.position = Vector3.Lerp(new Vector3(fromLoc.x, fromLoc.y, sprite.transform.position.z), to, (Time.time-reformStartTime)/reformTimeTo);
 
 		// if we're almost there, snap to spot
 		if(Vector3.Distance(sprite.transform.position, to) <= reformFudge){
-			flag = true;
+			doneFlag = true;
 			sprite.transform.position = to;
 		}
 	}
-	private void reformPartRotate(tk2dSprite sprite, Quaternion toRot, ref bool flag){
+	private void reformPartRotate(tk2dSprite sprite, Quaternion toRot, ref bool doneFlag){
 
 		// if rotating the body itself
 		if(sprite == this.body){
@@ -1363,13 +1363,13 @@ public class IceBossScript : MonoBehaviour {
 			// crosses over.
 			if(Mathf.Abs(sprite.transform.rotation.eulerAngles.z-toRot.eulerAngles.z) <= .03f){
 				sprite.transform.rotation = toRot;
-				flag = true;
+				doneFlag = true;
 			}
 		}else{
 			sprite.transform.localRotation = Quaternion.Slerp(sprite.transform.localRotation, toRot, currentReformRotSpeed);
 			if(Mathf.Abs(sprite.transform.localRotation.eulerAngles.z-toRot.eulerAngles.z) <= .03f){
 				sprite.transform.localRotation = toRot;
-				flag = true;
+				doneFlag = true;
 			}
 		}
 	}
@@ -1378,12 +1378,12 @@ public class IceBossScript : MonoBehaviour {
 	/// Applies the layer to every part, including the head and this object, so the whole boss
 	/// collides as one set.
 	/// </summary>
-	private void toggleLayer(byte p){
+	private void toggleLayer(byte layer){
 		foreach(tk2dSprite sp in bodyparts){
-			sp.gameObject.layer = p;
+			sp.gameObject.layer = layer;
 		}
-		head.gameObject.layer = p;
-		this.gameObject.layer = p;
+		head.gameObject.layer = layer;
+		this.gameObject.layer = layer;
 	}
 
 	private void triggerStaticSpikes(){
@@ -1400,11 +1400,11 @@ public class IceBossScript : MonoBehaviour {
 	private void sendFallingSpikes(){
         // Only spikes whose iteration matches the current group are triggered. Each call advances
         // the group.
-        foreach (IceBossFallingSpikeScript sBlock in fallingSpikeSets[level])
+        foreach (IceBossFallingSpikeScript spike in fallingSpikeSets[level])
         {
-            if (sBlock.iteration == spikeIterator)
+            if (spike.iteration == spikeIterator)
             {
-                sBlock.notice();
+                spike.notice();
             }
         }
 		spikeIterator++;
@@ -1438,7 +1438,7 @@ public class IceBossScript : MonoBehaviour {
         }
 			
 		// create the left spike set
-		IceBossFloorSpike leftInstance = (IceBossFloorSpike)Instantiate(floorSpike, spawnLeft, this.transform.rotation);
+		IceBossFloorSpike leftInstance = Instantiate(floorSpike, spawnLeft, this.transform.rotation);
 		leftInstance.numSpikes = levelNumFloorSpikes;
 		leftInstance.raiseSpeed = 200f;
 		leftInstance.spawnNextTime = level1SpikeSpawnSpeed;
@@ -1449,7 +1449,7 @@ public class IceBossScript : MonoBehaviour {
 		leftInstance.nextSpikeX = levelSpikeNextX;
 			
 		// create the right spike set
-		IceBossFloorSpike rightInstance = (IceBossFloorSpike)Instantiate(floorSpike, spawnRight, this.transform.rotation);
+		IceBossFloorSpike rightInstance = Instantiate(floorSpike, spawnRight, this.transform.rotation);
 		rightInstance.numSpikes = levelNumFloorSpikes;
 		rightInstance.raiseSpeed = 200f;
 		rightInstance.goingLeft = false;
@@ -1496,7 +1496,7 @@ public class IceBossScript : MonoBehaviour {
 		bool shouldFallNow = false;
 		// Fall direction alternates by level. On levels 1 and 3 the player must be right of the
 		// trigger x; on level 2, left of it. Level 4 has no trigger and falls whenever the level
-		// has melted (see 1393).
+		// has melted.
 		if (level == 1 || level == 3) {
 			if(chargeToLoc.x > levelFallTriggerX){
 				shouldFallNow = true;
@@ -1609,16 +1609,16 @@ public class IceBossScript : MonoBehaviour {
 				if(enable){
 
 					// boost out of reality
-					float dampenX = fallExplodeFactor*(Random.value*2f-1f)*fallExplodeMagnitude;
-					sp.GetComponent<Rigidbody>().AddForce(dampenX, 0f, 0f);
-					float dampenRot = fallExplodeRotFactor*(Random.value*2f-1f)*fallExplodeRotMagnitude;
+					float forceX = fallExplodeFactor*(Random.value*2f-1f)*fallExplodeMagnitude;
+					sp.GetComponent<Rigidbody>().AddForce(forceX, 0f, 0f);
+					float torque = fallExplodeRotFactor*(Random.value*2f-1f)*fallExplodeRotMagnitude;
 					if(sp == body){
-						dampenRot *= fallExplodeRotFactorBody;
+						torque *= fallExplodeRotFactorBody;
 					}
 					if(sp == mid || sp == tail){
-						dampenRot *= fallExplodeRotFactorMidTail;
+						torque *= fallExplodeRotFactorMidTail;
 					}
-					sp.GetComponent<Rigidbody>().AddTorque(Vector3.forward*dampenRot);
+					sp.GetComponent<Rigidbody>().AddTorque(Vector3.forward*torque);
 					// Frees z rotation and x/y movement, so the pieces tumble flat in the 2D
 					// plane.
 					sp.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;			

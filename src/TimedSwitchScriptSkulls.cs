@@ -40,7 +40,7 @@ public class TimedSwitchScriptSkulls : MonoBehaviour {
         orbit.name = "orbit";
         orbit.transform.localPosition = new Vector3(orbitHeight, 0, 0);
 
-        lights = ((GameObject)(GameObject)Instantiate(Resources.Load("Prefabs/Particles/CheckpointLightsPrefab"))).GetComponent<ParticleSystem>();
+        lights = ((GameObject)Instantiate(Resources.Load("Prefabs/Particles/CheckpointLightsPrefab"))).GetComponent<ParticleSystem>();
         lights.transform.parent = transform;
         lights.transform.localPosition = new Vector3(0, 0, 0.1f);
         ParticleSystem.EmissionModule emission = lights.emission;

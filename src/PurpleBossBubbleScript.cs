@@ -49,7 +49,7 @@ public class PurpleBossBubbleScript : MonoBehaviour {
         {
             Vector2 circle = UnityEngine.Random.insideUnitCircle * bubbleRadius;
             // Fairies start at random points within bubbleRadius, 0.1 behind the bubble in z.
-            PurpleBossBubblePixieScript p = (PurpleBossBubblePixieScript)Instantiate(pix, new Vector3(transform.position.x + circle.x, transform.position.y + circle.y, 
+            PurpleBossBubblePixieScript p = Instantiate(pix, new Vector3(transform.position.x + circle.x, transform.position.y + circle.y, 
                 transform.position.z + 0.1f), transform.rotation);
             p.transform.parent = transform;
         }

@@ -211,9 +211,9 @@ public class ShadeSquidScript : MonoBehaviour
             Vector3 newToLoc = Vector3.zero;
             Vector3 delta = boss.hue.transform.position - transform.position;
             // Aim offset in the range -50 to 50 on each axis.
-            float var = (lookVarX * Random.value * 2.0f) - lookVarX;
+            float varX = (lookVarX * Random.value * 2.0f) - lookVarX;
             float varY = (lookVarY * Random.value * 2.0f) - lookVarY;
-            delta = new Vector3(delta.x + var, delta.y + varY, delta.z);
+            delta = new Vector3(delta.x + varX, delta.y + varY, delta.z);
             if (Physics.Raycast(transform.position, delta, out rayHit, MAX_DISTANCE, MarioScript.mask(MainScript.LAYER_GROUND)))
             {
                 // Ground within 32 units blocks the shot, and the timer still resets so it waits a
@@ -233,7 +233,7 @@ public class ShadeSquidScript : MonoBehaviour
             }
 
             PurpleBossBulletScript clone;
-            clone = (PurpleBossBulletScript)Instantiate(bullet, transform.position, transform.rotation);
+            clone = Instantiate(bullet, transform.position, transform.rotation);
             clone.toLoc = newToLoc;
             lastAttackedTime = time;
         }

@@ -75,7 +75,7 @@ public class SpikedWallScript : MonoBehaviour {
 		
 		links = new SpikedWallLinkScript[numLinks];
 		
-		SpikedWallLinkScript first = (SpikedWallLinkScript)Instantiate(link, new Vector3(transform.position.x, transform.position.y, transform.position.z), transform.rotation);
+		SpikedWallLinkScript first = Instantiate(link, new Vector3(transform.position.x, transform.position.y, transform.position.z), transform.rotation);
 		links[0] = first;
 		first.isHorizontal = isHorizontal;
 		first.parentWall = this;
@@ -99,7 +99,7 @@ public class SpikedWallScript : MonoBehaviour {
 				}
 			}
 			
-			first = (SpikedWallLinkScript)Instantiate(link, newLoc, transform.rotation);
+			first = Instantiate(link, newLoc, transform.rotation);
 			links[i] = first;
 			first.parentWall = this;
 			first.isHorizontal = isHorizontal;

@@ -70,7 +70,7 @@ public class SpikedWallScriptSkulls : MonoBehaviour {
 		
 		links = new SpikedWallLinkScriptSkulls[numLinks];
 		
-		SpikedWallLinkScriptSkulls first = (SpikedWallLinkScriptSkulls)Instantiate(link, new Vector3(transform.position.x, transform.position.y, transform.position.z), transform.rotation);
+		SpikedWallLinkScriptSkulls first = Instantiate(link, new Vector3(transform.position.x, transform.position.y, transform.position.z), transform.rotation);
 		links[0] = first;
 		first.isHorizontal = isHorizontal;
 		first.parentWall = this;
@@ -94,7 +94,7 @@ public class SpikedWallScriptSkulls : MonoBehaviour {
 				}
 			}
 			
-			first = (SpikedWallLinkScriptSkulls)Instantiate(link, newLoc, transform.rotation);
+			first = Instantiate(link, newLoc, transform.rotation);
 			links[i] = first;
 			first.parentWall = this;
 			first.isHorizontal = isHorizontal;

@@ -135,15 +135,15 @@ public class MeltingScript : MonoBehaviour
                 hasPlayedMeltedAnimation = true;
             }
 
-            float dt = Time.time;
+            float time = Time.time;
             // The collider goes off at a fraction of the melt time, e.g. 3 / 4 = 0.75 s, well
             // before the sprite disappears.
-            if(dt - meltTime > timeToMelt/meltColliderTimeFactor)
+            if(time - meltTime > timeToMelt/meltColliderTimeFactor)
             {
                 GetComponent<Collider>().enabled = false;
             }
 
-            if(dt - meltTime > timeToMelt)
+            if(time - meltTime > timeToMelt)
             {
                 GetComponent<Collider>().enabled = false;
 

@@ -45,8 +45,8 @@ public class MovingPlatformScript : MonoBehaviour
 			isTerminated = true;
 			return;
 		}
-		float position = currentSpeed * Time.deltaTime;
-		bool flag = true;
+		float step = currentSpeed * Time.deltaTime;
+		bool shouldTranslate = true;
 		float diffX = toPosition.x - transform.position.x;
 		float diffY = toPosition.y - transform.position.y;
 		// X is closed before Y, so the platform moves along one axis at a time and never
@@ -55,21 +55,21 @@ public class MovingPlatformScript : MonoBehaviour
 			Accel (System.Math.Abs(diffX));
 			if (diffX > 0) {
 				direction = Vector3.right;
-				if (position >= diffX) {
+				if (step >= diffX) {
 					// Snapping to the waypoint's x on overshoot stops drift. With speed 20 and
 					// deltaTime 0.1, a step of 2 past a gap of 1.5 lands exactly on it. The
 					// route goes on once y is there too.
 					transform.position = new Vector3(toPosition.x, transform.position.y, transform.position.z);
-					position = diffX;
-					flag = false;
+					step = diffX;
+					shouldTranslate = false;
 					if (AlmostEquals (diffY, 0f, 0.001f)) updateRoute ();
 				}
 			} else {
 				direction = Vector3.left;
-				if (position >= -diffX) {
+				if (step >= -diffX) {
 					transform.position = new Vector3(toPosition.x, transform.position.y, transform.position.z);
-					position = diffX;
-					flag = false;
+					step = diffX;
+					shouldTranslate = false;
 					if (AlmostEquals (diffY, 0f, 0.001f)) updateRoute ();
 				}
 			}
@@ -77,25 +77,25 @@ public class MovingPlatformScript : MonoBehaviour
 			Accel (System.Math.Abs(diffY));
 			if (diffY > 0) {
 				direction = Vector3.up;
-				if (position >= diffY) {
+				if (step >= diffY) {
 					transform.position = toPosition;
-					position = diffY;
-					flag = false;
+					step = diffY;
+					shouldTranslate = false;
 					updateRoute ();
 				}
 			} else {
 				direction = Vector3.down;
-				if (position >= -diffY) {
+				if (step >= -diffY) {
 					transform.position = toPosition;
-					position = diffY;
-					flag = false;
+					step = diffY;
+					shouldTranslate = false;
 					updateRoute ();
 				}
 			}
 		} else
-			flag = false;
-		if (direction != Vector3.zero && flag)
-			transform.Translate (position * direction);
+			shouldTranslate = false;
+		if (direction != Vector3.zero && shouldTranslate)
+			transform.Translate (step * direction);
 	}
 	public void updateRoute()
 	{

@@ -194,8 +194,7 @@ public class PurpleBossPixieScript : MonoBehaviour {
         {
             if (!returning)
             {
-                Vector3 pos = Vector3.MoveTowards(transform.position, attackTo, attackSpeed * Time.deltaTime);
-                transform.position = pos;
+                transform.position = Vector3.MoveTowards(transform.position, attackTo, attackSpeed * Time.deltaTime);
                 // Arrival is tested by x alone, so this assumes the squid lies to the right. With
                 // the squid on the left, the check passes at once.
                 if (transform.position.x >= attackTo.x)
@@ -207,8 +206,7 @@ public class PurpleBossPixieScript : MonoBehaviour {
             }
             else
             {
-                Vector3 pos = Vector3.MoveTowards(transform.position, attackFrom, attackSpeed * Time.deltaTime);
-                transform.position = pos;
+                transform.position = Vector3.MoveTowards(transform.position, attackFrom, attackSpeed * Time.deltaTime);
                 if (transform.position.x <= attackFrom.x)
                 {
                     returning = false;
@@ -220,8 +218,7 @@ public class PurpleBossPixieScript : MonoBehaviour {
         }
         else if (status == EATING)
         {
-            Vector3 pos = Vector3.MoveTowards(transform.position, attackTo, attackSpeed * Time.deltaTime);
-            transform.position = pos;
+            transform.position = Vector3.MoveTowards(transform.position, attackTo, attackSpeed * Time.deltaTime);
             if (transform.position.x >= attackTo.x)
             {
                 transform.position = attackTo;

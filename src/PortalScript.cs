@@ -320,12 +320,12 @@ public class PortalScript : MonoBehaviour
 
 
     /// <summary>
-    /// Clears forced_open after p seconds. The method is invoked by name, so renaming
+    /// Clears forced_open after delay seconds. The method is invoked by name, so renaming
     /// ClearForcedFlag breaks it silently.
     /// </summary>
-    internal void ClearForced(float p)
+    internal void ClearForced(float delay)
     {
-        Invoke("ClearForcedFlag", p);
+        Invoke("ClearForcedFlag", delay);
     }
 
     void ClearForcedFlag()

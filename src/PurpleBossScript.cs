@@ -479,10 +479,10 @@ public class PurpleBossScript : MonoBehaviour
         Physics.IgnoreLayerCollision(MainScript.LAYER_GROUND, MainScript.LAYER_CHECKPOINT, !enable);
     }
 
-    private void toggleLayer(byte p)
+    private void toggleLayer(byte layer)
     {
-        this.gameObject.layer = p;
-        this.animator_head.gameObject.layer = p;
+        this.gameObject.layer = layer;
+        this.animator_head.gameObject.layer = layer;
     }
 
     public void camShakeAttack()

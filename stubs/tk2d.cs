@@ -165,10 +165,13 @@ public class tk2dCamera : MonoBehaviour
     internal float HalfHeight => nativeHeight / 2f / pixelsPerMeter / ZoomFactor;
 }
 
+namespace tk2dRuntime.TileMap
+{
+    [Serializable]
+    public class LayerInfo { public string name = ""; }
+}
 [Serializable]
-public class tk2dRuntime_TileMap_LayerInfo { public string name = ""; }
-[Serializable]
-public class tk2dTileMapData { public tk2dRuntime_TileMap_LayerInfo[] Layers = new tk2dRuntime_TileMap_LayerInfo[0]; }
+public class tk2dTileMapData { public tk2dRuntime.TileMap.LayerInfo[] Layers = new tk2dRuntime.TileMap.LayerInfo[0]; }
 [Serializable]
 public class tk2dTileMapLayer
 {

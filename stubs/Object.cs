@@ -263,8 +263,8 @@ namespace UnityEngine
         }
         public void Rotate(float x, float y, float z, Space space = Space.Self) => Rotate(new Vector3(x, y, z), space);
         public void Rotate(Vector3 axis, float angle, Space space = Space.Self) => Rotate(Quaternion.AngleAxis(angle, axis).eulerAngles, space);
-        public void LookAt(Vector3 target) => forward2(target - position);
-        void forward2(Vector3 d) { if (d.sqrMagnitude > 0) rotation = FromTo(Vector3.forward, d.normalized); }
+        public void LookAt(Vector3 target) => LookAlong(target - position);
+        void LookAlong(Vector3 d) { if (d.sqrMagnitude > 0) rotation = FromTo(Vector3.forward, d.normalized); }
         public void LookAt(Transform target) => LookAt(target.position);
     }
 }

@@ -151,7 +151,6 @@ namespace UnityEngine
                 var fields = new List<Action>();
                 g = Build(doc.RootElement, fields);
                 assets[path] = g;
-                var roots = new[] { g };
                 foreach (Action a in fields) a();
                 return g;
             }
@@ -198,7 +197,6 @@ namespace UnityEngine
                 foreach (JsonElement c in ch.EnumerateArray())
                 {
                     GameObject child = Build(c, fields);
-                    Transform existing = g.transform.Find(child.name);
                     child.transform.SetParent(g.transform, false);
                 }
             if (e.TryGetProperty("components", out JsonElement comps))

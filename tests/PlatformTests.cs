@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Platforms, traps and switches (issue 16).</summary>
+/// <summary>Platforms, traps and switches.</summary>
 public class PlatformTests
 {
     /// <summary>A level scene: the MainScript object, ground with its top at y 0, and the player standing on it at x.</summary>

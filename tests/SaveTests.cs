@@ -115,8 +115,6 @@ public class SaveTests
         Assert.Contains(SaveScript.Load(Slot(0)).Levels, l => l.id == "Purple_02");
     }
 
-    // Rules the jobs rest on
-
     [Fact]
     public void BuildSlot_IsEncryptedAndLoadsBackEqual()
     {

@@ -6,7 +6,6 @@ using Xunit;
 
 public class LevelFinishTests
 {
-    /// <summary>A level scene: the MainScript object, a long ground with its top at y 0 and the player standing on it at x.</summary>
     /// <summary>A scene object with a trigger box, a renderer and the given script.</summary>
     static T Placed<T>(string name, float x, int layer, float size) where T : MonoBehaviour
     {

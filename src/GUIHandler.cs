@@ -170,7 +170,7 @@ public class GUIHandler : GUIParentScript {
 	/// </summary>
 	private void PulseFloppy() {
 		HSBColor h = HSBColor.FromColor (image_floppy_bot.color);
-		h.h = h.h + Time.unscaledDeltaTime*1;
+		h.h = h.h + Time.unscaledDeltaTime;
 		if (h.h > 1) { h.h = 0; }
 		image_floppy_bot.color = HSBColor.ToColor (h);
 	}

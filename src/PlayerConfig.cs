@@ -95,7 +95,7 @@ public class PlayerConfig : MonoBehaviour {
         int r = PlayerPrefs.GetInt(res_rate_prefname, 0);
         int fs = PlayerPrefs.GetInt(res_fullscreen_prefname, 1);
 
-        Screen.SetResolution(w, h, (fs == 1 ? true : false));
+        Screen.SetResolution(w, h, fs == 1);
 
         Debug.Log("SetRes: " + w + "x" + h + " " + r +" " + fs);
     }

@@ -71,14 +71,14 @@ public class TimedSwitchScriptSkulls : MonoBehaviour {
         // runs each frame and deactivates on player respawn.
         if (currTime - lastCheckedWalls > checkWallsTime) {
             if (hasWall) {
-                bool allDownWall = true;
+                bool allRisenWall = true;
                 foreach (SpikedWallScriptSkulls spikedWallScript in mainScript.spikeWallsSkulls) {
                     // Here the switch resets when every matching wall is RISEN, not DOWN.
                     if (spikedWallScript.wallSetId == relatedWallId && spikedWallScript.status != SpikedWallScriptSkulls.RISEN) {
-                        allDownWall = false;
+                        allRisenWall = false;
                     }
                 }
-                if (allDownWall) {
+                if (allRisenWall) {
                     deactivate();
                 }
                 lastCheckedWalls = currTime;

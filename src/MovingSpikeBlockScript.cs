@@ -10,7 +10,7 @@ public class MovingSpikeBlockScript : MonoBehaviour
     Vector3 startLocation;
     Vector3 endLocation;
 
-    public UnityEngine.Vector2 tileDistance = new Vector3(0f, 0f);
+    public Vector2 tileDistance = new Vector2(0f, 0f);
 
     public float speed = 1f;
 

@@ -167,7 +167,7 @@ namespace UnityEngine
             JsonElement list = doc.RootElement.ValueKind == JsonValueKind.Array ? doc.RootElement : doc.RootElement.GetProperty("objects");
             var roots = list.EnumerateArray().Select(e => Build(e, fields)).ToList();
             foreach (Action a in fields) a();
-            foreach (GameObject r in roots.ToList()) World.WakeTree(r);
+            foreach (GameObject r in roots) World.WakeTree(r);
             return true;
         }
 
@@ -325,7 +325,5 @@ namespace UnityEngine
             Type want = typeName != null ? FindType(typeName) : t;
             return g.GetComponent(want) ?? throw new KeyNotFoundException("no " + want.Name + " on " + s);
         }
-
-        internal static void Reset() { }
     }
 }

@@ -207,7 +207,6 @@ namespace UnityEngine
                 if (!invokes.Contains(i)) continue;
                 invokes.Remove(i);
                 if (i.target) Call(i.target, i.method);
-                else invokes.Remove(i);
             }
             foreach (Coroutine c in coroutines.ToList())
             {

@@ -45,14 +45,14 @@ public class ChaserScript : MonoBehaviour {
     void Update()
     {
         // A dead skull's collider is off, which sends no exit, so it leaves the list here.
-        collisions.RemoveAll(ob => (bool)ob && !ob.GetComponent<Collider>().enabled);
+        collisions.RemoveAll(ob => ob && !ob.GetComponent<Collider>().enabled);
         if (collisions.Count > 0)
         {
             foreach (GameObject ob in collisions)
             {
-                // The bool cast skips colliders that have been destroyed but are still in the
+                // The test skips colliders that have been destroyed but are still in the
                 // list.
-                if ((bool)ob)
+                if (ob)
                 {
                     Vector3 dir = transform.position - ob.transform.position;
                     // The push grows with distance and is applied per overlapping skull each

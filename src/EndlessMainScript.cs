@@ -212,7 +212,7 @@ public class EndlessMainScript : MonoBehaviour {
 			return "ColorMiddle";
 		
 		
-		return default(string);
+		return null;
 
 
 

@@ -174,7 +174,7 @@ public class FrogScript : MonoBehaviour
         
         // The spit fires timeTilSpit seconds after landing, once per landing, since attack clears
         // hasAttacked.
-        if (!isJumping && hasAttacked && hasAttacked && Time.time - attackStart > timeTilSpit)
+        if (!isJumping && hasAttacked && Time.time - attackStart > timeTilSpit)
         {
             attack();
         }

@@ -40,7 +40,6 @@ public class MainScript : MonoBehaviour
 
     public SaveScript[] saveHandlers = new SaveScript[5];
     private string savePath = null;
-    private string _savePath = null;
     public static int saveID;
 
     public bool newRecordSet;
@@ -139,8 +138,7 @@ public class MainScript : MonoBehaviour
             // instantiate GUIMenuHandler
             if (GameObject.FindGameObjectWithTag("GUIMenuHandler") == null)
             {
-                var temp_gui_menu_handler = Instantiate(Resources.Load("Prefabs/GUIMenuHandler")) as GameObject;
-                var temp_main_menu = temp_gui_menu_handler.GetComponent<MainMenuScript>();
+                Instantiate(Resources.Load("Prefabs/GUIMenuHandler"));
             }
         }
         else
@@ -148,8 +146,7 @@ public class MainScript : MonoBehaviour
             // this is hacky, I know. yep.
             if ((!SceneManager.GetActiveScene().name.Equals("World_hub")) && (GameObject.FindGameObjectWithTag("GUIMenuHandler") == null))
             {
-                var temp_gui_menu_handler = Instantiate(Resources.Load("Prefabs/GUIMenuHandler")) as GameObject;
-                var temp_main_menu = temp_gui_menu_handler.GetComponent<MainMenuScript>();
+                Instantiate(Resources.Load("Prefabs/GUIMenuHandler"));
             }
         }
 
@@ -256,7 +253,7 @@ public class MainScript : MonoBehaviour
         {
             saveHandler = new SaveScript();
         }
-        saveHandler.Save(_savePath);
+        saveHandler.Save(savePath);
     }
 
     void Update()
@@ -356,7 +353,6 @@ public class MainScript : MonoBehaviour
         }
         saveID = saveId;
         savePath = Path.Combine(Application.dataPath, "save" + saveId);
-        _savePath = savePath;
         saveHandler = saveHandlers[saveId];
         if (saveHandler == null)
         {
@@ -375,7 +371,6 @@ public class MainScript : MonoBehaviour
     {
         // if there are pending pixies, collect them
         var ret = false;
-        var count = 0;
         var list = new List<PixieScript>();
         foreach( var p in pending_pixies )
         {
@@ -384,7 +379,6 @@ public class MainScript : MonoBehaviour
                 p.Collect();
                 pixiesCollected++;
                 p.collected = true;
-                count++;
                 list.Add(p);
                 ret = true;
             }
@@ -407,13 +401,11 @@ public class MainScript : MonoBehaviour
     /// </summary>
     public void Pixie_ResetPending()
     {
-        var count = 0;
         foreach (var p in pending_pixies)
         {
             if (p != null)
             {
                 p.Reset();
-                count++;
             }
         }
         pending_pixies.Clear();
@@ -606,7 +598,7 @@ public class MainScript : MonoBehaviour
         if (GUIHandler.m_instance)
             GUIHandler.m_instance.TripSaveIcon();
 
-        m_instance.saveHandler.Save(m_instance._savePath);
+        m_instance.saveHandler.Save(m_instance.savePath);
     }
 
     internal static void FadeSound(string soundName, float rate)
